@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BtmMenuListener : BtmInputListener
+{
+    public BtmMenuListener(BtmMenu _menu)
+    {
+
+    }
+}

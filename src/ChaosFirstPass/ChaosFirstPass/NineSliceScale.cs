@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class NineSliceScale : MonoBehaviour
+{
+	
+	void Start()
+	{
+	}
+	
+	void Update()
+	{
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using Boomlagoon.Json;
+
+
+public class BtmWorldGrid  {
+}

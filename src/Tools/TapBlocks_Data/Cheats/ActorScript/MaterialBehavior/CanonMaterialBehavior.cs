@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CanonMaterialBehavior : MaterialBehavior
+{
+	///------------------------------------------------
+	/// LIFE TIME 
+	///------------------------------------------------
+	protected override void Init() {}
+}

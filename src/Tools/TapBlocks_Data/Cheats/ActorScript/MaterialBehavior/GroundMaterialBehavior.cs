@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GroundMaterialBehavior : MaterialBehavior
+{
+	///------------------------------------------------
+	/// LIFE TIME 
+	///------------------------------------------------
+	protected override void Init() {}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PipeMaterialBehavior : MagnetCommonMaterialBehavior
+{
+	protected override eElement	GetFlyReactElement()
+	{
+		return eElement.MagnetBeam;
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FaceblockFullPageButtons : BaseScreenButtonBehavior
+{
+	public ScreenButton			buttonClose;
+
+	void Awake ()
+	{
+		initButton(buttonClose);
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class IngameButtonEdit : IngameButton
+{
+	protected override void onButtonClicked ()
+	{
+		BtmMain.Instance.Level.editor.ToggleEdit();
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class IngameButtonPause : IngameButton
+{
+	protected override void onButtonClicked ()
+	{
+		BtmMain.Instance.loadIngameMenu(BtmMain.Instance.defaultPauseTab);
+	}
+}
