@@ -1,0 +1,27 @@
+// What an actor is made of: indexes the material palette (BtmMaterialPalette) and picks the actor's MaterialBehavior.
+public enum eMaterial
+{
+	Fence,
+	Glass,
+	Iron,
+	Wood,
+	Ice,
+	Sand,
+	TNT,
+	Pipe,
+	Canon,
+	Cloud,
+	Mirror,
+	Key,
+	Memory,
+	HandBreakable,
+	BigMama,
+	Slime,
+	SlimeElec,
+	SlimeFire,
+	VoidGlitch,
+	VoidWater,
+	VoidSlime,
+	VoidMecanic,
+	None,
+}
