@@ -82,7 +82,7 @@ public class RejectArrows : MonoBehaviour{
 		}
 	}
 
-	public void ShowBaseArrows(ActorBase _around, int _dirMask, float _scale, bool _fadeIn=false, bool _flip=false)
+	public void ShowBaseArrows(ActorBase _around, int _dirMask=0xF, float _scale=1f, bool _fadeIn=false, bool _flip=false)
 	{
 		m_actorSurrounded = _around;
 

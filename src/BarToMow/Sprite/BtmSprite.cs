@@ -221,7 +221,7 @@ public class BtmSprite : MonoBehaviour
 	{
 		if (m_owner != null)
 		{
-			Destroy(m_owner);
+			GameObject.Destroy(m_owner);
 			m_owner = null;
 		}
 	}

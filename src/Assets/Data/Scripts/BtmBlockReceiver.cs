@@ -177,7 +177,7 @@ public class BtmBlockReceiver : BtmBlockSwitch
 	public override void Init()
 	{
 		base.Init();
-		_setRequireManualActivation(bRequireManualActivate: true);
+		_setRequireManualActivation(true);
 	}
 
 	private void LateUpdate()

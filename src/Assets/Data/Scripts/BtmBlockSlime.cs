@@ -146,7 +146,7 @@ public class BtmBlockSlime : BtmBlockBase
 			BtmBlockBase btmBlockBase = _from as BtmBlockBase;
 			if (btmBlockBase != null)
 			{
-				btmBlockBase.StickSplashFrom(x, y, _checkAffectExtention: true);
+				btmBlockBase.StickSplashFrom(x, y, true);
 			}
 			GppDestroyEndFrame();
 			return true;
@@ -384,7 +384,7 @@ public class BtmBlockSlime : BtmBlockBase
 		y = _y;
 		sx = 1f;
 		sy = 1f;
-		ForceSyncTransform(_bGlobalPos: false);
+		ForceSyncTransform(false);
 		Register();
 		Visible = true;
 		GoToState(eBlockState.BS_Standing);

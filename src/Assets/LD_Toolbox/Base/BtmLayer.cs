@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Factory;
+using Data = Factory.Data;
 using UnityEngine;
 
 public class BtmLayer

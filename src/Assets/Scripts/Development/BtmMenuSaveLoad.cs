@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Steamworks;
 using UnityEngine;
 
 public class BtmMenuSaveLoad : BtmMenu

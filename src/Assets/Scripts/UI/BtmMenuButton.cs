@@ -64,7 +64,7 @@ public class BtmMenuButton : BtmHudItem
         m_toggleAnim[1] = _offAnimOrNil;
         Toggle(_bToggleButton, false);
     }
-    public void Toggle(bool _bOn, bool _bTriggerCallback)
+    public void Toggle(bool _bOn, bool _bTriggerCallback = false)
     {
         m_toggleId = (_bOn ? 0 : 1);
         if (m_toggleAnim[m_toggleId] != null)

@@ -78,7 +78,7 @@ public class PlayerSpawn : InvisibleBlockBase {
                 m_player.Visible = false;
             }
         }
-        else if (m_level.Mode == BtmLevel.ModeType.InGame && m_playerID != ePlayerID.Undetermined)
+        else if (m_level.Mode == BtmLevel.LevelMode.Play && m_playerID != ePlayerID.Undetermined)
         {
             // manage the spawn in game
             m_player = m_level.Main.PlayerManager.GetPlayer((int)m_playerID);

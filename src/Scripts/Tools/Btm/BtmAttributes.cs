@@ -19,6 +19,11 @@ public class BtmEditorDataAttribute : Attribute, IAttributeProperty
 	private bool m_bVisible = true;
 	private bool m_bSave = true;
 
+	public enum eValueType { Bool, Color, Direction, ElementSelector }
+
+	// the editor picks the control by the property's own type
+	public BtmEditorDataAttribute(eValueType _valueType, string _friendlyName) : this(_friendlyName) {}
+
 	public BtmEditorDataAttribute(string _friendlyName, string _desc, string _dependsOn)
 	{
 		_constructor(_friendlyName, _desc, _dependsOn, true, true);
@@ -34,7 +39,7 @@ public class BtmEditorDataAttribute : Attribute, IAttributeProperty
 		_constructor(_friendlyName, _desc, string.Empty, true, true);
 	}
 
-	public BtmEditorDataAttribute(string _friendlyName, string _desc, bool _bVisible, bool _bSave)
+	public BtmEditorDataAttribute(string _friendlyName, string _desc, bool _bVisible, bool _bSave = true)
 	{
 		_constructor(_friendlyName, _desc, string.Empty, _bVisible, _bSave);
 	}

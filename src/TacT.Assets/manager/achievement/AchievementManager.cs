@@ -38,7 +38,7 @@ public class AchievementManager : BaseMonoBehaviour, ISteamworksClient
 	}
 
 	private void onLevelFinished(LevelInfo _levelInfo, BtmAlimentaryStack _inventory, BtmLevel _level) {
-		if (_level.Type != BtmLevel.levelType.NORMAL) {
+		if (_level.Type != BtmLevel.LevelType.GamePackage) {
 			return;
 		}
 
@@ -163,7 +163,7 @@ public class AchievementManager : BaseMonoBehaviour, ISteamworksClient
 	}
 
 	public void checkKillBigMamarinaAchievement(BtmLevel _level) {
-		if (_level.Type != BtmLevel.levelType.NORMAL) {
+		if (_level.Type != BtmLevel.LevelType.GamePackage) {
 			return;
 		}
 

@@ -188,7 +188,7 @@ public class BtmBlockDoorBase : OrientedBlockWithSwitchElectricBase, IPsychobotS
         {
             if (TriggerShock)
             {
-                m_level.RegisterObserver(this);
+                m_level.RegisterObserver(this as IPsychobotShockListerner);
             }
 
             BtmBlockGroup.DiscardBlockHilight = true;

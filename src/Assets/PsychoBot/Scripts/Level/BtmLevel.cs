@@ -740,7 +740,7 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
     }
 
     //=========================================================================
-    public void ReleaseInputFocus(ActorBase _actor, bool _bEndOfFrame)
+    public void ReleaseInputFocus(ActorBase _actor, bool _bEndOfFrame = true)
     //=========================================================================
     {
         if (m_actorInputFocus == _actor)
@@ -1760,7 +1760,7 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
     }
 
     //=========================================================================
-    public void AddActorGridAlignedThisFrame(ActorBase _actor, int _dirx, int _diry, BtmBlockBase.eBlockState _state)
+    public void AddActorGridAlignedThisFrame(ActorBase _actor, int _dirx, int _diry, BtmBlockBase.eBlockState _state = BtmBlockBase.eBlockState.BS_Unkown)
     //=========================================================================
     {
         m_actorGridAlignedThisFrame.Add(_actor);
@@ -2078,7 +2078,7 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
         return previousScreen;
     }
     //=========================================================================
-    public ActorBase GetFirstActorInDirection(int _globalLiID, int _globalCoID, int _dirx, int _diry, ActorBase _exclude, int _maxRangeOrZero, IsActorFilteredDelegate _isFilterActorOrNil, bool _bExcludeStartPoint, bool _bExludePlayerLayer = false, ActorBase _originActorOrNil = null)
+    public ActorBase GetFirstActorInDirection(int _globalLiID, int _globalCoID, int _dirx, int _diry, ActorBase _exclude, int _maxRangeOrZero, IsActorFilteredDelegate _isFilterActorOrNil, bool _bExcludeStartPoint = true, bool _bExludePlayerLayer = false, ActorBase _originActorOrNil = null)
     //=========================================================================
     {
         ActorBase dummy     = null;

@@ -795,7 +795,7 @@ public abstract class ActorBase : MonoBehaviour, IAudioAttenuationSource, IActor
     public virtual bool IsBlockingInput() { return false; }
     #endregion "legacy Actor"
 
-    public void AllowRegister(bool _bAllow) {
+    public void AllowRegister(bool _bAllow = true) {
         m_bAllowRegister = _bAllow;
         if(!_bAllow && m_bRegistered)
             _unregister();
@@ -880,7 +880,7 @@ public abstract class ActorBase : MonoBehaviour, IAudioAttenuationSource, IActor
         return false;
     }
 
-    public bool Overlap(int _globalLi, int _globalCo, bool _bTestAgainAABB) {
+    public bool Overlap(int _globalLi, int _globalCo, bool _bTestAgainAABB = true) {
         if(_globalCo == GlobalCoID && _globalLi == GlobalLiID)
             return true;
 

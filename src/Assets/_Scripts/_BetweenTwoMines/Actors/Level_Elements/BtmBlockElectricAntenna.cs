@@ -136,16 +136,16 @@ public class BtmBlockElectricAntenna : OrientedBlockWithSwitchElectricBase {
 
         switch (m_direction)
         {
-            case BtmBlockBase.eDirection.North:
+            case eDirection.North:
                 m_trail.SetOffset(m_offsetN);
                 break;
-            case BtmBlockBase.eDirection.South:
+            case eDirection.South:
                 m_trail.SetOffset(m_offsetS);
                 break;
-            case BtmBlockBase.eDirection.East:
+            case eDirection.East:
                 m_trail.SetOffset(m_offsetE);
                 break;
-            case BtmBlockBase.eDirection.West:
+            case eDirection.West:
                 m_trail.SetOffset(m_offsetW);
                 break;
         }
@@ -360,14 +360,14 @@ public class BtmBlockElectricAntenna : OrientedBlockWithSwitchElectricBase {
     {
         if (_actor.ID == PsychobotID)
         {
-            _actor.OnElementContact(this, ActorBase.eElement.HighVoltageBeam, m_trailDirX, m_trailDirY);
+            _actor.OnElementContact(this, eElement.HighVoltageBeam, m_trailDirX, m_trailDirY);
             return true;
         }
         else if (_actor.ID == 30)
         {
             return true;
         }
-        else if (_actor.Material == ActorBase.eMaterial.Fence)
+        else if (_actor.Material == eMaterial.Fence)
         {
             return true;
         }
@@ -385,7 +385,7 @@ public class BtmBlockElectricAntenna : OrientedBlockWithSwitchElectricBase {
         {
             if (m_reachedActor != null)
             {
-                m_reachedActor.OnElementContactEnd(this, ActorBase.eElement.HighVoltageBeam);
+                m_reachedActor.OnElementContactEnd(this, eElement.HighVoltageBeam);
                 Manager.feedback.helperPlayPassThrough(other, this, FeedbackBank.block.elecBlockPassThrough);
             }
 
@@ -393,12 +393,12 @@ public class BtmBlockElectricAntenna : OrientedBlockWithSwitchElectricBase {
 
             if (other != null)
             {
-                other.OnElementContact(this, ActorBase.eElement.HighVoltageBeam, m_trailDirX, m_trailDirY);
+                other.OnElementContact(this, eElement.HighVoltageBeam, m_trailDirX, m_trailDirY);
             }
         }
         if (other != null)
         {
-            other.OnElementContactContinue(this, ActorBase.eElement.HighVoltageBeam, m_trailDirX, m_trailDirY);
+            other.OnElementContactContinue(this, eElement.HighVoltageBeam, m_trailDirX, m_trailDirY);
         }
     }
 

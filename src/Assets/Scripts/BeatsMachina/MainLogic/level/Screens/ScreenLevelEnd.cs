@@ -360,7 +360,7 @@ public class ScreenLevelEnd : BaseMonoBehaviour
     private IEnumerator onButtonRetryCoroutine()
     {
         BtmMain.Instance.onStartStartSequence(); // Normal boss OnStart
-        BtmMain.Instance.ReloadLevel(BtmLevel.LevelMode.Play, closeLevelEndMenu: false);
+        BtmMain.Instance.ReloadLevel(BtmLevel.LevelMode.Play);
         yield return StartCoroutine(waitForSimultaneous(animHidePage.playCoroutine(), //level end close page
                                                         animOpenPanels.playCoroutine() )); //level end open panels
 

@@ -13,95 +13,95 @@ namespace Factory.Data
             switch (_actorType)
             {
                 case "BtmMoveTile":
-                    return BtmMoveTile.save((BtmMoveTile)_actor,(BtmMoveTile) _prefab);
+                    return BtmMoveTile.save((global::BtmMoveTile)_actor,(global::BtmMoveTile) _prefab);
                 case "BtmBlockBase":
-                    return BtmBlockBase.save((BtmBlockBase)_actor,(BtmBlockBase) _prefab);
+                    return BtmBlockBase.save((global::BtmBlockBase)_actor,(global::BtmBlockBase) _prefab);
                 case "BtmBlockSplit":
-                    return BtmBlockSplit.save((BtmBlockSplit)_actor,(BtmBlockSplit) _prefab);
+                    return BtmBlockSplit.save((global::BtmBlockSplit)_actor,(global::BtmBlockSplit) _prefab);
                 case "BtmBlockSubActor":
-                    return BtmBlockSubActor.save((BtmBlockSubActor)_actor,(BtmBlockSubActor) _prefab);
+                    return BtmBlockSubActor.save((global::BtmBlockSubActor)_actor,(global::BtmBlockSubActor) _prefab);
                 case "BtmBlockBigMama":
-                    return BtmBlockBigMama.save((BtmBlockBigMama)_actor,(BtmBlockBigMama) _prefab);
+                    return BtmBlockBigMama.save((global::BtmBlockBigMama)_actor,(global::BtmBlockBigMama) _prefab);
                 case "BtmBlockCanon":
-                    return BtmBlockCanon.save((BtmBlockCanon)_actor,(BtmBlockCanon) _prefab);
+                    return BtmBlockCanon.save((global::BtmBlockCanon)_actor,(global::BtmBlockCanon) _prefab);
                 case "BtmBlockCollector":
-                    return BtmBlockCollector.save((BtmBlockCollector)_actor,(BtmBlockCollector) _prefab);
+                    return BtmBlockCollector.save((global::BtmBlockCollector)_actor,(global::BtmBlockCollector) _prefab);
                 case "BtmBlockDoorBase":
-                    return BtmBlockDoorBase.save((BtmBlockDoorBase)_actor, (BtmBlockDoorBase)_prefab);
+                    return BtmBlockDoorBase.save((global::BtmBlockDoorBase)_actor, (global::BtmBlockDoorBase)_prefab);
                 case "BtmBlockDoorItem":
-                    return BtmBlockDoorItem.save((BtmBlockDoorItem)_actor, (BtmBlockDoorItem)_prefab);
+                    return BtmBlockDoorItem.save((global::BtmBlockDoorItem)_actor, (global::BtmBlockDoorItem)_prefab);
                 case "BtmBlockFan":
-                    return BtmBlockFan.save((BtmBlockFan)_actor,(BtmBlockFan) _prefab);
+                    return BtmBlockFan.save((global::BtmBlockFan)_actor,(global::BtmBlockFan) _prefab);
                 case "BtmBlockGhostSwitch":
-                    return BtmBlockGhostSwitch.save((BtmBlockGhostSwitch)_actor,(BtmBlockGhostSwitch) _prefab);
+                    return BtmBlockGhostSwitch.save((global::BtmBlockGhostSwitch)_actor,(global::BtmBlockGhostSwitch) _prefab);
                 case "BtmBlockKey":
-                    return BtmBlockKey.save((BtmBlockKey)_actor,(BtmBlockKey) _prefab);
+                    return BtmBlockKey.save((global::BtmBlockKey)_actor,(global::BtmBlockKey) _prefab);
                 case "BtmBlockLaserBase":
-                    return BtmBlockLaserBase.save((BtmBlockLaserBase)_actor,(BtmBlockLaserBase) _prefab);
+                    return BtmBlockLaserBase.save((global::BtmBlockLaserBase)_actor,(global::BtmBlockLaserBase) _prefab);
                 case "BtmBlockLaserMirror":
-                    return BtmBlockLaserMirror.save((BtmBlockLaserMirror)_actor,(BtmBlockLaserMirror) _prefab);
+                    return BtmBlockLaserMirror.save((global::BtmBlockLaserMirror)_actor,(global::BtmBlockLaserMirror) _prefab);
                 case "BtmBlockMagnet":
-                    return BtmBlockMagnet.save((BtmBlockMagnet)_actor,(BtmBlockMagnet) _prefab);
+                    return BtmBlockMagnet.save((global::BtmBlockMagnet)_actor,(global::BtmBlockMagnet) _prefab);
                 case "BtmBlockManualBreak":
-                    return BtmBlockManualBreak.save((BtmBlockManualBreak)_actor, (BtmBlockManualBreak)_prefab);
+                    return BtmBlockManualBreak.save((global::BtmBlockManualBreak)_actor, (global::BtmBlockManualBreak)_prefab);
                 case "BtmBlockManualSwitch":
-                    return BtmBlockManualSwitch.save((BtmBlockManualSwitch)_actor, (BtmBlockManualSwitch)_prefab);
+                    return BtmBlockManualSwitch.save((global::BtmBlockManualSwitch)_actor, (global::BtmBlockManualSwitch)_prefab);
                 case "BtmBlockMemory":
-                    return BtmBlockMemory.save((BtmBlockMemory)_actor,(BtmBlockMemory) _prefab);
+                    return BtmBlockMemory.save((global::BtmBlockMemory)_actor,(global::BtmBlockMemory) _prefab);
                 case "BtmBlockPipe":
-                    return BtmBlockPipe.save((BtmBlockPipe)_actor,(BtmBlockPipe) _prefab);
+                    return BtmBlockPipe.save((global::BtmBlockPipe)_actor,(global::BtmBlockPipe) _prefab);
                 case "BtmBlockPipeEntrance":
-                    return BtmBlockPipeEntrance.save((BtmBlockPipeEntrance)_actor,(BtmBlockPipeEntrance) _prefab);
+                    return BtmBlockPipeEntrance.save((global::BtmBlockPipeEntrance)_actor,(global::BtmBlockPipeEntrance) _prefab);
                 case "BtmBlockProximitySwitch":
-                    return BtmBlockProximitySwitch.save((BtmBlockProximitySwitch)_actor,(BtmBlockProximitySwitch) _prefab);
+                    return BtmBlockProximitySwitch.save((global::BtmBlockProximitySwitch)_actor,(global::BtmBlockProximitySwitch) _prefab);
                 case "BtmBlockReceiver":
-                    return BtmBlockReceiver.save((BtmBlockReceiver)_actor,(BtmBlockReceiver) _prefab);
+                    return BtmBlockReceiver.save((global::BtmBlockReceiver)_actor,(global::BtmBlockReceiver) _prefab);
                 case "BtmBlockSlime":
-                    return BtmBlockSlime.save((BtmBlockSlime)_actor,(BtmBlockSlime) _prefab);
+                    return BtmBlockSlime.save((global::BtmBlockSlime)_actor,(global::BtmBlockSlime) _prefab);
                 case "BtmBlockSlimeRecycler":
-                    return BtmBlockSlimeRecycler.save((BtmBlockSlimeRecycler)_actor,(BtmBlockSlimeRecycler) _prefab);
+                    return BtmBlockSlimeRecycler.save((global::BtmBlockSlimeRecycler)_actor,(global::BtmBlockSlimeRecycler) _prefab);
                 case "BtmBlockSwitch":
-                    return BtmBlockSwitch.save((BtmBlockSwitch)_actor,(BtmBlockSwitch) _prefab);
+                    return BtmBlockSwitch.save((global::BtmBlockSwitch)_actor,(global::BtmBlockSwitch) _prefab);
                 case "BtmBlockVoid":
-                    return BtmBlockVoid.save((BtmBlockVoid)_actor,(BtmBlockVoid) _prefab);
+                    return BtmBlockVoid.save((global::BtmBlockVoid)_actor,(global::BtmBlockVoid) _prefab);
                 case "BtmBlockBattery":
-                    return BtmBlockBattery.save((BtmBlockBattery)_actor,(BtmBlockBattery) _prefab);
+                    return BtmBlockBattery.save((global::BtmBlockBattery)_actor,(global::BtmBlockBattery) _prefab);
                 case "BtmBlockElectric":
-                    return BtmBlockElectric.save((BtmBlockElectric)_actor,(BtmBlockElectric) _prefab);
+                    return BtmBlockElectric.save((global::BtmBlockElectric)_actor,(global::BtmBlockElectric) _prefab);
                 case "BtmBlockElectricAntenna":
-                    return BtmBlockElectricAntenna.save((BtmBlockElectricAntenna)_actor,(BtmBlockElectricAntenna) _prefab);
+                    return BtmBlockElectricAntenna.save((global::BtmBlockElectricAntenna)_actor,(global::BtmBlockElectricAntenna) _prefab);
                 case "BtmBlockElectricLink":
-                    return BtmBlockElectricLink.save((BtmBlockElectricLink)_actor,(BtmBlockElectricLink) _prefab);
+                    return BtmBlockElectricLink.save((global::BtmBlockElectricLink)_actor,(global::BtmBlockElectricLink) _prefab);
                 case "BtmBlockInventoryCleaner":
-                    return BtmBlockInventoryCleaner.save((BtmBlockInventoryCleaner)_actor, (BtmBlockInventoryCleaner)_prefab);
+                    return BtmBlockInventoryCleaner.save((global::BtmBlockInventoryCleaner)_actor, (global::BtmBlockInventoryCleaner)_prefab);
                 case "BlockSwitchObserver":
-                    return BlockSwitchObserver.save((BlockSwitchObserver)_actor, (BlockSwitchObserver)_prefab);
+                    return BlockSwitchObserver.save((global::BlockSwitchObserver)_actor, (global::BlockSwitchObserver)_prefab);
                 case "OrientedBlockWithSwitchElectricBase":
-                    return OrientedBlockWithSwitchElectricBase.save((OrientedBlockWithSwitchElectricBase)_actor, (OrientedBlockWithSwitchElectricBase)_prefab);
+                    return OrientedBlockWithSwitchElectricBase.save((global::OrientedBlockWithSwitchElectricBase)_actor, (global::OrientedBlockWithSwitchElectricBase)_prefab);
                 case "Character":
-                    return Character.save((Character)_actor,(Character) _prefab);
+                    return Character.save((global::Character)_actor,(global::Character) _prefab);
                 case "Psychobot":
-                    return Psychobot.save((Psychobot)_actor,(Psychobot) _prefab);
+                    return Psychobot.save((global::Psychobot)_actor,(global::Psychobot) _prefab);
                 case "Slime":
-                    return Slime.save((Slime)_actor,(Slime) _prefab);
+                    return Slime.save((global::Slime)_actor,(global::Slime) _prefab);
                 case "RejectArrow":
-                    return RejectArrow.save((RejectArrow)_actor, (RejectArrow)_prefab);
+                    return RejectArrow.save((global::RejectArrow)_actor, (global::RejectArrow)_prefab);
                 case "ForegroundDecoratorSpawner":
-                    return ForegroundDecoratorSpawner.save((ForegroundDecoratorSpawner)_actor, (ForegroundDecoratorSpawner)_prefab);
+                    return ForegroundDecoratorSpawner.save((global::ForegroundDecoratorSpawner)_actor, (global::ForegroundDecoratorSpawner)_prefab);
                 case "ScreenBackgroundSpawner":
-                    return ScreenBackgroundSpawner.save((ScreenBackgroundSpawner)_actor, (ScreenBackgroundSpawner)_prefab);
+                    return ScreenBackgroundSpawner.save((global::ScreenBackgroundSpawner)_actor, (global::ScreenBackgroundSpawner)_prefab);
 				case "ActorBaseRegister":
-                    return ActorBaseRegister.save((ActorBaseRegister)_actor, (ActorBaseRegister)_prefab);
+                    return ActorBaseRegister.save((global::ActorBaseRegister)_actor, (global::ActorBaseRegister)_prefab);
                 case "BtmBlockTrigger":
-                    return BtmBlockTrigger.save((BtmBlockTrigger)_actor,(BtmBlockTrigger) _prefab);
+                    return BtmBlockTrigger.save((global::BtmBlockTrigger)_actor,(global::BtmBlockTrigger) _prefab);
                 case "InvisibleBlockBase":
-                    return InvisibleBlockBase.save((InvisibleBlockBase)_actor,(InvisibleBlockBase) _prefab);
+                    return InvisibleBlockBase.save((global::InvisibleBlockBase)_actor,(global::InvisibleBlockBase) _prefab);
                 case "PlayerSpawn":
-                    return PlayerSpawn.save((PlayerSpawn)_actor,(PlayerSpawn) _prefab);
+                    return PlayerSpawn.save((global::PlayerSpawn)_actor,(global::PlayerSpawn) _prefab);
                 case "Portal":
-                    return Portal.save((Portal)_actor,(Portal) _prefab);
+                    return Portal.save((global::Portal)_actor,(global::Portal) _prefab);
                 case "PortalExit":
-                    return PortalExit.save((PortalExit)_actor,(PortalExit) _prefab);
+                    return PortalExit.save((global::PortalExit)_actor,(global::PortalExit) _prefab);
                 
                 default:
                     throw new System.Exception("unknown type " + _actorType);
@@ -116,139 +116,139 @@ namespace Factory.Data
 		    switch (_actorType)
             {
                 case "BtmMoveTile":
-                    BtmMoveTile.load((BtmMoveTile)_actor,_actorJson);
+                    BtmMoveTile.load((global::BtmMoveTile)_actor,_actorJson);
                     break;
                 case "BtmBlockBase":
-                    BtmBlockBase.load((BtmBlockBase)_actor,_actorJson);
+                    BtmBlockBase.load((global::BtmBlockBase)_actor,_actorJson);
                     break;
                 case "BtmBlockSplit":
-                    BtmBlockSplit.load((BtmBlockSplit)_actor,_actorJson);
+                    BtmBlockSplit.load((global::BtmBlockSplit)_actor,_actorJson);
                     break;
                 case "BtmBlockSubActor":
-                    BtmBlockSubActor.load((BtmBlockSubActor)_actor,_actorJson);
+                    BtmBlockSubActor.load((global::BtmBlockSubActor)_actor,_actorJson);
                     break;
                 case "BtmBlockBigMama":
-                    BtmBlockBigMama.load((BtmBlockBigMama)_actor,_actorJson);
+                    BtmBlockBigMama.load((global::BtmBlockBigMama)_actor,_actorJson);
                     break;
                 case "BtmBlockCanon":
-                    BtmBlockCanon.load((BtmBlockCanon)_actor,_actorJson);
+                    BtmBlockCanon.load((global::BtmBlockCanon)_actor,_actorJson);
                     break;
                 case "BtmBlockCollector":
-                    BtmBlockCollector.load((BtmBlockCollector)_actor,_actorJson);
+                    BtmBlockCollector.load((global::BtmBlockCollector)_actor,_actorJson);
                     break;
                 case "BtmBlockDoorBase":
-                    BtmBlockDoorBase.load((BtmBlockDoorBase)_actor, _actorJson);
+                    BtmBlockDoorBase.load((global::BtmBlockDoorBase)_actor, _actorJson);
                     break;
                 case "BtmBlockDoorItem":
-                    BtmBlockDoorItem.load((BtmBlockDoorItem)_actor, _actorJson);
+                    BtmBlockDoorItem.load((global::BtmBlockDoorItem)_actor, _actorJson);
                     break;
                 case "BtmBlockFan":
-                    BtmBlockFan.load((BtmBlockFan)_actor,_actorJson);
+                    BtmBlockFan.load((global::BtmBlockFan)_actor,_actorJson);
                     break;
                 case "BtmBlockGhostSwitch":
-                    BtmBlockGhostSwitch.load((BtmBlockGhostSwitch)_actor,_actorJson);
+                    BtmBlockGhostSwitch.load((global::BtmBlockGhostSwitch)_actor,_actorJson);
                     break;
                 case "BtmBlockKey":
-                    BtmBlockKey.load((BtmBlockKey)_actor,_actorJson);
+                    BtmBlockKey.load((global::BtmBlockKey)_actor,_actorJson);
                     break;
                 case "BtmBlockLaserBase":
-                    BtmBlockLaserBase.load((BtmBlockLaserBase)_actor,_actorJson);
+                    BtmBlockLaserBase.load((global::BtmBlockLaserBase)_actor,_actorJson);
                     break;
                 case "BtmBlockLaserMirror":
-                    BtmBlockLaserMirror.load((BtmBlockLaserMirror)_actor,_actorJson);
+                    BtmBlockLaserMirror.load((global::BtmBlockLaserMirror)_actor,_actorJson);
                     break;
                 case "BtmBlockMagnet":
-                    BtmBlockMagnet.load((BtmBlockMagnet)_actor,_actorJson);
+                    BtmBlockMagnet.load((global::BtmBlockMagnet)_actor,_actorJson);
                     break;
                 case "BtmBlockManualBreak":
-                    BtmBlockManualBreak.load((BtmBlockManualBreak)_actor, _actorJson);
+                    BtmBlockManualBreak.load((global::BtmBlockManualBreak)_actor, _actorJson);
                     break;
                 case "BtmBlockManualSwitch":
-                    BtmBlockManualSwitch.load((BtmBlockManualSwitch)_actor, _actorJson);
+                    BtmBlockManualSwitch.load((global::BtmBlockManualSwitch)_actor, _actorJson);
                     break;
                 case "BtmBlockMemory":
-                    BtmBlockMemory.load((BtmBlockMemory)_actor,_actorJson);
+                    BtmBlockMemory.load((global::BtmBlockMemory)_actor,_actorJson);
                     break;
                 case "BtmBlockPipe":
-                    BtmBlockPipe.load((BtmBlockPipe)_actor,_actorJson);
+                    BtmBlockPipe.load((global::BtmBlockPipe)_actor,_actorJson);
                     break;
                 case "BtmBlockPipeEntrance":
-                    BtmBlockPipeEntrance.load((BtmBlockPipeEntrance)_actor,_actorJson);
+                    BtmBlockPipeEntrance.load((global::BtmBlockPipeEntrance)_actor,_actorJson);
                     break;
                 case "BtmBlockProximitySwitch":
-                    BtmBlockProximitySwitch.load((BtmBlockProximitySwitch)_actor,_actorJson);
+                    BtmBlockProximitySwitch.load((global::BtmBlockProximitySwitch)_actor,_actorJson);
                     break;
                 case "BtmBlockReceiver":
-                    BtmBlockReceiver.load((BtmBlockReceiver)_actor,_actorJson);
+                    BtmBlockReceiver.load((global::BtmBlockReceiver)_actor,_actorJson);
                     break;
                 case "BtmBlockSlime":
-                    BtmBlockSlime.load((BtmBlockSlime)_actor,_actorJson);
+                    BtmBlockSlime.load((global::BtmBlockSlime)_actor,_actorJson);
                     break;
                 case "BtmBlockSlimeRecycler":
-                    BtmBlockSlimeRecycler.load((BtmBlockSlimeRecycler)_actor,_actorJson);
+                    BtmBlockSlimeRecycler.load((global::BtmBlockSlimeRecycler)_actor,_actorJson);
                     break;
                 case "BtmBlockSwitch":
-                    BtmBlockSwitch.load((BtmBlockSwitch)_actor,_actorJson);
+                    BtmBlockSwitch.load((global::BtmBlockSwitch)_actor,_actorJson);
                     break;
                 case "BtmBlockVoid":
-                    BtmBlockVoid.load((BtmBlockVoid)_actor,_actorJson);
+                    BtmBlockVoid.load((global::BtmBlockVoid)_actor,_actorJson);
                     break;
                 case "BtmBlockBattery":
-                    BtmBlockBattery.load((BtmBlockBattery)_actor,_actorJson);
+                    BtmBlockBattery.load((global::BtmBlockBattery)_actor,_actorJson);
                     break;
                 case "BtmBlockElectric":
-                    BtmBlockElectric.load((BtmBlockElectric)_actor,_actorJson);
+                    BtmBlockElectric.load((global::BtmBlockElectric)_actor,_actorJson);
                     break;
                 case "BtmBlockElectricAntenna":
-                    BtmBlockElectricAntenna.load((BtmBlockElectricAntenna)_actor,_actorJson);
+                    BtmBlockElectricAntenna.load((global::BtmBlockElectricAntenna)_actor,_actorJson);
                     break;
                 case "BtmBlockElectricLink":
-                    BtmBlockElectricLink.load((BtmBlockElectricLink)_actor,_actorJson);
+                    BtmBlockElectricLink.load((global::BtmBlockElectricLink)_actor,_actorJson);
                     break;
                 case "BtmBlockInventoryCleaner":
-                    BtmBlockInventoryCleaner.load((BtmBlockInventoryCleaner)_actor, _actorJson);
+                    BtmBlockInventoryCleaner.load((global::BtmBlockInventoryCleaner)_actor, _actorJson);
                     break;
                 case "BlockSwitchObserver":
-                    BlockSwitchObserver.load((BlockSwitchObserver)_actor, _actorJson);
+                    BlockSwitchObserver.load((global::BlockSwitchObserver)_actor, _actorJson);
                     break;
                 case "OrientedBlockWithSwitchElectricBase":
-                    OrientedBlockWithSwitchElectricBase.load((OrientedBlockWithSwitchElectricBase)_actor, _actorJson);
+                    OrientedBlockWithSwitchElectricBase.load((global::OrientedBlockWithSwitchElectricBase)_actor, _actorJson);
                     break;
                 case "Character":
-                    Character.load((Character)_actor,_actorJson);
+                    Character.load((global::Character)_actor,_actorJson);
                     break;
                 case "Psychobot":
-                    Psychobot.load((Psychobot)_actor,_actorJson);
+                    Psychobot.load((global::Psychobot)_actor,_actorJson);
                     break;
                 case "Slime":
-                    Slime.load((Slime)_actor,_actorJson);
+                    Slime.load((global::Slime)_actor,_actorJson);
                     break;
                 case "RejectArrow":
-                    RejectArrow.load((RejectArrow)_actor, _actorJson);
+                    RejectArrow.load((global::RejectArrow)_actor, _actorJson);
                     break;
                 case "ForegroundDecoratorSpawner":
-                    ForegroundDecoratorSpawner.load((ForegroundDecoratorSpawner)_actor, _actorJson);
+                    ForegroundDecoratorSpawner.load((global::ForegroundDecoratorSpawner)_actor, _actorJson);
                     break;
                 case "ScreenBackgroundSpawner":
-                    ScreenBackgroundSpawner.load((ScreenBackgroundSpawner)_actor, _actorJson);
+                    ScreenBackgroundSpawner.load((global::ScreenBackgroundSpawner)_actor, _actorJson);
                     break;
                 case "ActorBaseRegister":
-                    ActorBaseRegister.load((ActorBaseRegister)_actor, _actorJson);
+                    ActorBaseRegister.load((global::ActorBaseRegister)_actor, _actorJson);
                     break;
                 case "BtmBlockTrigger":
-                    BtmBlockTrigger.load((BtmBlockTrigger)_actor,_actorJson);
+                    BtmBlockTrigger.load((global::BtmBlockTrigger)_actor,_actorJson);
                     break;
                 case "InvisibleBlockBase":
-                    InvisibleBlockBase.load((InvisibleBlockBase)_actor,_actorJson);
+                    InvisibleBlockBase.load((global::InvisibleBlockBase)_actor,_actorJson);
                     break;
                 case "PlayerSpawn":
-                    PlayerSpawn.load((PlayerSpawn)_actor,_actorJson);
+                    PlayerSpawn.load((global::PlayerSpawn)_actor,_actorJson);
                     break;
                 case "Portal":
-                    Portal.load((Portal)_actor,_actorJson);
+                    Portal.load((global::Portal)_actor,_actorJson);
                     break;
                 case "PortalExit":
-                    PortalExit.load((PortalExit)_actor,_actorJson);
+                    PortalExit.load((global::PortalExit)_actor,_actorJson);
                     break;
                 
                 default:

@@ -103,7 +103,7 @@ public class AudioBackgroundMusicPlayer : MonoBehaviour
         DebugExt.AssertError(lastPlayingTrackH != null, "Music tracks need to have at least a looping node");
 
         // Unlock the reward on that audio node
-        if (BtmMain.Instance && BtmMain.Instance.Level != null && BtmMain.Instance.Level.Mode == BtmLevel.ePlayMode.GAMEPLAY)
+        if (BtmMain.Instance && BtmMain.Instance.Level != null && BtmMain.Instance.Level.Mode == BtmLevel.LevelMode.Play)
         {
             BtmGameProfile.current.unlockTrack(_track);
         }
