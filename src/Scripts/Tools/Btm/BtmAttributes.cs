@@ -39,7 +39,7 @@ public class BtmEditorDataAttribute : Attribute, IAttributeProperty
 		_constructor(_friendlyName, _desc, string.Empty, true, true);
 	}
 
-	public BtmEditorDataAttribute(string _friendlyName, string _desc, bool _bVisible, bool _bSave = true)
+	public BtmEditorDataAttribute(string _friendlyName, string _desc, bool _bVisible, bool _bSave = false)
 	{
 		_constructor(_friendlyName, _desc, string.Empty, _bVisible, _bSave);
 	}
