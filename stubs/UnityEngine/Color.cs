@@ -24,7 +24,6 @@ namespace UnityEngine
 		public static Color yellow { get { return new Color(1, 0.92f, 0.016f); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
 		public static Color grey { get { return gray; } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 
 		public static Color Lerp(Color _a, Color _b, float _t) { _t = Mathf.Clamp01(_t); return _a + (_b - _a) * _t; }
 
@@ -39,7 +38,6 @@ namespace UnityEngine
 		public static bool operator !=(Color _a, Color _b) { return !(_a == _b); }
 
 		public static implicit operator Vector4(Color _c) { return new Vector4(_c.r, _c.g, _c.b, _c.a); }
-		public static implicit operator Color(Vector4 _v) { return new Color(_v.x, _v.y, _v.z, _v.w); }
 
 		public override bool Equals(object _o) { return _o is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a); }
 		public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }

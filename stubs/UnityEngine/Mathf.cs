@@ -8,16 +8,12 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public const float Epsilon = float.Epsilon;
 
 		public static float Abs(float _f) { return Math.Abs(_f); }
 		public static int Abs(int _i) { return Math.Abs(_i); }
-		public static float Sign(float _f) { return _f >= 0 ? 1 : -1; }
 		public static float Sqrt(float _f) { return (float)Math.Sqrt(_f); }
-		public static float Pow(float _f, float _p) { return (float)Math.Pow(_f, _p); }
 		public static float Sin(float _f) { return (float)Math.Sin(_f); }
 		public static float Cos(float _f) { return (float)Math.Cos(_f); }
-		public static float Atan2(float _y, float _x) { return (float)Math.Atan2(_y, _x); }
 
 		public static float Min(float _a, float _b) { return _a < _b ? _a : _b; }
 		public static int Min(int _a, int _b) { return _a < _b ? _a : _b; }
@@ -29,13 +25,9 @@ namespace UnityEngine
 
 		// halves go to the even number
 		public static float Round(float _f) { return (float)Math.Round(_f); }
-		public static int RoundToInt(float _f) { return (int)Math.Round(_f); }
-		public static int FloorToInt(float _f) { return (int)Math.Floor(_f); }
 		public static int CeilToInt(float _f) { return (int)Math.Ceiling(_f); }
 
 		public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp01(_t); }
-		public static float InverseLerp(float _a, float _b, float _v) { return _a != _b ? Clamp01((_v - _a) / (_b - _a)) : 0; }
-		public static bool Approximately(float _a, float _b) { return Math.Abs(_b - _a) < Math.Max(1e-6f * Math.Max(Math.Abs(_a), Math.Abs(_b)), float.Epsilon * 8); }
 		// _t wrapped into [0, _length)
 		public static float Repeat(float _t, float _length) { return Clamp(_t - (float)Math.Floor(_t / _length) * _length, 0, _length); }
 		// _t going back and forth between 0 and _length
