@@ -49,7 +49,7 @@ public class AchievementManager : BaseMonoBehaviour, ISteamworksClient
 		// Constraint - Completly filled Memory Bar
 		bool memoryBarComplete = true;
 		for(int i=0; i<3; ++i) {
-			BtmMemoryBlock block = inventory.GetMemoryBlock(i);
+			BtmBlockMemory block = inventory.GetMemoryBlock(i);
 			if (!block) {
 				memoryBarComplete = false;
 			}
