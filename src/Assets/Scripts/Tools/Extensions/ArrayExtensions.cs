@@ -22,9 +22,4 @@ public static class ArrayExtensions
 	{
 		return Array.IndexOf(_array, _item);
 	}
-
-	public static bool Contains<T>(this T[] _array, T _item)
-	{
-		return Array.IndexOf(_array, _item) >= 0;
-	}
 }
