@@ -1,7 +1,8 @@
 using UnityEngine;
 
 // Brings slime blocks back to life: a slime block that comes to touch it on the side TransformDir1 or TransformDir2
-// turns back into a walking slime (BtmBlockSlime.TransformIntoSlime), walking away from the recycler.
+// shakes for the gameplay table's BlockRecyclerTransformTime, then turns back into a walking slime
+// (BtmBlockSlime.TransformIntoSlime), walking away from the recycler.
 public class BtmBlockSlimeRecycler : BtmBlockBase
 {
     [HideInInspector]
@@ -11,6 +12,10 @@ public class BtmBlockSlimeRecycler : BtmBlockBase
     [HideInInspector]
     [SerializeField]
     private eDirection m_transformDir2 = eDirection.East;
+
+    protected BtmBlockSlime m_recycledSlime = null;
+    protected int m_recycledDirId;
+    protected float m_recycleTime;
 
     [BtmEditorData("TransformDir1", "Side where slime blocks come back to life")]
     public eDirection TransformDir1
@@ -31,7 +36,7 @@ public class BtmBlockSlimeRecycler : BtmBlockBase
         base.OnContact(_actorContact, _dirx, _diry);
 
         BtmBlockSlime slime = _actorContact as BtmBlockSlime;
-        if (slime == null || slime.AssociatedSlime == null || m_level == null || m_level.IsInEditMode())
+        if (m_recycledSlime != null || slime == null || slime.AssociatedSlime == null || m_level == null || m_level.IsInEditMode())
         {
             return;
         }
@@ -39,7 +44,50 @@ public class BtmBlockSlimeRecycler : BtmBlockBase
         int dirId = DirIdFromDirxDiry(slime.GlobalCoID - GlobalCoID, slime.GlobalLiID - GlobalLiID);
         if (dirId == (int)m_transformDir1 || dirId == (int)m_transformDir2)
         {
-            slime.TransformIntoSlime(slime.x, slime.y, Neighbour[dirId, 0]);
+            m_recycledSlime = slime;
+            m_recycledDirId = dirId;
+            m_recycleTime = 0.0f;
         }
+    }
+
+    public override void OnContactEnd(ActorBase _actorContactEnd)
+    {
+        base.OnContactEnd(_actorContactEnd);
+
+        if (_actorContactEnd == m_recycledSlime)
+        {
+            _stopShake();
+        }
+    }
+
+    protected override void Update()
+    {
+        base.Update();
+
+        if (m_recycledSlime == null)
+        {
+            return;
+        }
+
+        BtmGameplayTable table = BtmGameplayTable.Current;
+        m_recycleTime += BtmTime.frozenDeltaTime;
+        if (m_recycleTime < table.BlockRecyclerTransformTime)
+        {
+            float phase = m_recycleTime * table.BlockRecyclerShakeSpeed;
+            m_recycledSlime.ShakeX = Mathf.Sin(phase) * table.BlockRecyclerShakeAmplitudeXY.x;
+            m_recycledSlime.ShakeY = Mathf.Cos(phase) * table.BlockRecyclerShakeAmplitudeXY.y;
+            return;
+        }
+
+        BtmBlockSlime slime = m_recycledSlime;
+        _stopShake();
+        slime.TransformIntoSlime(slime.x, slime.y, Neighbour[m_recycledDirId, 0]);
+    }
+
+    protected void _stopShake()
+    {
+        m_recycledSlime.ShakeX = 0.0f;
+        m_recycledSlime.ShakeY = 0.0f;
+        m_recycledSlime = null;
     }
 }
