@@ -140,6 +140,35 @@ public class BtmAlimentaryStack
     }
 
     /// <summary>
+    /// The HUD bar shakes: no room, or nothing to draw or shoot
+    /// </summary>
+    public void NoGrabBlink()
+    {
+        m_hud.InventoryNoGrabBlink();
+    }
+
+    /// <summary>
+    /// The selected block leaves its slot to be shot (dragged over the playground)
+    /// </summary>
+    public void PrepareReject()
+    {
+        m_hud.PrepareReject();
+    }
+
+    public void RejectDone()
+    {
+        m_hud.RejectDone();
+    }
+
+    /// <summary>
+    /// A block of the dock is held by the input
+    /// </summary>
+    public bool IsManipulatingBlock()
+    {
+        return m_hud.Dock.IsManipulatingBlock();
+    }
+
+    /// <summary>
     /// Clear the slots, and the memory blocks and the bonus key when asked
     /// </summary>
     public void Clear(bool _bClearMemoryBlocks, bool _bClearKey)
