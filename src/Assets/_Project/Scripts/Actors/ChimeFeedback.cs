@@ -1,0 +1,37 @@
+using UnityEngine;
+
+// The blink that goes with the golden chimes of a memory block or a key: while enabled, the sprite's
+// alpha pulses between min and max; when disabled it goes back to min.
+public class ChimeFeedback : MonoBehaviour
+{
+	public tk2dSprite sprite;
+	public float period = 1.0f;
+	public float minAlpha = 0.0f;
+	public float maxAlpha = 1.0f;
+
+	private float m_time = 0.0f;
+
+	void OnEnable()
+	{
+		m_time = 0.0f;
+	}
+
+	void Update()
+	{
+		m_time += Time.deltaTime;
+		float t = Mathf.Sin(m_time / period * 2.0f * Mathf.PI) * 0.5f + 0.5f;
+		_setAlpha(Mathf.Lerp(minAlpha, maxAlpha, t));
+	}
+
+	void OnDisable()
+	{
+		_setAlpha(minAlpha);
+	}
+
+	private void _setAlpha(float _alpha)
+	{
+		Color c = sprite.color;
+		c.a = _alpha;
+		sprite.color = c;
+	}
+}
