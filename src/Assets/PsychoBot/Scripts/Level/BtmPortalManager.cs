@@ -1,14 +1,14 @@
-using UnityEngine;
 using System.Collections.Generic;
+using UnityEngine;
 
 //=====================================================================
-// The portals the robots of a level come out of: its player spawns. In edit mode the manager follows
-// the spawns of the current screen and labels each with the robot it brings in.
-//=====================================================================
+// The portals of a level: each frame, a player reaching the cell of an exit portal is grabbed by it;
+// in edit mode, the portals are listed on screen.
 public class BtmPortalManager
+//=====================================================================
 {
-    protected BtmLevel              m_level                             = null;
-    protected List<PlayerSpawn>     m_screenSpawns                      = new List<PlayerSpawn>(6);
+    protected BtmLevel          m_level;
+    protected List<Portal>      m_portals                           = new List<Portal>(4);
 
     //=========================================================================
     public BtmPortalManager(BtmLevel _level)
@@ -18,26 +18,44 @@ public class BtmPortalManager
     }
 
     //=========================================================================
+    public void Add(Portal _portal)
+    //=========================================================================
+    {
+        if (!m_portals.Contains(_portal))
+        {
+            m_portals.Add(_portal);
+        }
+    }
+
+    //=========================================================================
+    public void Remove(Portal _portal)
+    //=========================================================================
+    {
+        m_portals.Remove(_portal);
+    }
+
+    //=========================================================================
     public void LateUpdateManaged()
     //=========================================================================
     {
-        m_screenSpawns.Clear();
-
-        BtmLevelScreen screen = m_level.CurrentScreen;
-        if (screen == null || !m_level.IsInEditMode())
+        if (m_level.IsInEditMode())
         {
             return;
         }
 
-        for (int i = 0; i < BtmLayer.NumLayer; ++i)
+        Psychobot player = m_level.Main.PlayerManager.CurrentPlayer;
+        if (player == null || !player.Visible || player.MoveHandler == null || !player.MoveHandler.GridAlignedThisFrame)
         {
-            foreach (ActorBase actor in screen.GetLayer((BtmLayer.eBtmLayerType)i).Grid)
+            return;
+        }
+
+        for (int i = 0; i < m_portals.Count; ++i)
+        {
+            PortalExit exit = m_portals[i] as PortalExit;
+            if (exit != null && exit.isAlive && exit.GlobalLiID == player.GlobalLiID && exit.GlobalCoID == player.GlobalCoID)
             {
-                PlayerSpawn spawn = actor as PlayerSpawn;
-                if (spawn != null && !m_screenSpawns.Contains(spawn))
-                {
-                    m_screenSpawns.Add(spawn);
-                }
+                exit.OnPlayerReached(player);
+                return;
             }
         }
     }
@@ -46,20 +64,10 @@ public class BtmPortalManager
     public void onGUI()
     //=========================================================================
     {
-        Camera camera = Camera.main;
-        if (camera == null)
+        for (int i = 0; i < m_portals.Count; ++i)
         {
-            return;
-        }
-
-        foreach (PlayerSpawn spawn in m_screenSpawns)
-        {
-            if (spawn == null)
-            {
-                continue;
-            }
-            Vector3 screenPos = camera.WorldToScreenPoint(spawn.position);
-            GUI.Label(new Rect(screenPos.x - 40.0f, Screen.height - screenPos.y - 10.0f, 80.0f, 20.0f), spawn.PlayerID + (spawn.FacingRight ? " >" : " <"));
+            Portal portal = m_portals[i];
+            GUILayout.Label(string.Format("{0} ({1}, {2})", portal is PortalExit ? "Exit" : "Portal", portal.GlobalLiID, portal.GlobalCoID));
         }
     }
 }
