@@ -1,0 +1,76 @@
+// Stand-in for UnityEngine.Input and KeyCode (Unity is not on this machine): the state fed through Host.SetKey,
+// SetMouseButton, SetAxis, SetButton and Host.mousePosition. "Down"/"Up" hold for the frame after the change.
+namespace UnityEngine
+{
+	// the keys the game names, with Unity's numbers
+	public enum KeyCode
+	{
+		None = 0,
+		Return = 13,
+		Escape = 27,
+		C = 99,
+		U = 117,
+		V = 118,
+		Delete = 127,
+		Keypad2 = 258,
+		Keypad4 = 260,
+		Keypad5 = 261,
+		Keypad6 = 262,
+		Keypad7 = 263,
+		Keypad8 = 264,
+		Keypad9 = 265,
+		UpArrow = 273,
+		DownArrow = 274,
+		RightArrow = 275,
+		LeftArrow = 276,
+		F5 = 286,
+		F6 = 287,
+		RightShift = 303,
+		LeftShift = 304,
+		RightControl = 305,
+		LeftControl = 306,
+		Mouse0 = 323,
+		Mouse1 = 324,
+		Mouse2 = 325,
+		JoystickButton0 = 330,
+		JoystickButton1 = 331,
+		JoystickButton2 = 332,
+		JoystickButton3 = 333,
+		JoystickButton4 = 334,
+		JoystickButton5 = 335,
+		JoystickButton6 = 336,
+		JoystickButton7 = 337,
+		JoystickButton8 = 338,
+		JoystickButton9 = 339,
+		JoystickButton10 = 340,
+		JoystickButton11 = 341,
+		JoystickButton12 = 342,
+		JoystickButton13 = 343,
+		JoystickButton14 = 344,
+		JoystickButton15 = 345,
+		JoystickButton16 = 346,
+		JoystickButton17 = 347,
+		JoystickButton18 = 348,
+		JoystickButton19 = 349,
+	}
+
+	public static class Input
+	{
+		public static bool GetKey(KeyCode _key) { return Host.s_keys.Contains(_key); }
+		public static bool GetKeyDown(KeyCode _key) { return Host.s_keysDown.Contains(_key); }
+		public static bool GetKeyUp(KeyCode _key) { return Host.s_keysUp.Contains(_key); }
+
+		public static bool GetMouseButton(int _button) { return Host.s_mouse[_button]; }
+		public static bool GetMouseButtonDown(int _button) { return Host.s_mouseDown[_button]; }
+		public static bool GetMouseButtonUp(int _button) { return Host.s_mouseUp[_button]; }
+		public static Vector3 mousePosition { get { return Host.mousePosition; } }
+
+		public static float GetAxis(string _axis) { return Host.s_axes.TryGetValue(_axis, out float v) ? v : 0f; }
+		public static bool GetButton(string _button) { return Host.s_buttons.Contains(_button); }
+		public static bool GetButtonDown(string _button) { return Host.s_buttonsDown.Contains(_button); }
+		public static bool GetButtonUp(string _button) { return Host.s_buttonsUp.Contains(_button); }
+
+		public static bool anyKey { get { return Host.s_keys.Count > 0 || Host.s_buttons.Count > 0 || Host.s_mouse[0] || Host.s_mouse[1] || Host.s_mouse[2]; } }
+		public static bool anyKeyDown { get { return Host.s_keysDown.Count > 0 || Host.s_buttonsDown.Count > 0 || Host.s_mouseDown[0] || Host.s_mouseDown[1] || Host.s_mouseDown[2]; } }
+	}
+}
