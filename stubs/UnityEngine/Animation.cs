@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 	public class Motion : Object { }
 
@@ -32,19 +31,16 @@ namespace UnityEngine
 		public bool enabled;
 		public float speed = 1f;
 		public float time;
-		public float weight;
 		public WrapMode wrapMode;
 		public AnimationBlendMode blendMode;
 
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return time / length; } set { time = value * length; } }
 
 		// from its start (from its end when played backwards)
 		internal void Start()
 		{
 			enabled = true;
 			m_queued = false;
-			weight = 1f;
 			time = speed < 0 ? length : 0f;
 		}
 
@@ -70,33 +66,44 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
-		internal List<AnimationState> m_states = new List<AnimationState>();
+		[SerializeField] AnimationClip[] m_Animations = new AnimationClip[0];	// its clips, as a prefab sets them
+		List<AnimationState> m_states;
 
-		public AnimationState this[string _name] { get { return m_states.Find(s => s.name == _name); } }
-		public int GetClipCount() { return m_states.Count; }
+		// a state per clip, made on first use
+		List<AnimationState> States
+		{
+			get
+			{
+				if (m_states == null)
+				{
+					m_states = new List<AnimationState>();
+					foreach (AnimationClip c in m_Animations) AddClip(c, c.name);
+				}
+				return m_states;
+			}
+		}
+
+		public AnimationState this[string _name] { get { return States.Find(s => s.name == _name); } }
 
 		public void AddClip(AnimationClip _clip, string _name)
 		{
 			AnimationState state = this[_name];
-			if (state == null) m_states.Add(state = new AnimationState { m_owner = this, name = _name });
+			if (state == null) States.Add(state = new AnimationState { m_owner = this, name = _name });
 			state.clip = _clip;
 			state.wrapMode = _clip.wrapMode;
 			if (clip == null) clip = _clip;
 		}
 
-		public bool isPlaying { get { return m_states.Exists(s => s.enabled); } }
-		public bool IsPlaying(string _name) { AnimationState s = this[_name]; return s != null && s.enabled; }
+		public bool isPlaying { get { return States.Exists(s => s.enabled); } }
 
 		public bool Play() { return clip != null && Play(clip.name); }
-		public bool Play(PlayMode _mode) { return Play(); }
-		public bool Play(string _name, PlayMode _mode) { return Play(_name); }
 
 		// stops the others; a playing clip goes on
 		public bool Play(string _name)
 		{
 			AnimationState state = this[_name];
 			if (state == null) return false;
-			foreach (AnimationState s in m_states)
+			foreach (AnimationState s in States)
 				if (s != state) s.Stop();
 			if (!state.enabled) state.Start();
 			return true;
@@ -120,22 +127,21 @@ namespace UnityEngine
 			if (state != null && !state.enabled) state.Start();
 		}
 
-		public void Stop() { foreach (AnimationState s in m_states) s.Stop(); }
-		public void Stop(string _name) { AnimationState s = this[_name]; if (s != null) s.Stop(); }
+		public void Stop() { foreach (AnimationState s in States) s.Stop(); }
 
-		public IEnumerator GetEnumerator() { return m_states.ToArray().GetEnumerator(); }
+		public IEnumerator GetEnumerator() { return States.ToArray().GetEnumerator(); }
 
 		// one frame: playing states move on and stop past their ends unless they loop; then the queued ones start
 		internal void Advance(float _dt)
 		{
-			foreach (AnimationState s in m_states)
+			foreach (AnimationState s in States)
 				if (s.enabled)
 				{
 					s.time += _dt * s.speed;
 					if ((s.time > s.length || s.time < 0) && !s.Loops) s.Stop();
 				}
 			if (!isPlaying)
-				foreach (AnimationState s in m_states)
+				foreach (AnimationState s in States)
 					if (s.m_queued) s.Start();
 		}
 

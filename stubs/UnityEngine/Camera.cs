@@ -19,10 +19,8 @@ namespace UnityEngine
 		public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
 		public float orthographicSize { get; set; } = 5f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public TransparencySortMode transparencySortMode { get; set; }
-		public Color backgroundColor { get; set; }
 
 		// the width over the height of its viewport unless set
 		public float aspect
@@ -30,7 +28,6 @@ namespace UnityEngine
 			get { return m_aspect > 0 ? m_aspect : (float)pixelWidth / pixelHeight; }
 			set { m_aspect = value; }
 		}
-		public void ResetAspect() { m_aspect = -1f; }
 
 		public Rect pixelRect
 		{

@@ -167,11 +167,9 @@ namespace UnityEngine
 		public Renderer renderer { get { return m_gameObject.renderer; } }
 		public Camera camera { get { return m_gameObject.camera; } }
 		public Animation animation { get { return m_gameObject.animation; } }
-		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 
 		public Component GetComponent(Type _type) { return m_gameObject.GetComponent(_type); }
 		public T GetComponent<T>() where T : Component { return m_gameObject.GetComponent<T>(); }
-		public T[] GetComponents<T>() where T : Component { return m_gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return m_gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return m_gameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool _includeInactive) where T : Component { return m_gameObject.GetComponentsInChildren<T>(_includeInactive); }

@@ -316,7 +316,6 @@ namespace UnityEngine
 	{
 		public static int targetFrameRate { get; set; } = -1;
 		public static string persistentDataPath { get { return Host.persistentDataPath; } }
-		public static bool isEditor { get { return false; } }
 
 		public static AsyncOperation LoadLevelAdditiveAsync(string _name)
 		{

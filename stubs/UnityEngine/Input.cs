@@ -71,6 +71,5 @@ namespace UnityEngine
 		public static bool GetButtonUp(string _button) { return Host.s_buttonsUp.Contains(_button); }
 
 		public static bool anyKey { get { return Host.s_keys.Count > 0 || Host.s_buttons.Count > 0 || Host.s_mouse[0] || Host.s_mouse[1] || Host.s_mouse[2]; } }
-		public static bool anyKeyDown { get { return Host.s_keysDown.Count > 0 || Host.s_buttonsDown.Count > 0 || Host.s_mouseDown[0] || Host.s_mouseDown[1] || Host.s_mouseDown[2]; } }
 	}
 }

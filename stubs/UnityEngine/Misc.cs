@@ -45,13 +45,12 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		public bool loop;
 		public float volume = 1f;
-		public float pitch = 1f;
 		float m_startTime = -1f;
 
 		// plays for the clip's length (or on and on when it loops)
 		public bool isPlaying
 		{
-			get { return m_startTime >= 0 && clip != null && (loop || Time.time - m_startTime < clip.length / Math.Abs(pitch)); }
+			get { return m_startTime >= 0 && clip != null && (loop || Time.time - m_startTime < clip.length); }
 		}
 
 		public void Play() { m_startTime = Time.time; }
@@ -88,14 +87,12 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 	}
 
 	public class CharacterController : Collider
 	{
 		public Vector3 center;
 		public float height = 2f;
-		public float radius = 0.5f;
 
 		// no collisions to meet: the move is made whole
 		public void Move(Vector3 _motion) { transform.position = transform.position + _motion; }

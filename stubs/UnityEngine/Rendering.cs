@@ -26,10 +26,7 @@ namespace UnityEngine
 		public int height { get; set; }
 	}
 
-	public class Texture2D : Texture
-	{
-		public Texture2D(int _width, int _height) { width = _width; height = _height; }
-	}
+	public class Texture2D : Texture { }
 
 	public class Material : Object
 	{
@@ -37,6 +34,7 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public Texture mainTexture;
 
+		internal Material() { }
 		public Material(Shader _shader) { shader = _shader; }
 		public Material(Material _source)
 		{
@@ -138,7 +136,6 @@ namespace UnityEngine
 		public string text = "";
 		public TextAnchor anchor;
 		public TextAlignment alignment;
-		public Color color = Color.white;
 	}
 
 	public static class Graphics

@@ -33,10 +33,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return m_parent == null ? m_localScale : Mul(m_parent.lossyScale, m_localScale); } }
 
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-
 		public Vector3 TransformPoint(Vector3 _p)
 		{
 			Vector3 p = m_localPosition + m_localRotation * Mul(m_localScale, _p);
@@ -50,9 +46,6 @@ namespace UnityEngine
 		}
 		static float Div(float _a, float _b) { return _b == 0 ? 0 : _a / _b; }
 		static Vector3 Mul(Vector3 _a, Vector3 _b) { return new Vector3(_a.x * _b.x, _a.y * _b.y, _a.z * _b.z); }
-
-		public void Translate(Vector3 _v) { position += rotation * _v; }
-		public void Rotate(Vector3 _euler) { m_localRotation = m_localRotation * Quaternion.Euler(_euler); }
 
 		// ---- hierarchy -----------------------------------------------------------------------------------------------
 
@@ -86,13 +79,6 @@ namespace UnityEngine
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int _index) { return m_children[_index]; }
 
-		public bool IsChildOf(Transform _parent)
-		{
-			for (Transform t = this; t != null; t = t.m_parent)
-				if (t == _parent) return true;
-			return false;
-		}
-
 		// a child by name, or a path of names separated by '/'
 		public Transform Find(string _name)
 		{
@@ -103,11 +89,6 @@ namespace UnityEngine
 				if (t == null) return null;
 			}
 			return t;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_children.ToArray()) child.parent = null;
 		}
 
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
