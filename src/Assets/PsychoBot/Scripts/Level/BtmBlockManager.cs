@@ -83,7 +83,7 @@ public class BtmBlockManager
         for (int i = 0; i < m_movingBlocks.Count; ++i)
         {
             BtmBlockBase block = m_movingBlocks[i];
-            if (block != _except && block.IsMovingThroughCell(_li, _co))
+            if (block != _except && (block.Group == null || block.Group != _except.Group) && block.IsMovingThroughCell(_li, _co))
                 return true;
         }
         return false;
@@ -129,7 +129,7 @@ public class BtmBlockManager
             BtmBlockBase block = m_movingBlocks[i];
             if (!block.isAlive || block.isInInventory)
                 continue;
-            if (_bExcludeAttracted && block.IsAttracting())
+            if (_bExcludeAttracted && block.IsAttracted())
                 continue;
             if (block.x + halfSize <= minx || block.x - halfSize >= maxx || block.y + halfSize <= miny || block.y - halfSize >= maxy)
                 continue;

@@ -23,6 +23,17 @@ public class BtmBlockGroup
 		{
 			m_blocks.Add(_block);
 		}
+		_block.Group = this;
+
+		if (!DiscardBlockHilight)
+		{
+			m_hilightTimeLeft = BtmGameplayTable.Current.GroupBlinkTime;
+		}
+	}
+
+	public void Clear()
+	{
+		m_blocks.Clear();
 	}
 
 	public void Remove(BtmBlockBase _block)
@@ -38,28 +49,9 @@ public class BtmBlockGroup
 
 		for (int i = 0; i < _other.m_blocks.Count; ++i)
 		{
-			BtmBlockBase block = _other.m_blocks[i];
-			Add(block);
-			block.Group = this;
+			Add(_other.m_blocks[i]);
 		}
 		_other.m_blocks.Clear();
-
-		if (!DiscardBlockHilight)
-		{
-			m_hilightTimeLeft = BtmGameplayTable.Current.GroupBlinkTime;
-		}
-	}
-
-	// blocks of the group whose cell in direction (_dirx, _diry) is not inside the group: the ones that lead the move
-	public bool IsLeading(BtmBlockBase _block, int _dirx, int _diry)
-	{
-		for (int i = 0; i < m_blocks.Count; ++i)
-		{
-			BtmBlockBase other = m_blocks[i];
-			if (other.GlobalCoID == _block.GlobalCoID + _dirx && other.GlobalLiID == _block.GlobalLiID + _diry)
-				return false;
-		}
-		return true;
 	}
 
 	// the group moves once a frame, its members leading the move first (a member never enters a cell another still holds)
