@@ -59,7 +59,7 @@ public class FeedbackManager : MonoBehaviour
 		play(_feedback, null, Vector3.zero, Quaternion.identity, null);
 	}
 
-	public void play(FeedbackOneshot _feedback, BtmLevelScreen _screen, Vector3 _position, ActorBase _owner)
+	public void play(FeedbackOneshot _feedback, BtmLevelScreen _screen, Vector3 _position, ActorBase _owner = null)
 	{
 		play(_feedback, _screen, _position, Quaternion.identity, _owner);
 	}

@@ -52,9 +52,14 @@ public class AudioManager : MonoBehaviour
 	}
 
 	// Starts the nodes of _nodes for _owner (null: heard everywhere); _bSkipOneshots starts only the loops.
-	// Returns the handler to stop the loops, or null when no loop was started (the oneshots end by themselves).
+	// Returns the handler to stop the loops, or null when no loop was started (the oneshots end by themselves,
+	// and no sound asset plays nothing).
 	public AudioNodesHandler play(IAudioAttenuationSource _owner, AudioNodesBase _nodes, bool _bSkipOneshots)
 	{
+		if (_nodes == null)
+		{
+			return null;
+		}
 		AudioNodesHandler handler = new AudioNodesHandler();
 		handler.nodes = _nodes;
 		handler.owner = _owner;
