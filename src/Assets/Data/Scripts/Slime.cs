@@ -189,6 +189,15 @@ public class Slime : Character, IArchivable
 		SlideDestroy(_block);
 	}
 
+	// a dead slime stays out of the level grid
+	protected override void _register()
+	{
+		if (gameObject.activeSelf)
+		{
+			base._register();
+		}
+	}
+
 	protected override void _recomputeDepthPositionning()
 	{
 		if (VisualBase != null)
