@@ -105,11 +105,11 @@ public class BtmMovesHandler
     }
 
     /// <summary>
-    /// A canon may take the robot: it stands on its cell
+    /// The robot flies, shot by a canon: the canon it meets takes it
     /// </summary>
     public bool IsCanonStateRelated
     {
-        get { return m_state == MovesHandlerState.eMHS_Waiting; }
+        get { return m_state == MovesHandlerState.eMHS_Impulse; }
     }
 
     /// <summary>
@@ -237,8 +237,8 @@ public class BtmMovesHandler
     {
         switch (m_state)
         {
+            // inside a canon the robot does not block: the canon takes the input focus to shoot it
             case MovesHandlerState.eMHS_Attracting:
-            case MovesHandlerState.eMHS_Handled:
             case MovesHandlerState.eMHS_Impulse:
             case MovesHandlerState.eMHS_PortalAppearing:
             case MovesHandlerState.eMHS_PortalExiting:
@@ -597,6 +597,9 @@ public class BtmMovesHandler
         _stopChain();
         _goToState(MovesHandlerState.eMHS_Waiting);
         BtmRewind.instance.MarkLastFrameAsKeyFrame();
+
+        // the robot stops: the actors around it (a canon facing it) may take it
+        m_owner.PropagateCustomMessage(BtmLayer.eBtmLayerType.BLT_Physics);
     }
 
     protected void _stopChain()
