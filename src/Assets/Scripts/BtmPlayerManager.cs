@@ -110,8 +110,13 @@ public class BtmPlayerManager
 
     public void OnLevelLoaded()
     {
-        // the first player always exists: the editor and the HUD use its inventory
-        GetPlayer((int)PlayerSpawn.ePlayerID.One);
+        // the first player always exists (the editor and the HUD use its inventory), and one per spawn:
+        // created now, they start before the spawns of the level place them
+        int count = Mathf.Max(1, m_main.Level.PlayerSpawnCount());
+        for (int i = 0; i < count; ++i)
+        {
+            GetPlayer(i);
+        }
 
         for (int i = 0; i < m_players.Length; ++i)
         {
@@ -147,7 +152,8 @@ public class BtmPlayerManager
         player.Level = m_main.Level;
         player.SetRoot(null);
         player.AllowRegister(true);
-        player.Visible = false;
+        // unseen until a spawn makes it appear
+        player.SetHiddenScale();
         return player;
     }
 }

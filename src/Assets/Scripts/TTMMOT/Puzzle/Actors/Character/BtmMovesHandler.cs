@@ -153,7 +153,11 @@ public class BtmMovesHandler
         m_portal = null;
         m_draggedActor = null;
         m_bMovePaused = false;
-        m_owner.SetVisibleScale();
+        if (m_level != null && m_level.Mode != BtmLevel.LevelMode.Play)
+        {
+            // no portal appearance out of the play mode
+            m_owner.SetVisibleScale();
+        }
         _goToState(m_level != null ? MovesHandlerState.eMHS_Waiting : MovesHandlerState.eMHS_Empty);
     }
 
