@@ -121,14 +121,19 @@ public class BtmAlimentaryStack
             return;
         }
 
-        m_inventory.PopItem();
-
         for (int i = slot; i < m_actorsNum - 1; ++i)
         {
             m_actors[i] = m_actors[i + 1];
         }
         --m_actorsNum;
         m_actors[m_actorsNum] = null;
+
+        // the item ids follow the slots
+        m_inventory.Clear();
+        for (int i = 0; i < m_actorsNum; ++i)
+        {
+            m_inventory.AddItem(m_actors[i].ID);
+        }
 
         if (m_selectedSlot >= m_actorsNum)
         {
