@@ -26,6 +26,9 @@ public class BtmAlimentaryStack
     protected BtmBlockMemory[] m_memoryBlocks = new BtmBlockMemory[MemoryBlockCount];
     protected BtmBlockKey m_keyBlock = null;
 
+    // the actors of the inventory when the rewind starts loading a frame
+    protected List<ActorBase> m_preloadActors = new List<ActorBase>(8);
+
     public BtmAlimentaryStack(Psychobot _owner, BtmBlockInventory _inventory, BtmHudAlimentaryStack _hud)
     {
         m_owner = _owner;
@@ -440,9 +443,22 @@ public class BtmAlimentaryStack
     public void PreLoad()
     {
         // the actors leave the HUD, Load puts back the ones of the frame
+        m_preloadActors.Clear();
         for (int i = 0; i < m_actorsNum; ++i)
         {
+            m_preloadActors.Add(m_actors[i]);
             m_hud.RemoveActor(m_actors[i]);
+        }
+        for (int i = 0; i < MemoryBlockCount; ++i)
+        {
+            if (m_memoryBlocks[i] != null)
+            {
+                m_preloadActors.Add(m_memoryBlocks[i]);
+            }
+        }
+        if (m_keyBlock != null)
+        {
+            m_preloadActors.Add(m_keyBlock);
         }
     }
 
@@ -480,6 +496,19 @@ public class BtmAlimentaryStack
             m_keyBlock.Level = null;
             m_hud.AddActor(m_keyBlock, true);
         }
+
+        // the actors collected after the frame go back to the level, their own archive puts them back in place
+        for (int i = 0; i < m_preloadActors.Count; ++i)
+        {
+            ActorBase actor = m_preloadActors[i];
+            if (actor.Level == null && Array.IndexOf(archive.actors, actor, 0, archive.actorsNum) < 0
+                && Array.IndexOf(archive.memoryBlocks, actor) < 0 && actor != archive.keyBlock)
+            {
+                actor.Level = BtmMain.Instance.Level;
+                actor.AttachToLevelRoot();
+            }
+        }
+        m_preloadActors.Clear();
 
         SelectedActor(archive.selectedSlot);
         _repositionnate();

@@ -53,7 +53,6 @@ public class BtmMovesHandler
     protected MoveChain m_chain = MoveChain.None;
     protected BtmCellID m_chainTarget;
     protected float m_impulseCellTime;
-    protected int m_chainCells;
 
     // facing direction (collect and reject with the keys)
     protected int m_faceDirx = 1;
@@ -452,6 +451,8 @@ public class BtmMovesHandler
         int co = m_owner.GlobalCellIDx;
         if (!_canMoveTo(li + _diry, co + _dirx, _dirx, _diry))
         {
+            // turned without moving: the undo keeps the new facing
+            m_owner.PatchLastFrameFacing();
             return false;
         }
 
@@ -464,7 +465,6 @@ public class BtmMovesHandler
 
         if (m_state != MovesHandlerState.eMHS_Moving && m_state != MovesHandlerState.eMHS_Impulse)
         {
-            m_chainCells = 0;
             m_owner.OnTweenMoveStart();
         }
         return true;
@@ -518,8 +518,10 @@ public class BtmMovesHandler
 
     public void OnTweenSingleMoveDone()
     {
-        ++m_chainCells;
-        m_level.IncreaseMoveCount(1);
+        if (m_chain != MoveChain.Impulse)
+        {
+            m_level.IncreaseMoveCount(1);
+        }
         _gridAlign();
 
         int li = m_owner.GlobalCellIDy;
@@ -560,13 +562,9 @@ public class BtmMovesHandler
                     BtmInputProfile action = Manager.action;
                     int dirx = action.isMoveLeft ? -1 : (action.isMoveRight ? 1 : 0);
                     int diry = dirx != 0 ? 0 : (action.isMoveDown ? -1 : (action.isMoveUp ? 1 : 0));
-                    if ((dirx != 0 || diry != 0) && !Manager.input.paused)
+                    if ((dirx != 0 || diry != 0) && !Manager.input.paused && _tryMove(dirx, diry))
                     {
-                        if (_tryMove(dirx, diry))
-                        {
-                            return true;
-                        }
-                        m_owner.PatchLastFrameFacing();
+                        return true;
                     }
                 }
                 break;
@@ -609,7 +607,6 @@ public class BtmMovesHandler
     protected void _stopChain()
     {
         m_chain = MoveChain.None;
-        m_chainCells = 0;
     }
 
     protected void _gridAlign()
@@ -893,8 +890,6 @@ public class BtmMovesHandler
         _actor.Visible = true;
         _actor.Uncollect(true, x, y);
         _actor.Reject(x, y, _dirx, _diry, false);
-
-        m_level.IncreaseMoveCount(1);
         return true;
     }
 
@@ -1014,7 +1009,10 @@ public class BtmMovesHandler
     /// </summary>
     public void OnHandlingEnd(int _dirx, int _diry)
     {
-        _face(_dirx != 0 || _diry != 0 ? _dirx : m_faceDirx, _dirx != 0 || _diry != 0 ? _diry : m_faceDiry);
+        if (_dirx != 0 || _diry != 0)
+        {
+            _face(_dirx, _diry);
+        }
         m_owner.ForceSyncTransform();
         _goToState(MovesHandlerState.eMHS_Waiting);
         _gridAlign();
