@@ -53,7 +53,6 @@ public class BtmMovesHandler
     protected MoveChain m_chain = MoveChain.None;
     protected BtmCellID m_chainTarget;
     protected float m_impulseCellTime;
-    protected int m_chainCells;
 
     // facing direction (collect and reject with the keys)
     protected int m_faceDirx = 1;
@@ -105,11 +104,11 @@ public class BtmMovesHandler
     }
 
     /// <summary>
-    /// A canon may take the robot: it stands on its cell
+    /// The robot flies, shot by a canon: the canon it meets takes it
     /// </summary>
     public bool IsCanonStateRelated
     {
-        get { return m_state == MovesHandlerState.eMHS_Waiting; }
+        get { return m_state == MovesHandlerState.eMHS_Impulse; }
     }
 
     /// <summary>
@@ -153,7 +152,11 @@ public class BtmMovesHandler
         m_portal = null;
         m_draggedActor = null;
         m_bMovePaused = false;
-        m_owner.SetVisibleScale();
+        if (m_level != null && m_level.Mode != BtmLevel.LevelMode.Play)
+        {
+            // no portal appearance out of the play mode
+            m_owner.SetVisibleScale();
+        }
         _goToState(m_level != null ? MovesHandlerState.eMHS_Waiting : MovesHandlerState.eMHS_Empty);
     }
 
@@ -237,8 +240,8 @@ public class BtmMovesHandler
     {
         switch (m_state)
         {
+            // inside a canon the robot does not block: the canon takes the input focus to shoot it
             case MovesHandlerState.eMHS_Attracting:
-            case MovesHandlerState.eMHS_Handled:
             case MovesHandlerState.eMHS_Impulse:
             case MovesHandlerState.eMHS_PortalAppearing:
             case MovesHandlerState.eMHS_PortalExiting:
@@ -448,6 +451,8 @@ public class BtmMovesHandler
         int co = m_owner.GlobalCellIDx;
         if (!_canMoveTo(li + _diry, co + _dirx, _dirx, _diry))
         {
+            // turned without moving: the undo keeps the new facing
+            m_owner.PatchLastFrameFacing();
             return false;
         }
 
@@ -460,7 +465,6 @@ public class BtmMovesHandler
 
         if (m_state != MovesHandlerState.eMHS_Moving && m_state != MovesHandlerState.eMHS_Impulse)
         {
-            m_chainCells = 0;
             m_owner.OnTweenMoveStart();
         }
         return true;
@@ -514,8 +518,10 @@ public class BtmMovesHandler
 
     public void OnTweenSingleMoveDone()
     {
-        ++m_chainCells;
-        m_level.IncreaseMoveCount(1);
+        if (m_chain != MoveChain.Impulse)
+        {
+            m_level.IncreaseMoveCount(1);
+        }
         _gridAlign();
 
         int li = m_owner.GlobalCellIDy;
@@ -556,13 +562,9 @@ public class BtmMovesHandler
                     BtmInputProfile action = Manager.action;
                     int dirx = action.isMoveLeft ? -1 : (action.isMoveRight ? 1 : 0);
                     int diry = dirx != 0 ? 0 : (action.isMoveDown ? -1 : (action.isMoveUp ? 1 : 0));
-                    if ((dirx != 0 || diry != 0) && !Manager.input.paused)
+                    if ((dirx != 0 || diry != 0) && !Manager.input.paused && _tryMove(dirx, diry))
                     {
-                        if (_tryMove(dirx, diry))
-                        {
-                            return true;
-                        }
-                        m_owner.PatchLastFrameFacing();
+                        return true;
                     }
                 }
                 break;
@@ -597,12 +599,14 @@ public class BtmMovesHandler
         _stopChain();
         _goToState(MovesHandlerState.eMHS_Waiting);
         BtmRewind.instance.MarkLastFrameAsKeyFrame();
+
+        // the robot stops: the actors around it (a canon facing it) may take it
+        m_owner.PropagateCustomMessage(BtmLayer.eBtmLayerType.BLT_Physics);
     }
 
     protected void _stopChain()
     {
         m_chain = MoveChain.None;
-        m_chainCells = 0;
     }
 
     protected void _gridAlign()
@@ -886,8 +890,6 @@ public class BtmMovesHandler
         _actor.Visible = true;
         _actor.Uncollect(true, x, y);
         _actor.Reject(x, y, _dirx, _diry, false);
-
-        m_level.IncreaseMoveCount(1);
         return true;
     }
 
@@ -1007,7 +1009,10 @@ public class BtmMovesHandler
     /// </summary>
     public void OnHandlingEnd(int _dirx, int _diry)
     {
-        _face(_dirx != 0 || _diry != 0 ? _dirx : m_faceDirx, _dirx != 0 || _diry != 0 ? _diry : m_faceDiry);
+        if (_dirx != 0 || _diry != 0)
+        {
+            _face(_dirx, _diry);
+        }
         m_owner.ForceSyncTransform();
         _goToState(MovesHandlerState.eMHS_Waiting);
         _gridAlign();
