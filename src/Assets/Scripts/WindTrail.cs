@@ -30,7 +30,11 @@ public class WindTrail
 		// The width scale now: from its last value toward the target at the speed.
 		public float ScaleWidth
 		{
-			get { return Mathf.MoveTowards(m_scaleFrom, m_scaleTarget, m_scaleSpeed * (Time.time - m_scaleStartTime)); }
+			get
+			{
+				float step = m_scaleSpeed * (Time.time - m_scaleStartTime);
+				return (m_scaleFrom < m_scaleTarget) ? Mathf.Min(m_scaleFrom + step, m_scaleTarget) : Mathf.Max(m_scaleFrom - step, m_scaleTarget);
+			}
 		}
 
 		public override void CheckVoidOffset(bool _bCheck)
@@ -118,7 +122,7 @@ public class WindTrail
 			vertices[3].z = endZ;
 			m_mesh.vertices = vertices;
 
-			float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
+			float angle = (float)System.Math.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
 			if (m_impactEnd != null)
 			{
 				m_impactEnd.ShowAt(new Vector3(_endx, _endy, baseZ + endZ), angle);

@@ -142,7 +142,7 @@ public class CircleTrail
 		}
 
 		float exactCount = length / cell * m_numItemPerCell;
-		int count = DensityDrawing ? Mathf.FloorToInt(exactCount) : Mathf.Max(1, Mathf.RoundToInt(exactCount));
+		int count = DensityDrawing ? (int)exactCount : Mathf.Max(1, (int)Mathf.Round(exactCount));
 		float spacing = length / (DensityDrawing ? exactCount : count);
 		Vector3 targetScale = UseTargetScaleFactor ? m_target.VisualBase.lossyScale : Vector3.one;
 		int layer = m_owner.gameObject.layer;
@@ -158,7 +158,7 @@ public class CircleTrail
 	{
 		// the shift is in cells; the circles wrap around the trail
 		float phase = _shift * BtmGridUtil.CellUnitarySize / _spacing;
-		phase -= Mathf.Floor(phase);
+		phase = Mathf.Repeat(phase, 1.0f);
 		Quaternion rotation = Quaternion.identity;
 		for (int i = 0; i < _count; ++i)
 		{
