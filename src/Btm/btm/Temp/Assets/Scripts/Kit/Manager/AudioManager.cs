@@ -13,7 +13,6 @@ public class AudioManager : MonoBehaviour
 		public GameObject root;
 		public List<AudioNode> playingNodes = new List<AudioNode>();
 		public List<AudioSource> sources = new List<AudioSource>();
-		public List<float> timesLeft = new List<float>();
 		public List<float> distanceFactors = new List<float>();
 		public float fade = 1.0f;
 		public bool stopping = false;
@@ -79,7 +78,6 @@ public class AudioManager : MonoBehaviour
 			source.loop = bNodeLoop;
 			handler.playingNodes.Add(node);
 			handler.sources.Add(source);
-			handler.timesLeft.Add((bNodeLoop || node.clip == null) ? 0.0f : node.clip.length);
 			handler.distanceFactors.Add(1.0f);
 			bLoop |= bNodeLoop;
 		}
@@ -133,18 +131,11 @@ public class AudioManager : MonoBehaviour
 			{
 				handler.fade -= (m_stopFadeTime > 0.0f) ? Time.deltaTime / m_stopFadeTime : 1.0f;
 			}
+			// loops play until stopped, oneshots until their clip is over
 			bool bAlive = false;
 			for (int n = 0; n < handler.sources.Count; ++n)
 			{
-				if (handler.playingNodes[n].type == AudioNode.AudioNodeType.Loop)
-				{
-					bAlive = true;
-				}
-				else if (handler.timesLeft[n] > 0.0f)
-				{
-					handler.timesLeft[n] -= Time.deltaTime;
-					bAlive |= handler.timesLeft[n] > 0.0f;
-				}
+				bAlive |= handler.playingNodes[n].type == AudioNode.AudioNodeType.Loop || handler.sources[n].isPlaying;
 			}
 			if (!bAlive || handler.fade <= 0.0f)
 			{
