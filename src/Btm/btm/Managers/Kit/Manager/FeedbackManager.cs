@@ -7,7 +7,6 @@ public class FeedbackManager : MonoBehaviour
 	// A started loop feedback: its particle (if any) and its sound, until stop().
 	public class LoopInstance
 	{
-		public FeedbackLoop feedback;
 		public ParticleEffect particle;
 		public AudioManager.AudioNodesHandler sound;
 		public Transform m_parent;
@@ -105,7 +104,6 @@ public class FeedbackManager : MonoBehaviour
 	public LoopInstance play(FeedbackLoop _feedback, BtmLevelScreen _screen, Vector3 _position, Quaternion _rotation, ActorBase _owner)
 	{
 		LoopInstance instance = new LoopInstance();
-		instance.feedback = _feedback;
 		instance.m_parent = _parentOf(_screen);
 		if (_feedback != null)
 		{
