@@ -1,15 +1,21 @@
 using UnityEngine;
 
-// The blink that goes with the golden chimes of a memory block or a key: while enabled, the sprite's
-// alpha pulses between min and max; when disabled it goes back to min.
+// The blink that goes with the golden chimes of a memory block or a key, on the chime's sprite: while enabled,
+// the sprite's alpha pulses between min and max; when disabled it goes back to min.
+[RequireComponent(typeof(tk2dSprite))]
 public class ChimeFeedback : MonoBehaviour
 {
-	public tk2dSprite sprite;
 	public float period = 1.0f;
 	public float minAlpha = 0.0f;
 	public float maxAlpha = 1.0f;
 
+	private tk2dSprite m_sprite;
 	private float m_time = 0.0f;
+
+	void Awake()
+	{
+		m_sprite = GetComponent<tk2dSprite>();
+	}
 
 	void OnEnable()
 	{
@@ -30,8 +36,8 @@ public class ChimeFeedback : MonoBehaviour
 
 	private void _setAlpha(float _alpha)
 	{
-		Color c = sprite.color;
+		Color c = m_sprite.color;
 		c.a = _alpha;
-		sprite.color = c;
+		m_sprite.color = c;
 	}
 }
