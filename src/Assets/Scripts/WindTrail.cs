@@ -139,7 +139,6 @@ public class WindTrail
 		}
 	}
 
-	protected ActorBase m_owner;
 	protected TrailSprite m_sprite;
 	protected float m_startX;
 	protected float m_startY;
@@ -154,7 +153,6 @@ public class WindTrail
 	// _bParentToOwner: the quad moves with the owner's object; else it stands alone.
 	public WindTrail(ActorBase _owner, float _width, Color _color, Material _baseMaterialOrNil = null, bool _bParentToOwner = true)
 	{
-		m_owner = _owner;
 		m_sprite = BtmSprite.CreateBtmSprite<TrailSprite>("WindTrail", _bParentToOwner ? _owner.gameObject : null, _baseMaterialOrNil);
 		m_sprite.m_baseWidth = _width;
 		m_sprite.LoadGraphics(_width, 1.0f, _color);
