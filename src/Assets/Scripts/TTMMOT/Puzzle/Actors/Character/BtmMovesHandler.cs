@@ -105,11 +105,11 @@ public class BtmMovesHandler
     }
 
     /// <summary>
-    /// A canon may take the robot: it stands on its cell
+    /// The robot flies, shot by a canon: the canon it meets takes it
     /// </summary>
     public bool IsCanonStateRelated
     {
-        get { return m_state == MovesHandlerState.eMHS_Waiting; }
+        get { return m_state == MovesHandlerState.eMHS_Impulse; }
     }
 
     /// <summary>
@@ -153,7 +153,11 @@ public class BtmMovesHandler
         m_portal = null;
         m_draggedActor = null;
         m_bMovePaused = false;
-        m_owner.SetVisibleScale();
+        if (m_level != null && m_level.Mode != BtmLevel.LevelMode.Play)
+        {
+            // no portal appearance out of the play mode
+            m_owner.SetVisibleScale();
+        }
         _goToState(m_level != null ? MovesHandlerState.eMHS_Waiting : MovesHandlerState.eMHS_Empty);
     }
 
@@ -237,8 +241,8 @@ public class BtmMovesHandler
     {
         switch (m_state)
         {
+            // inside a canon the robot does not block: the canon takes the input focus to shoot it
             case MovesHandlerState.eMHS_Attracting:
-            case MovesHandlerState.eMHS_Handled:
             case MovesHandlerState.eMHS_Impulse:
             case MovesHandlerState.eMHS_PortalAppearing:
             case MovesHandlerState.eMHS_PortalExiting:
@@ -597,6 +601,9 @@ public class BtmMovesHandler
         _stopChain();
         _goToState(MovesHandlerState.eMHS_Waiting);
         BtmRewind.instance.MarkLastFrameAsKeyFrame();
+
+        // the robot stops: the actors around it (a canon facing it) may take it
+        m_owner.PropagateCustomMessage(BtmLayer.eBtmLayerType.BLT_Physics);
     }
 
     protected void _stopChain()
