@@ -39,11 +39,11 @@ public class BtmTickManager
 		int tick;
 		if (info.useCustomSignal && info.customSignal != null)
 		{
-			tick = Mathf.FloorToInt(info.customSignal.Evaluate(time * info.customSignalTimeFactor + info.customSignalOffset));
+			tick = (int)System.Math.Floor(info.customSignal.Evaluate(time * info.customSignalTimeFactor + info.customSignalOffset));
 		}
 		else
 		{
-			tick = Mathf.FloorToInt(time / info.tickTime);
+			tick = (int)System.Math.Floor(time / info.tickTime);
 		}
 		return (tick % NumTick + NumTick) % NumTick;
 	}

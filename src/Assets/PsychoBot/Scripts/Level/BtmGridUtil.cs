@@ -14,8 +14,8 @@ public class BtmGridUtil
     public static void GetCellID(float _x, float _y, out int _globalLi, out int _globalCo)
     //=========================================================================
     {
-        _globalLi   = Mathf.FloorToInt(_y / CellUnitarySize);
-        _globalCo   = Mathf.FloorToInt(_x / CellUnitarySize);
+        _globalLi   = (int)System.Math.Floor(_y / CellUnitarySize);
+        _globalCo   = (int)System.Math.Floor(_x / CellUnitarySize);
     }
     //=========================================================================
     public static void GetCellID(float _x, float _y, out BtmCellID _globalCellID)
