@@ -187,7 +187,9 @@ namespace UnityEngine
 			if (_v.GetType().Namespace == "UnityEngine" && _v.GetType().IsValueType) return _v;
 			// Unity saves plain objects by value, to a depth of 7
 			if (_depth >= 7) return null;
-			object n = _v.GetType().IsValueType ? _v : Activator.CreateInstance(_v.GetType(), true);
+			Type t = _v.GetType();
+			object n = t.IsValueType ? _v : t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 			CopyFields(_v, n, _map, _depth + 1);
 			return n;
 		}
