@@ -25,6 +25,7 @@ namespace UnityEngine
 		public WrapMode preWrapMode = WrapMode.Clamp;
 		public WrapMode postWrapMode = WrapMode.Clamp;
 
+		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] _keys) { keys = _keys; }
 
 		public Keyframe[] keys
