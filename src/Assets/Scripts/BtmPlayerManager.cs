@@ -15,6 +15,10 @@ public class BtmPlayerManager
     public BtmPlayerManager(BtmMain _main)
     {
         m_main = _main;
+
+        // the first player always exists (the editor and the HUD use its inventory):
+        // created with the main, it has started when the first level is loaded
+        GetPlayer((int)PlayerSpawn.ePlayerID.One);
     }
 
     public Psychobot CurrentPlayer
@@ -110,9 +114,8 @@ public class BtmPlayerManager
 
     public void OnLevelLoaded()
     {
-        // the first player always exists (the editor and the HUD use its inventory), and one per spawn:
-        // created now, they start before the spawns of the level place them
-        int count = Mathf.Max(1, m_main.Level.PlayerSpawnCount());
+        // one player per spawn: created now, they start before the spawns of the level place them
+        int count = m_main.Level.PlayerSpawnCount();
         for (int i = 0; i < count; ++i)
         {
             GetPlayer(i);
@@ -126,6 +129,12 @@ public class BtmPlayerManager
                 player.enabled = true;
                 player.LevelLoaded();
             }
+        }
+
+        // a level without spawn shows the current player where it is
+        if (m_currentPlayer != null)
+        {
+            m_currentPlayer.MakeSureVisible();
         }
     }
 

@@ -152,9 +152,9 @@ public class BtmMovesHandler
         m_portal = null;
         m_draggedActor = null;
         m_bMovePaused = false;
-        if (m_level != null && m_level.Mode != BtmLevel.LevelMode.Play)
+        if (m_level != null && (m_level.Mode != BtmLevel.LevelMode.Play || m_level.PlayerSpawnCount() == 0))
         {
-            // no portal appearance out of the play mode
+            // no portal appearance: out of the play mode, or no spawn
             m_owner.SetVisibleScale();
         }
         _goToState(m_level != null ? MovesHandlerState.eMHS_Waiting : MovesHandlerState.eMHS_Empty);
