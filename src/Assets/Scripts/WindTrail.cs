@@ -30,7 +30,11 @@ public class WindTrail
 		// The width scale now: from its last value toward the target at the speed.
 		public float ScaleWidth
 		{
-			get { return Mathf.MoveTowards(m_scaleFrom, m_scaleTarget, m_scaleSpeed * (Time.time - m_scaleStartTime)); }
+			get
+			{
+				float step = m_scaleSpeed * (Time.time - m_scaleStartTime);
+				return (m_scaleFrom < m_scaleTarget) ? Mathf.Min(m_scaleFrom + step, m_scaleTarget) : Mathf.Max(m_scaleFrom - step, m_scaleTarget);
+			}
 		}
 
 		public override void CheckVoidOffset(bool _bCheck)
@@ -118,7 +122,7 @@ public class WindTrail
 			vertices[3].z = endZ;
 			m_mesh.vertices = vertices;
 
-			float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
+			float angle = (float)System.Math.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
 			if (m_impactEnd != null)
 			{
 				m_impactEnd.ShowAt(new Vector3(_endx, _endy, baseZ + endZ), angle);
@@ -135,7 +139,6 @@ public class WindTrail
 		}
 	}
 
-	protected ActorBase m_owner;
 	protected TrailSprite m_sprite;
 	protected float m_startX;
 	protected float m_startY;
@@ -150,7 +153,6 @@ public class WindTrail
 	// _bParentToOwner: the quad moves with the owner's object; else it stands alone.
 	public WindTrail(ActorBase _owner, float _width, Color _color, Material _baseMaterialOrNil = null, bool _bParentToOwner = true)
 	{
-		m_owner = _owner;
 		m_sprite = BtmSprite.CreateBtmSprite<TrailSprite>("WindTrail", _bParentToOwner ? _owner.gameObject : null, _baseMaterialOrNil);
 		m_sprite.m_baseWidth = _width;
 		m_sprite.LoadGraphics(_width, 1.0f, _color);
