@@ -18,7 +18,6 @@ public class BtmBlockManager
     public BtmBlockManager(BtmLevel _level)
     {
         m_level = _level;
-        BtmRewind.onRewindLoadEnd += _onRewindLoadEnd;
     }
 
     // the block the last canon shot: no canon takes it back while it flies
@@ -179,7 +178,6 @@ public class BtmBlockManager
 
     public void Dispose()
     {
-        BtmRewind.onRewindLoadEnd -= _onRewindLoadEnd;
         m_blockMoveHandlers.Clear();
         m_fanSources.Clear();
         m_lateUpdateManaged.Clear();
@@ -201,12 +199,5 @@ public class BtmBlockManager
             return false;
 
         return true;
-    }
-
-    // blocks stick again once the rewind has put them back
-    protected void _onRewindLoadEnd()
-    {
-        m_movingBlocks.Clear();
-        m_level.CheckGroupAffect();
     }
 }

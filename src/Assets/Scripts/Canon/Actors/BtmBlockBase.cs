@@ -231,7 +231,15 @@ public class BtmBlockBase : ActorBase, IArchivable
     {
         base.Start();
         if (m_level != null && m_state == eBlockState.BS_Unkown)
+        {
             _goToState(eBlockState.BS_Standing);
+
+            // the level's groups are made as it starts: no blink for them
+            bool bDiscard = BtmBlockGroup.DiscardBlockHilight;
+            BtmBlockGroup.DiscardBlockHilight = true;
+            CheckGroupAffect();
+            BtmBlockGroup.DiscardBlockHilight = bDiscard;
+        }
     }
 
     protected override void Update()
@@ -925,22 +933,28 @@ public class BtmBlockBase : ActorBase, IArchivable
         return _canDifferentMaterialStickInDir(_other, _dirId) || _other._canDifferentMaterialStickInDir(this, oppositeDirId);
     }
 
-    // the standing block joins the groups of the standing neighbours it sticks to
+    // the block at rest joins the groups of the neighbours at rest it sticks to
     public void CheckGroupAffect()
     {
-        if (m_level == null || !isAlive || !Standing || !CanBeGrouped())
+        if (m_level == null || !isAlive || !_canStickNow() || !CanBeGrouped())
             return;
 
         for (int dirId = 0; dirId < 4; ++dirId)
         {
             BtmBlockBase other = m_level.GetActorAt(m_layer, GlobalLiID + Neighbour[dirId, 1], GlobalCoID + Neighbour[dirId, 0]) as BtmBlockBase;
-            if (other == null || other == this || !other.isAlive || !other.Standing || !other.CanBeGrouped())
+            if (other == null || other == this || !other.isAlive || !other._canStickNow() || !other.CanBeGrouped())
                 continue;
             if (m_group != null && other.m_group == m_group)
                 continue;
             if (_canStickInDir(other, dirId))
                 _joinGroup(other);
         }
+    }
+
+    // blocks stick while at rest on their cell (a level being built is not started yet)
+    protected bool _canStickNow()
+    {
+        return !IsMovingState(m_state) && !IsRemovingState(m_state) && m_state != eBlockState.BS_ShakeAttracting;
     }
 
     protected void _joinGroup(BtmBlockBase _other)
@@ -1179,8 +1193,15 @@ public class BtmBlockBase : ActorBase, IArchivable
             gameObject.SetActive(frame.m_bAlive);
         m_bVisible = frame.m_bVisible;
 
-        if (m_level != null && IsMovingState(m_state))
-            m_level.BlockManager.AddMovingBlock(this);
+        if (m_level != null)
+        {
+            if (IsMovingState(m_state))
+                m_level.BlockManager.AddMovingBlock(this);
+
+            // sticks again to its neighbours once all the frame is back
+            m_bDeferredGroupCheck = true;
+            m_level.BlockManager.AddDeferredGroupHandling(this);
+        }
 
         if (m_materialBehavior != null)
             m_materialBehavior.Load(frame);
