@@ -653,7 +653,6 @@ public class BtmMovesHandler
             _stopChain();
             _snapToCell(li, co);
             _gridAlign();
-            m_owner.BreakMoveReaction(_sourceOrNil, _dirx, _diry);
             _goToState(MovesHandlerState.eMHS_Waiting);
         }
         else if (bCollecting)
