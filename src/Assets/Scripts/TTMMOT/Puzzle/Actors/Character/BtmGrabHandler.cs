@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The grab hint of a Psychobot: while it waits, the block it would collect in its facing direction is hilighted,
-/// the hilight appearing over ApparitionTime
+/// the hilight appearing over ApparitionTime, and the grab beam (a circle trail, gameplay table PsyGrabBeam*) goes from the robot to it
 /// </summary>
 public class BtmGrabHandler
 {
@@ -12,11 +12,20 @@ public class BtmGrabHandler
     protected Psychobot m_owner;
     protected BtmBlockBase m_hilighted = null;
     protected float m_hilightTime = 0f;
+    protected CircleTrail m_beam = null;
 
     public BtmGrabHandler(BtmMovesHandler _movesHandler, Psychobot _owner)
     {
         m_movesHandler = _movesHandler;
         m_owner = _owner;
+
+        if (_owner.CircleTrailPrefab != null)
+        {
+            BtmGameplayTable table = BtmGameplayTable.Current;
+            m_beam = new CircleTrail(_owner, _owner.CircleTrailPrefab);
+            m_beam.SetParams(table.PsyGrabBeamNumTrailItemPerCell, table.PsyGrabBeamShiftSpeed, table.PsyGrabBeamMinMaxScale,
+                table.PsyGrabBeamMinMaxScaleOffset, table.PsyGrabBeamMinMaxScaleOffsetSpeeds, table.PsyGrabBeamFadeCurve);
+        }
     }
 
     /// <summary>
@@ -52,10 +61,34 @@ public class BtmGrabHandler
         {
             m_hilighted = target;
             m_hilightTime = 0f;
+            _updateBeam();
         }
         else if (m_hilighted != null)
         {
             m_hilightTime += Time.deltaTime;
+        }
+
+        if (m_beam != null)
+        {
+            m_beam.Update();
+        }
+    }
+
+    protected void _updateBeam()
+    {
+        if (m_beam == null)
+        {
+            return;
+        }
+
+        if (m_hilighted != null && BtmGameplayTable.Current.PsyGrabBeamActive)
+        {
+            m_beam.SetTarget(m_hilighted);
+            m_beam.Show();
+        }
+        else
+        {
+            m_beam.Hide(false);
         }
     }
 }

@@ -180,7 +180,8 @@ public class BtmMovesHandler
             return;
         }
 
-        float dt = BtmTime.frozenDeltaTime;
+        // the robot's own time: it goes on while the game time is frozen for its moves
+        float dt = Time.deltaTime;
         m_stateTime += dt;
 
         switch (m_state)
@@ -301,7 +302,8 @@ public class BtmMovesHandler
     protected void _updateWaiting(float _dt)
     {
         m_idleTime += _dt;
-        if (m_owner.SnoreFeedback != null && !m_owner.SnoreFeedback.Snoring && m_idleTime > m_owner.SnoreFeedback.SnoreDelay)
+        if (m_owner.SnoreFeedback != null && !m_owner.SnoreFeedback.Snoring
+            && BtmGameplayTable.Current.PsychobotUseSnooze && m_idleTime > BtmGameplayTable.Current.PsychobotSnoozeTime)
         {
             m_owner.SnoreFeedback.StartSnore();
         }

@@ -1,11 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// The snore feedback of a Psychobot left idle: after SnoreDelay seconds without moving, the snore node loops until the robot moves again
+/// The snore feedback of a Psychobot left idle (gameplay table: PsychobotUseSnooze, PsychobotSnoozeTime):
+/// the snore node loops until the robot moves again
 /// </summary>
 public class SnoreAnimationPlayer : NodeAnimationPlayer
 {
-    public float SnoreDelay = 10f;
     public AnimationPlayerNode nodeSnore;
 
     protected bool m_bSnoring = false;
