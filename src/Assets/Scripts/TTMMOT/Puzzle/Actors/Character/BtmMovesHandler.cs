@@ -394,7 +394,10 @@ public class BtmMovesHandler
         m_chain = MoveChain.Target;
         m_chainTarget.x = co;
         m_chainTarget.y = li;
-        _tryMove(dirx, diry);
+        if (!_continueChain(fromLi, fromCo))
+        {
+            _stopChain();
+        }
     }
 
     public void OnControlFocus()
