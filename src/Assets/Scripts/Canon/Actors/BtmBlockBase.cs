@@ -14,7 +14,6 @@ public class BtmBlockBase : ActorBase, IArchivable
         BS_Falling,
         BS_Sliding,             // shot by the robot
         BS_CanonSliding,        // shot by a canon
-        BS_WindFlying,          // pushed by a fan
         BS_ShakeAttracting,     // shakes before flying to a magnet or to a mouth
         BS_MagnetFlying,
         BS_MagnetStanding,      // held by a magnet
@@ -90,8 +89,7 @@ public class BtmBlockBase : ActorBase, IArchivable
 
     public static bool IsSlidingState(eBlockState _state)
     {
-        return _state == eBlockState.BS_Sliding || _state == eBlockState.BS_CanonSliding
-            || _state == eBlockState.BS_WindFlying || _state == eBlockState.BS_MagnetFlying;
+        return _state == eBlockState.BS_Sliding || _state == eBlockState.BS_CanonSliding || _state == eBlockState.BS_MagnetFlying;
     }
 
     public static bool IsCanonState(eBlockState _state)
@@ -606,19 +604,11 @@ public class BtmBlockBase : ActorBase, IArchivable
     {
     }
 
-    // a fan pushes the block (and its group) along its wind
-    public void WindMove(int _dirx, int _diry)
-    {
-        if (m_level == null || IsRemovingState(m_state) || m_state == eBlockState.BS_WindFlying)
-            return;
-        _tryStartSlide(eBlockState.BS_WindFlying, _dirx, _diry, BtmGameplayTable.Current.BlockTimeWindFly);
-    }
-
     #endregion
 
     #region magnet
 
-    // a magnet draws the block (and its group) toward it; while moving, only a priority draw turns it
+    // a magnet (or a fan's wind) draws the block and its group; while moving, only a priority draw turns it
     public void MagnetMove(int _dirx, int _diry, bool _bPriorityToChangeDir)
     {
         if (m_level == null || IsRemovingState(m_state))
@@ -638,7 +628,6 @@ public class BtmBlockBase : ActorBase, IArchivable
             case eBlockState.BS_Falling:
             case eBlockState.BS_Sliding:
             case eBlockState.BS_CanonSliding:
-            case eBlockState.BS_WindFlying:
                 if (!_bPriorityToChangeDir)
                     return;
                 break;
@@ -683,12 +672,6 @@ public class BtmBlockBase : ActorBase, IArchivable
     {
         BtmGameplayTable table = BtmGameplayTable.Current;
         SetShakeOffset(Mathf.Sin(m_stateTime * table.BlockFreqShake) * table.BlockAmplitudeShake, 0.0f);
-
-        if (m_attractor == null && Time.frameCount - m_magnetFrame > 1)
-        {
-            _setMembersState(eBlockState.BS_Standing);
-            return;
-        }
 
         if (m_stateTime < table.BlockTimeShakeAttracting)
             return;
@@ -756,7 +739,11 @@ public class BtmBlockBase : ActorBase, IArchivable
         IAttractor attractor = m_attractor as IAttractor;
         if (attractor == null || !m_attractor)
         {
-            Uncollect(false);
+            // the mouth is gone: the block falls back on the cell it flies over
+            float cellx;
+            float celly;
+            BtmGridUtil.SnapToGrid(GlobalLiID, GlobalCoID, out cellx, out celly);
+            Uncollect(true, cellx, celly);
             return;
         }
 
