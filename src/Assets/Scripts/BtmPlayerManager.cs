@@ -114,8 +114,8 @@ public class BtmPlayerManager
 
     public void OnLevelLoaded()
     {
-        // one player per spawn: created now, they start before the spawns of the level place them
-        int count = m_main.Level.PlayerSpawnCount();
+        // one player per spawn (and the first one): created now, they start before the spawns of the level place them
+        int count = Mathf.Max(1, m_main.Level.PlayerSpawnCount());
         for (int i = 0; i < count; ++i)
         {
             GetPlayer(i);
@@ -153,6 +153,11 @@ public class BtmPlayerManager
     {
         int id = (int)BtmBlockPalette.PaletteSlot.Psychobot;
         Psychobot model = BtmFactory.GetActorModel(id) as Psychobot;
+        if (model == null)
+        {
+            Debug.LogError("No Psychobot model in the block palette (ID " + id + ")");
+            return null;
+        }
 
         Psychobot player = Object.Instantiate(model) as Psychobot;
         player.name = model.name;
