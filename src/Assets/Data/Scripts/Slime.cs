@@ -85,7 +85,7 @@ public class Slime : Character, IArchivable
 		m_velocity.x = _computeVelocity(_dt, m_velocity.x, table.SlimeAcceleration.x * dirx, table.SlimeDrag.x, table.SlimeMaxVelocity.x);
 		m_velocity.y = _computeVelocity(_dt, m_velocity.y, table.SlimeAcceleration.y, table.SlimeDrag.y, table.SlimeMaxVelocity.y);
 
-		_move(_dt);
+		_move(_dt, true);
 
 		if (m_bCollideX)
 		{
@@ -111,7 +111,7 @@ public class Slime : Character, IArchivable
 		m_velocity.x = 0.0f;
 		m_velocity.y = _computeVelocity(_dt, m_velocity.y, table.SlimeAcceleration.y, 0.0f, table.SlimeMaxVelocity.y);
 
-		_move(_dt);
+		_move(_dt, false);
 		_checkReception();
 	}
 
@@ -123,14 +123,14 @@ public class Slime : Character, IArchivable
 		}
 	}
 
-	// moves by the velocity, stopped by the blocks of the physics layer
-	protected void _move(float _dt)
+	// moves by the velocity, stopped by the blocks of the physics layer (and, walking, by the edge of the ground)
+	protected void _move(float _dt, bool _bStopAtEdges)
 	{
 		float dx = m_velocity.x * _dt * m_factorMoves.x;
 		float dy = m_velocity.y * _dt * m_factorMoves.y;
 		m_bCollideX = false;
 
-		m_level.CollideWithLayer(BtmLayer.eBtmLayerType.BLT_Physics, this, ref dx, ref dy, _onCollideX, _onCollideY, true, true, null);
+		m_level.CollideWithLayer(BtmLayer.eBtmLayerType.BLT_Physics, this, ref dx, ref dy, _onCollideX, _onCollideY, _bStopAtEdges, false, null);
 
 		m_velocityMove.x = dx / _dt;
 		m_velocityMove.y = dy / _dt;

@@ -1101,6 +1101,13 @@ public class BtmBlockBase : ActorBase, IArchivable
         _goToState(eBlockState.BS_Standing);
     }
 
+    protected override void OnDestroy()
+    {
+        if (m_level != null && m_level.BlockManager != null)
+            m_level.BlockManager.RemoveMovingBlock(this);
+        base.OnDestroy();
+    }
+
     public override void DestroyImmediate()
     {
         RemoveFromAnyGroup();
