@@ -15,6 +15,10 @@ public class BtmPlayerManager
     public BtmPlayerManager(BtmMain _main)
     {
         m_main = _main;
+
+        // the first player always exists (the editor and the HUD use its inventory):
+        // created with the main, it has started when the first level is loaded
+        GetPlayer((int)PlayerSpawn.ePlayerID.One);
     }
 
     public Psychobot CurrentPlayer
@@ -110,8 +114,12 @@ public class BtmPlayerManager
 
     public void OnLevelLoaded()
     {
-        // the first player always exists: the editor and the HUD use its inventory
-        GetPlayer((int)PlayerSpawn.ePlayerID.One);
+        // one player per spawn (and the first one): created now, they start before the spawns of the level place them
+        int count = Mathf.Max(1, m_main.Level.PlayerSpawnCount());
+        for (int i = 0; i < count; ++i)
+        {
+            GetPlayer(i);
+        }
 
         for (int i = 0; i < m_players.Length; ++i)
         {
@@ -121,6 +129,12 @@ public class BtmPlayerManager
                 player.enabled = true;
                 player.LevelLoaded();
             }
+        }
+
+        // a level without spawn shows the current player where it is
+        if (m_currentPlayer != null)
+        {
+            m_currentPlayer.MakeSureVisible();
         }
     }
 
@@ -139,6 +153,11 @@ public class BtmPlayerManager
     {
         int id = (int)BtmBlockPalette.PaletteSlot.Psychobot;
         Psychobot model = BtmFactory.GetActorModel(id) as Psychobot;
+        if (model == null)
+        {
+            Debug.LogError("No Psychobot model in the block palette (ID " + id + ")");
+            return null;
+        }
 
         Psychobot player = Object.Instantiate(model) as Psychobot;
         player.name = model.name;
@@ -147,7 +166,8 @@ public class BtmPlayerManager
         player.Level = m_main.Level;
         player.SetRoot(null);
         player.AllowRegister(true);
-        player.Visible = false;
+        // unseen until a spawn makes it appear
+        player.SetHiddenScale();
         return player;
     }
 }

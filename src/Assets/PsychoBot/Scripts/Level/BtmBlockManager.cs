@@ -18,7 +18,6 @@ public class BtmBlockManager
     public BtmBlockManager(BtmLevel _level)
     {
         m_level = _level;
-        BtmRewind.onRewindLoadEnd += _onRewindLoadEnd;
     }
 
     // the block the last canon shot: no canon takes it back while it flies
@@ -83,7 +82,7 @@ public class BtmBlockManager
         for (int i = 0; i < m_movingBlocks.Count; ++i)
         {
             BtmBlockBase block = m_movingBlocks[i];
-            if (block != _except && block.IsMovingThroughCell(_li, _co))
+            if (block != _except && (block.Group == null || block.Group != _except.Group) && block.IsMovingThroughCell(_li, _co))
                 return true;
         }
         return false;
@@ -129,7 +128,7 @@ public class BtmBlockManager
             BtmBlockBase block = m_movingBlocks[i];
             if (!block.isAlive || block.isInInventory)
                 continue;
-            if (_bExcludeAttracted && block.IsAttracting())
+            if (_bExcludeAttracted && block.IsAttracted())
                 continue;
             if (block.x + halfSize <= minx || block.x - halfSize >= maxx || block.y + halfSize <= miny || block.y - halfSize >= maxy)
                 continue;
@@ -179,7 +178,6 @@ public class BtmBlockManager
 
     public void Dispose()
     {
-        BtmRewind.onRewindLoadEnd -= _onRewindLoadEnd;
         m_blockMoveHandlers.Clear();
         m_fanSources.Clear();
         m_lateUpdateManaged.Clear();
@@ -201,12 +199,5 @@ public class BtmBlockManager
             return false;
 
         return true;
-    }
-
-    // blocks stick again once the rewind has put them back
-    protected void _onRewindLoadEnd()
-    {
-        m_movingBlocks.Clear();
-        m_level.CheckGroupAffect();
     }
 }
