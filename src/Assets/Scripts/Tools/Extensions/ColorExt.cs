@@ -8,4 +8,11 @@ public static class ColorExt
 		_color.a = _alpha;
 		return _color;
 	}
+
+	// the colour _rgb, with this colour's alpha
+	public static Color rgb(this Color _color, Color _rgb)
+	{
+		_rgb.a = _color.a;
+		return _rgb;
+	}
 }
