@@ -1,6 +1,6 @@
 using System;
 
-// List-like calls on plain arrays (Chapters.FindAll(...), registeredObjects.Find(...), allObjects.IndexOf(...)).
+// List-like calls on plain arrays (Chapters.FindAll(...), registeredObjects.Find(...), allObjects.IndexOf(...), InventoryActors.count(...)).
 public static class ArrayExtensions
 {
 	public static bool IsNullOrEmpty<T>(this T[] _array)
@@ -21,5 +21,17 @@ public static class ArrayExtensions
 	public static int IndexOf<T>(this T[] _array, T _item)
 	{
 		return Array.IndexOf(_array, _item);
+	}
+
+	// how many items match
+	public static int count<T>(this T[] _array, Predicate<T> _match)
+	{
+		int count = 0;
+		foreach (T item in _array)
+		{
+			if (_match(item))
+				count++;
+		}
+		return count;
 	}
 }
