@@ -37,8 +37,6 @@ public class Slime : Character, IArchivable
 		set { m_walkingDirDeffered = value; }
 	}
 
-	public BtmBlockSlime AssociatedSlimeBlock { get { return m_associatedSlimeBlock; } }
-
 	public void SetAssociatedSlimeBlock(BtmBlockSlime _block)
 	{
 		m_associatedSlimeBlock = _block;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 // Blocks stuck together (same sticky material, slime sticks): they fall, slide and fly as one.
 public class BtmBlockGroup
 {
-	// set while a door spawns its items at start: no hilight blink for the groups made then
+	// set while groups are made that must not blink (the level starting, a door spawning its items at start)
 	public static bool DiscardBlockHilight = false;
 
 	protected List<BtmBlockBase>	m_blocks		= new List<BtmBlockBase>(8);
@@ -14,8 +14,6 @@ public class BtmBlockGroup
 	public int Count { get { return m_blocks.Count; } }
 
 	public BtmBlockBase GetBlock(int _id) { return m_blocks[_id]; }
-
-	public bool Contains(BtmBlockBase _block) { return m_blocks.Contains(_block); }
 
 	public void Add(BtmBlockBase _block)
 	{

@@ -15,8 +15,6 @@ public class SlimeStick
 		m_parent = _parent;
 	}
 
-	public bool IsVisible(int _dir) { return m_sides[_dir] != null && m_sides[_dir].gameObject.activeSelf; }
-
 	public void Show(int _dir, bool _bVisible)
 	{
 		if (m_sides[_dir] == null)
@@ -39,18 +37,6 @@ public class SlimeStick
 	{
 		m_customOffsets[_dir] = _z;
 		_place(_dir);
-	}
-
-	public void Destroy()
-	{
-		for (int i = 0; i < 4; ++i)
-		{
-			if (m_sides[i] != null)
-			{
-				Object.Destroy(m_sides[i].gameObject);
-				m_sides[i] = null;
-			}
-		}
 	}
 
 	protected void _place(int _dir)
