@@ -170,7 +170,12 @@ public class BtmBlockManager
             for (int i = 0; i < m_deferredGroupHelper.Count; ++i)
             {
                 BtmBlockBase block = m_deferredGroupHelper[i];
-                if (block && !m_lateUpdateManaged.Contains(block))
+                if (!block)
+                    continue;
+                // the managed ones had their end of frame already (some without the base one)
+                if (m_lateUpdateManaged.Contains(block))
+                    block.CheckGroupAffect();
+                else
                     block.LateUpdateManaged();
             }
         }
