@@ -39,6 +39,18 @@ public class SlimeStick
 		_place(_dir);
 	}
 
+	public void Destroy()
+	{
+		for (int i = 0; i < 4; ++i)
+		{
+			if (m_sides[i] != null)
+			{
+				Object.Destroy(m_sides[i].gameObject);
+				m_sides[i] = null;
+			}
+		}
+	}
+
 	protected void _place(int _dir)
 	{
 		if (m_sides[_dir] != null)
