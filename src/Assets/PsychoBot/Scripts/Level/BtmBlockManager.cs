@@ -18,7 +18,6 @@ public class BtmBlockManager
     public BtmBlockManager(BtmLevel _level)
     {
         m_level = _level;
-        BtmRewind.onRewindLoadEnd += _onRewindLoadEnd;
     }
 
     // the block the last canon shot: no canon takes it back while it flies
@@ -171,7 +170,12 @@ public class BtmBlockManager
             for (int i = 0; i < m_deferredGroupHelper.Count; ++i)
             {
                 BtmBlockBase block = m_deferredGroupHelper[i];
-                if (block && !m_lateUpdateManaged.Contains(block))
+                if (!block)
+                    continue;
+                // the managed ones had their end of frame already (some without the base one)
+                if (m_lateUpdateManaged.Contains(block))
+                    block.CheckGroupAffect();
+                else
                     block.LateUpdateManaged();
             }
         }
@@ -179,7 +183,6 @@ public class BtmBlockManager
 
     public void Dispose()
     {
-        BtmRewind.onRewindLoadEnd -= _onRewindLoadEnd;
         m_blockMoveHandlers.Clear();
         m_fanSources.Clear();
         m_lateUpdateManaged.Clear();
@@ -201,12 +204,5 @@ public class BtmBlockManager
             return false;
 
         return true;
-    }
-
-    // blocks stick again once the rewind has put them back
-    protected void _onRewindLoadEnd()
-    {
-        m_movingBlocks.Clear();
-        m_level.CheckGroupAffect();
     }
 }

@@ -14,7 +14,6 @@ public class BtmBlockBase : ActorBase, IArchivable
         BS_Falling,
         BS_Sliding,             // shot by the robot
         BS_CanonSliding,        // shot by a canon
-        BS_WindFlying,          // pushed by a fan
         BS_ShakeAttracting,     // shakes before flying to a magnet or to a mouth
         BS_MagnetFlying,
         BS_MagnetStanding,      // held by a magnet
@@ -90,8 +89,7 @@ public class BtmBlockBase : ActorBase, IArchivable
 
     public static bool IsSlidingState(eBlockState _state)
     {
-        return _state == eBlockState.BS_Sliding || _state == eBlockState.BS_CanonSliding
-            || _state == eBlockState.BS_WindFlying || _state == eBlockState.BS_MagnetFlying;
+        return _state == eBlockState.BS_Sliding || _state == eBlockState.BS_CanonSliding || _state == eBlockState.BS_MagnetFlying;
     }
 
     public static bool IsCanonState(eBlockState _state)
@@ -231,7 +229,15 @@ public class BtmBlockBase : ActorBase, IArchivable
     {
         base.Start();
         if (m_level != null && m_state == eBlockState.BS_Unkown)
+        {
             _goToState(eBlockState.BS_Standing);
+
+            // the level's groups are made as it starts: no blink for them
+            bool bDiscard = BtmBlockGroup.DiscardBlockHilight;
+            BtmBlockGroup.DiscardBlockHilight = true;
+            CheckGroupAffect();
+            BtmBlockGroup.DiscardBlockHilight = bDiscard;
+        }
     }
 
     protected override void Update()
@@ -598,19 +604,11 @@ public class BtmBlockBase : ActorBase, IArchivable
     {
     }
 
-    // a fan pushes the block (and its group) along its wind
-    public void WindMove(int _dirx, int _diry)
-    {
-        if (m_level == null || IsRemovingState(m_state) || m_state == eBlockState.BS_WindFlying)
-            return;
-        _tryStartSlide(eBlockState.BS_WindFlying, _dirx, _diry, BtmGameplayTable.Current.BlockTimeWindFly);
-    }
-
     #endregion
 
     #region magnet
 
-    // a magnet draws the block (and its group) toward it; while moving, only a priority draw turns it
+    // a magnet (or a fan's wind) draws the block and its group; while moving, only a priority draw turns it
     public void MagnetMove(int _dirx, int _diry, bool _bPriorityToChangeDir)
     {
         if (m_level == null || IsRemovingState(m_state))
@@ -630,7 +628,6 @@ public class BtmBlockBase : ActorBase, IArchivable
             case eBlockState.BS_Falling:
             case eBlockState.BS_Sliding:
             case eBlockState.BS_CanonSliding:
-            case eBlockState.BS_WindFlying:
                 if (!_bPriorityToChangeDir)
                     return;
                 break;
@@ -675,12 +672,6 @@ public class BtmBlockBase : ActorBase, IArchivable
     {
         BtmGameplayTable table = BtmGameplayTable.Current;
         SetShakeOffset(Mathf.Sin(m_stateTime * table.BlockFreqShake) * table.BlockAmplitudeShake, 0.0f);
-
-        if (m_attractor == null && Time.frameCount - m_magnetFrame > 1)
-        {
-            _setMembersState(eBlockState.BS_Standing);
-            return;
-        }
 
         if (m_stateTime < table.BlockTimeShakeAttracting)
             return;
@@ -748,7 +739,11 @@ public class BtmBlockBase : ActorBase, IArchivable
         IAttractor attractor = m_attractor as IAttractor;
         if (attractor == null || !m_attractor)
         {
-            Uncollect(false);
+            // the mouth is gone: the block falls back on the cell it flies over
+            float cellx;
+            float celly;
+            BtmGridUtil.SnapToGrid(GlobalLiID, GlobalCoID, out cellx, out celly);
+            Uncollect(true, cellx, celly);
             return;
         }
 
@@ -925,22 +920,28 @@ public class BtmBlockBase : ActorBase, IArchivable
         return _canDifferentMaterialStickInDir(_other, _dirId) || _other._canDifferentMaterialStickInDir(this, oppositeDirId);
     }
 
-    // the standing block joins the groups of the standing neighbours it sticks to
+    // the block at rest joins the groups of the neighbours at rest it sticks to
     public void CheckGroupAffect()
     {
-        if (m_level == null || !isAlive || !Standing || !CanBeGrouped())
+        if (m_level == null || !isAlive || !_canStickNow() || !CanBeGrouped())
             return;
 
         for (int dirId = 0; dirId < 4; ++dirId)
         {
             BtmBlockBase other = m_level.GetActorAt(m_layer, GlobalLiID + Neighbour[dirId, 1], GlobalCoID + Neighbour[dirId, 0]) as BtmBlockBase;
-            if (other == null || other == this || !other.isAlive || !other.Standing || !other.CanBeGrouped())
+            if (other == null || other == this || !other.isAlive || !other._canStickNow() || !other.CanBeGrouped())
                 continue;
             if (m_group != null && other.m_group == m_group)
                 continue;
             if (_canStickInDir(other, dirId))
                 _joinGroup(other);
         }
+    }
+
+    // blocks stick while at rest on their cell (a level being built is not started yet)
+    protected bool _canStickNow()
+    {
+        return !IsMovingState(m_state) && !IsRemovingState(m_state) && m_state != eBlockState.BS_ShakeAttracting;
     }
 
     protected void _joinGroup(BtmBlockBase _other)
@@ -1100,6 +1101,13 @@ public class BtmBlockBase : ActorBase, IArchivable
         _goToState(eBlockState.BS_Standing);
     }
 
+    protected override void OnDestroy()
+    {
+        if (m_level != null && m_level.BlockManager != null)
+            m_level.BlockManager.RemoveMovingBlock(this);
+        base.OnDestroy();
+    }
+
     public override void DestroyImmediate()
     {
         RemoveFromAnyGroup();
@@ -1179,8 +1187,15 @@ public class BtmBlockBase : ActorBase, IArchivable
             gameObject.SetActive(frame.m_bAlive);
         m_bVisible = frame.m_bVisible;
 
-        if (m_level != null && IsMovingState(m_state))
-            m_level.BlockManager.AddMovingBlock(this);
+        if (m_level != null)
+        {
+            if (IsMovingState(m_state))
+                m_level.BlockManager.AddMovingBlock(this);
+
+            // sticks again to its neighbours once all the frame is back
+            m_bDeferredGroupCheck = true;
+            m_level.BlockManager.AddDeferredGroupHandling(this);
+        }
 
         if (m_materialBehavior != null)
             m_materialBehavior.Load(frame);

@@ -15,8 +15,6 @@ public class SlimeStick
 		m_parent = _parent;
 	}
 
-	public bool IsVisible(int _dir) { return m_sides[_dir] != null && m_sides[_dir].gameObject.activeSelf; }
-
 	public void Show(int _dir, bool _bVisible)
 	{
 		if (m_sides[_dir] == null)

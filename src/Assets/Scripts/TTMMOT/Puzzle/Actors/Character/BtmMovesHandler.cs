@@ -152,9 +152,9 @@ public class BtmMovesHandler
         m_portal = null;
         m_draggedActor = null;
         m_bMovePaused = false;
-        if (m_level != null && m_level.Mode != BtmLevel.LevelMode.Play)
+        if (m_level != null && (m_level.Mode != BtmLevel.LevelMode.Play || m_level.PlayerSpawnCount() == 0))
         {
-            // no portal appearance out of the play mode
+            // no portal appearance: out of the play mode, or no spawn
             m_owner.SetVisibleScale();
         }
         _goToState(m_level != null ? MovesHandlerState.eMHS_Waiting : MovesHandlerState.eMHS_Empty);
@@ -180,7 +180,8 @@ public class BtmMovesHandler
             return;
         }
 
-        float dt = BtmTime.frozenDeltaTime;
+        // the robot's own time: it goes on while the game time is frozen for its moves
+        float dt = Time.deltaTime;
         m_stateTime += dt;
 
         switch (m_state)
@@ -301,7 +302,8 @@ public class BtmMovesHandler
     protected void _updateWaiting(float _dt)
     {
         m_idleTime += _dt;
-        if (m_owner.SnoreFeedback != null && !m_owner.SnoreFeedback.Snoring && m_idleTime > m_owner.SnoreFeedback.SnoreDelay)
+        if (m_owner.SnoreFeedback != null && !m_owner.SnoreFeedback.Snoring
+            && BtmGameplayTable.Current.PsychobotUseSnooze && m_idleTime > BtmGameplayTable.Current.PsychobotSnoozeTime)
         {
             m_owner.SnoreFeedback.StartSnore();
         }
@@ -392,7 +394,10 @@ public class BtmMovesHandler
         m_chain = MoveChain.Target;
         m_chainTarget.x = co;
         m_chainTarget.y = li;
-        _tryMove(dirx, diry);
+        if (!_continueChain(fromLi, fromCo))
+        {
+            _stopChain();
+        }
     }
 
     public void OnControlFocus()
@@ -653,7 +658,6 @@ public class BtmMovesHandler
             _stopChain();
             _snapToCell(li, co);
             _gridAlign();
-            m_owner.BreakMoveReaction(_sourceOrNil, _dirx, _diry);
             _goToState(MovesHandlerState.eMHS_Waiting);
         }
         else if (bCollecting)
