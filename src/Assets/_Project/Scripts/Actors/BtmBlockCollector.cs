@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// Swallows the blocks of WaitedMaterial that come to touch it; once NumBlockWaited are in, does its CompleteAction.
+// Swallows the blocks of WaitedMaterial that come to touch it (a circle trail flashes to each), once NumBlockWaited
+// are in, does its CompleteAction.
 public class BtmBlockCollector : BtmBlockBase
 {
     public enum eCompleteAction
@@ -22,6 +23,9 @@ public class BtmBlockCollector : BtmBlockBase
     private eCompleteAction m_completeAction = eCompleteAction.Destroy;
 
     private int m_numBlockCollected = 0;
+
+    public CircleTrailItem CircleTrailItemPrefab;
+    protected CircleTrail m_circleTrail = null;
 
     [BtmEditorData("WaitedMaterial", "Material of the blocks to collect")]
     public eMaterial WaitedMaterial
@@ -46,6 +50,22 @@ public class BtmBlockCollector : BtmBlockBase
 
     public bool IsComplete { get { return m_numBlockCollected >= m_numBlockWaited; } }
 
+    public override void Start()
+    {
+        base.Start();
+
+        BtmGameplayTable table = BtmGameplayTable.Current;
+        m_circleTrail = new CircleTrail(this, CircleTrailItemPrefab);
+        m_circleTrail.SetParams(table.BlockCollectorNumTrailItemPerCell, table.BlockCollectorShiftSpeed, table.BlockCollectorMinMaxScale,
+                                table.BlockCollectorMinMaxScaleOffset, table.BlockCollectorMinMaxScaleOffsetSpeeds, table.BlockCollectorFadeCurve);
+    }
+
+    protected override void Update()
+    {
+        base.Update();
+        m_circleTrail.Update();
+    }
+
     public override void OnContact(ActorBase _actorContact, int _dirx, int _diry)
     {
         base.OnContact(_actorContact, _dirx, _diry);
@@ -63,6 +83,10 @@ public class BtmBlockCollector : BtmBlockBase
 
         block.GppDestroyEndFrame();
         m_numBlockCollected++;
+
+        m_circleTrail.SetTarget(block);
+        m_circleTrail.Show();
+        m_circleTrail.Hide(false);
 
         if (IsComplete && m_completeAction == eCompleteAction.Destroy)
         {

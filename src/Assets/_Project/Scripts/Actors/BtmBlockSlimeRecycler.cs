@@ -2,7 +2,7 @@ using UnityEngine;
 
 // Brings slime blocks back to life: a slime block that comes to touch it on the side TransformDir1 or TransformDir2
 // shakes for the gameplay table's BlockRecyclerTransformTime, then turns back into a walking slime
-// (BtmBlockSlime.TransformIntoSlime), walking away from the recycler.
+// (BtmBlockSlime.TransformIntoSlime), walking away from the recycler. A circle trail links them meanwhile.
 public class BtmBlockSlimeRecycler : BtmBlockBase
 {
     [HideInInspector]
@@ -17,6 +17,9 @@ public class BtmBlockSlimeRecycler : BtmBlockBase
     protected int m_recycledDirId;
     protected float m_recycleTime;
 
+    public CircleTrailItem CircleTrailItemPrefab;
+    protected CircleTrail m_circleTrail = null;
+
     [BtmEditorData("TransformDir1", "Side where slime blocks come back to life")]
     public eDirection TransformDir1
     {
@@ -29,6 +32,16 @@ public class BtmBlockSlimeRecycler : BtmBlockBase
     {
         get { return m_transformDir2; }
         set { m_transformDir2 = value; }
+    }
+
+    public override void Start()
+    {
+        base.Start();
+
+        BtmGameplayTable table = BtmGameplayTable.Current;
+        m_circleTrail = new CircleTrail(this, CircleTrailItemPrefab);
+        m_circleTrail.SetParams(table.SlimeRecyclerNumTrailItemPerCell, table.SlimeRecyclerShiftSpeed, table.SlimeRecyclerMinMaxScale,
+                                table.SlimeRecyclerMinMaxScaleOffset, table.SlimeRecyclerMinMaxScaleOffsetSpeeds, table.SlimeRecyclerFadeCurve);
     }
 
     public override void OnContact(ActorBase _actorContact, int _dirx, int _diry)
@@ -47,6 +60,8 @@ public class BtmBlockSlimeRecycler : BtmBlockBase
             m_recycledSlime = slime;
             m_recycledDirId = dirId;
             m_recycleTime = 0.0f;
+            m_circleTrail.SetTarget(slime, 0, 0, 0.0f, BtmGameplayTable.Current.SlimeRecyclerCircleTrailEndOffset);
+            m_circleTrail.Show();
         }
     }
 
@@ -63,6 +78,7 @@ public class BtmBlockSlimeRecycler : BtmBlockBase
     protected override void Update()
     {
         base.Update();
+        m_circleTrail.Update();
 
         if (m_recycledSlime == null)
         {
@@ -89,5 +105,6 @@ public class BtmBlockSlimeRecycler : BtmBlockBase
         m_recycledSlime.ShakeX = 0.0f;
         m_recycledSlime.ShakeY = 0.0f;
         m_recycledSlime = null;
+        m_circleTrail.Hide(false);
     }
 }
