@@ -10,7 +10,7 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> m_components = new List<Component>();
 		internal bool m_activeSelf = true;
-		internal bool m_prefab;	// a template loaded by Resources: out of the scene, never woken
+		internal readonly bool m_prefab;	// a template loaded by Resources: out of the scene, never woken
 		readonly Transform m_transform;
 
 		public int layer { get; set; }

@@ -84,16 +84,6 @@ namespace UnityEngine
 
 		internal static GameObject[] AllGameObjects() { return s_objects.ToArray(); }
 
-		// a loaded prefab: a template out of the scene (no life cycle), that Object.Instantiate copies
-		internal static void MakePrefab(GameObject _root)
-		{
-			foreach (GameObject go in _root.Subtree())
-			{
-				go.m_prefab = true;
-				s_objects.Remove(go);
-			}
-		}
-
 		// a loaded ScriptableObject
 		internal static void Enable(ScriptableObject _so) { Send(_so, "OnEnable"); }
 
