@@ -128,6 +128,7 @@ namespace UnityEngine
 		}
 
 		public void Stop() { foreach (AnimationState s in States) s.Stop(); }
+		public void Stop(string _name) { AnimationState s = this[_name]; if (s != null) s.Stop(); }
 
 		public IEnumerator GetEnumerator() { return States.ToArray().GetEnumerator(); }
 

@@ -21,6 +21,7 @@ namespace UnityEngine
 		public float nearClipPlane { get; set; } = 0.3f;
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public TransparencySortMode transparencySortMode { get; set; }
+		public Color backgroundColor { get; set; }
 
 		// the width over the height of its viewport unless set
 		public float aspect

@@ -12,6 +12,9 @@ namespace UnityEngine
 	public class Shader : Object
 	{
 		static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
+		internal static readonly Dictionary<string, float> s_globalFloats = new Dictionary<string, float>();
+
+		public static void SetGlobalFloat(string _name, float _value) { s_globalFloats[_name] = _value; }
 
 		public static Shader Find(string _name)
 		{
