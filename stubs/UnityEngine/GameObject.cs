@@ -143,10 +143,8 @@ namespace UnityEngine
 			Transform parent = m_transform.m_parent;
 			List<GameObject> subtree = Subtree();
 			foreach (GameObject go in subtree)
-			{
 				foreach (Component c in go.m_components.ToArray())
 					c.Leave();
-			}
 			foreach (GameObject go in subtree)
 			{
 				go.m_destroyed = true;
@@ -172,13 +170,6 @@ namespace UnityEngine
 		public T GetComponent<T>() where T : Component { return m_gameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return m_gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return m_gameObject.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool _includeInactive) where T : Component { return m_gameObject.GetComponentsInChildren<T>(_includeInactive); }
-
-		internal void DestroyNow()
-		{
-			if (m_destroyed) return;
-			Leave();
-		}
 
 		// OnDisable and OnDestroy (for a woken component), then off its object
 		internal void Leave()

@@ -68,7 +68,7 @@ namespace UnityEngine
 			if (!_obj) return;
 			if (_obj is GameObject go) go.DestroyNow();
 			else if (_obj is Transform) Debug.LogError("Can't destroy Transform component of '" + _obj.name + "'.");
-			else if (_obj is Component c) c.DestroyNow();
+			else if (_obj is Component c) c.Leave();
 			else _obj.m_destroyed = true;
 		}
 
