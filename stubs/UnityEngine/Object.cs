@@ -51,7 +51,8 @@ namespace UnityEngine
 		}
 		public static bool operator !=(Object _a, Object _b) { return !(_a == _b); }
 		public static implicit operator bool(Object _o) { return !IsNull(_o); }
-		public override bool Equals(object _o) { return _o is Object o ? this == o : _o == null && IsNull(this); }
+		// two objects are the same object (destroyed ones too, so that lists remove the right one); a destroyed one equals null
+		public override bool Equals(object _o) { return _o == null ? IsNull(this) : ReferenceEquals(this, _o); }
 		public override int GetHashCode() { return m_id; }
 
 		// ---- Destroy -----------------------------------------------------------------------------------------------
