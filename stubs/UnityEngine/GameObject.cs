@@ -170,6 +170,7 @@ namespace UnityEngine
 		public T GetComponent<T>() where T : Component { return m_gameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return m_gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return m_gameObject.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool _includeInactive) where T : Component { return m_gameObject.GetComponentsInChildren<T>(_includeInactive); }
 
 		// OnDisable and OnDestroy (for a woken component), then off its object
 		internal void Leave()
