@@ -38,7 +38,7 @@ public class AchievementManager : BaseMonoBehaviour, ISteamworksClient
 	}
 
 	private void onLevelFinished(LevelInfo _levelInfo, BtmAlimentaryStack _inventory, BtmLevel _level) {
-		if (_level.Type != BtmLevel.levelType.NORMAL) {
+		if (_level.Type != BtmLevel.LevelType.GamePackage) {
 			return;
 		}
 
@@ -49,7 +49,7 @@ public class AchievementManager : BaseMonoBehaviour, ISteamworksClient
 		// Constraint - Completly filled Memory Bar
 		bool memoryBarComplete = true;
 		for(int i=0; i<3; ++i) {
-			BtmMemoryBlock block = inventory.GetMemoryBlock(i);
+			BtmBlockMemory block = inventory.GetMemoryBlock(i);
 			if (!block) {
 				memoryBarComplete = false;
 			}
@@ -163,7 +163,7 @@ public class AchievementManager : BaseMonoBehaviour, ISteamworksClient
 	}
 
 	public void checkKillBigMamarinaAchievement(BtmLevel _level) {
-		if (_level.Type != BtmLevel.levelType.NORMAL) {
+		if (_level.Type != BtmLevel.LevelType.GamePackage) {
 			return;
 		}
 
