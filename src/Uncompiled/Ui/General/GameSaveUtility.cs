@@ -13,7 +13,7 @@ public static class GameSaveUtility
 		{
 			if (_productFolder == null)
 			{
-				_productFolder = querySavedGamesFolder();
+				_productFolder = Environment.OSVersion.Platform == PlatformID.Win32NT ? querySavedGamesFolder() : null;
 				if (_productFolder.isNullOrEmpty())
 					_productFolder = UnityEngine.Application.persistentDataPath;
 				else
