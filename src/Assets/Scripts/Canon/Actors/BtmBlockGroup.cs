@@ -4,7 +4,7 @@ using System.Collections.Generic;
 // Blocks stuck together (same sticky material, slime sticks): they fall, slide and fly as one.
 public class BtmBlockGroup
 {
-	// set while a door spawns its items at start: no hilight blink for the groups made then
+	// set while groups are made that must not blink (the level starting, a door spawning its items at start)
 	public static bool DiscardBlockHilight = false;
 
 	protected List<BtmBlockBase>	m_blocks		= new List<BtmBlockBase>(8);
@@ -15,14 +15,23 @@ public class BtmBlockGroup
 
 	public BtmBlockBase GetBlock(int _id) { return m_blocks[_id]; }
 
-	public bool Contains(BtmBlockBase _block) { return m_blocks.Contains(_block); }
-
 	public void Add(BtmBlockBase _block)
 	{
 		if (!m_blocks.Contains(_block))
 		{
 			m_blocks.Add(_block);
 		}
+		_block.Group = this;
+
+		if (!DiscardBlockHilight)
+		{
+			m_hilightTimeLeft = BtmGameplayTable.Current.GroupBlinkTime;
+		}
+	}
+
+	public void Clear()
+	{
+		m_blocks.Clear();
 	}
 
 	public void Remove(BtmBlockBase _block)
@@ -38,28 +47,9 @@ public class BtmBlockGroup
 
 		for (int i = 0; i < _other.m_blocks.Count; ++i)
 		{
-			BtmBlockBase block = _other.m_blocks[i];
-			Add(block);
-			block.Group = this;
+			Add(_other.m_blocks[i]);
 		}
 		_other.m_blocks.Clear();
-
-		if (!DiscardBlockHilight)
-		{
-			m_hilightTimeLeft = BtmGameplayTable.Current.GroupBlinkTime;
-		}
-	}
-
-	// blocks of the group whose cell in direction (_dirx, _diry) is not inside the group: the ones that lead the move
-	public bool IsLeading(BtmBlockBase _block, int _dirx, int _diry)
-	{
-		for (int i = 0; i < m_blocks.Count; ++i)
-		{
-			BtmBlockBase other = m_blocks[i];
-			if (other.GlobalCoID == _block.GlobalCoID + _dirx && other.GlobalLiID == _block.GlobalLiID + _diry)
-				return false;
-		}
-		return true;
 	}
 
 	// the group moves once a frame, its members leading the move first (a member never enters a cell another still holds)

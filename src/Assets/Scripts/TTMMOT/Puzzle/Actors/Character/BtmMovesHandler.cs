@@ -53,7 +53,6 @@ public class BtmMovesHandler
     protected MoveChain m_chain = MoveChain.None;
     protected BtmCellID m_chainTarget;
     protected float m_impulseCellTime;
-    protected int m_chainCells;
 
     // facing direction (collect and reject with the keys)
     protected int m_faceDirx = 1;
@@ -105,11 +104,11 @@ public class BtmMovesHandler
     }
 
     /// <summary>
-    /// A canon may take the robot: it stands on its cell
+    /// The robot flies, shot by a canon: the canon it meets takes it
     /// </summary>
     public bool IsCanonStateRelated
     {
-        get { return m_state == MovesHandlerState.eMHS_Waiting; }
+        get { return m_state == MovesHandlerState.eMHS_Impulse; }
     }
 
     /// <summary>
@@ -153,7 +152,11 @@ public class BtmMovesHandler
         m_portal = null;
         m_draggedActor = null;
         m_bMovePaused = false;
-        m_owner.SetVisibleScale();
+        if (m_level != null && (m_level.Mode != BtmLevel.LevelMode.Play || m_level.PlayerSpawnCount() == 0))
+        {
+            // no portal appearance: out of the play mode, or no spawn
+            m_owner.SetVisibleScale();
+        }
         _goToState(m_level != null ? MovesHandlerState.eMHS_Waiting : MovesHandlerState.eMHS_Empty);
     }
 
@@ -177,7 +180,8 @@ public class BtmMovesHandler
             return;
         }
 
-        float dt = BtmTime.frozenDeltaTime;
+        // the robot's own time: it goes on while the game time is frozen for its moves
+        float dt = Time.deltaTime;
         m_stateTime += dt;
 
         switch (m_state)
@@ -237,8 +241,8 @@ public class BtmMovesHandler
     {
         switch (m_state)
         {
+            // inside a canon the robot does not block: the canon takes the input focus to shoot it
             case MovesHandlerState.eMHS_Attracting:
-            case MovesHandlerState.eMHS_Handled:
             case MovesHandlerState.eMHS_Impulse:
             case MovesHandlerState.eMHS_PortalAppearing:
             case MovesHandlerState.eMHS_PortalExiting:
@@ -298,7 +302,8 @@ public class BtmMovesHandler
     protected void _updateWaiting(float _dt)
     {
         m_idleTime += _dt;
-        if (m_owner.SnoreFeedback != null && !m_owner.SnoreFeedback.Snoring && m_idleTime > m_owner.SnoreFeedback.SnoreDelay)
+        if (m_owner.SnoreFeedback != null && !m_owner.SnoreFeedback.Snoring
+            && BtmGameplayTable.Current.PsychobotUseSnooze && m_idleTime > BtmGameplayTable.Current.PsychobotSnoozeTime)
         {
             m_owner.SnoreFeedback.StartSnore();
         }
@@ -389,7 +394,10 @@ public class BtmMovesHandler
         m_chain = MoveChain.Target;
         m_chainTarget.x = co;
         m_chainTarget.y = li;
-        _tryMove(dirx, diry);
+        if (!_continueChain(fromLi, fromCo))
+        {
+            _stopChain();
+        }
     }
 
     public void OnControlFocus()
@@ -448,6 +456,8 @@ public class BtmMovesHandler
         int co = m_owner.GlobalCellIDx;
         if (!_canMoveTo(li + _diry, co + _dirx, _dirx, _diry))
         {
+            // turned without moving: the undo keeps the new facing
+            m_owner.PatchLastFrameFacing();
             return false;
         }
 
@@ -460,7 +470,6 @@ public class BtmMovesHandler
 
         if (m_state != MovesHandlerState.eMHS_Moving && m_state != MovesHandlerState.eMHS_Impulse)
         {
-            m_chainCells = 0;
             m_owner.OnTweenMoveStart();
         }
         return true;
@@ -514,8 +523,10 @@ public class BtmMovesHandler
 
     public void OnTweenSingleMoveDone()
     {
-        ++m_chainCells;
-        m_level.IncreaseMoveCount(1);
+        if (m_chain != MoveChain.Impulse)
+        {
+            m_level.IncreaseMoveCount(1);
+        }
         _gridAlign();
 
         int li = m_owner.GlobalCellIDy;
@@ -556,13 +567,9 @@ public class BtmMovesHandler
                     BtmInputProfile action = Manager.action;
                     int dirx = action.isMoveLeft ? -1 : (action.isMoveRight ? 1 : 0);
                     int diry = dirx != 0 ? 0 : (action.isMoveDown ? -1 : (action.isMoveUp ? 1 : 0));
-                    if ((dirx != 0 || diry != 0) && !Manager.input.paused)
+                    if ((dirx != 0 || diry != 0) && !Manager.input.paused && _tryMove(dirx, diry))
                     {
-                        if (_tryMove(dirx, diry))
-                        {
-                            return true;
-                        }
-                        m_owner.PatchLastFrameFacing();
+                        return true;
                     }
                 }
                 break;
@@ -597,12 +604,14 @@ public class BtmMovesHandler
         _stopChain();
         _goToState(MovesHandlerState.eMHS_Waiting);
         BtmRewind.instance.MarkLastFrameAsKeyFrame();
+
+        // the robot stops: the actors around it (a canon facing it) may take it
+        m_owner.PropagateCustomMessage(BtmLayer.eBtmLayerType.BLT_Physics);
     }
 
     protected void _stopChain()
     {
         m_chain = MoveChain.None;
-        m_chainCells = 0;
     }
 
     protected void _gridAlign()
@@ -649,7 +658,6 @@ public class BtmMovesHandler
             _stopChain();
             _snapToCell(li, co);
             _gridAlign();
-            m_owner.BreakMoveReaction(_sourceOrNil, _dirx, _diry);
             _goToState(MovesHandlerState.eMHS_Waiting);
         }
         else if (bCollecting)
@@ -886,8 +894,6 @@ public class BtmMovesHandler
         _actor.Visible = true;
         _actor.Uncollect(true, x, y);
         _actor.Reject(x, y, _dirx, _diry, false);
-
-        m_level.IncreaseMoveCount(1);
         return true;
     }
 
@@ -1007,7 +1013,10 @@ public class BtmMovesHandler
     /// </summary>
     public void OnHandlingEnd(int _dirx, int _diry)
     {
-        _face(_dirx != 0 || _diry != 0 ? _dirx : m_faceDirx, _dirx != 0 || _diry != 0 ? _diry : m_faceDiry);
+        if (_dirx != 0 || _diry != 0)
+        {
+            _face(_dirx, _diry);
+        }
         m_owner.ForceSyncTransform();
         _goToState(MovesHandlerState.eMHS_Waiting);
         _gridAlign();
