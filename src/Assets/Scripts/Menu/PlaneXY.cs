@@ -5,6 +5,7 @@ using UnityEngine;
 /// it.
 /// </summary>
 [ExecuteInEditMode]
+[RequireComponent(typeof(MeshRenderer))]
 public class PlaneXY : BaseSlaveColor
 {
     private BaseSlaveColor parentColor;

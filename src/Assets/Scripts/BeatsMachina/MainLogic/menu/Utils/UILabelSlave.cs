@@ -1,12 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Gives an NGUI label of the menus the combined color of the menu element that owns it.
+/// Gives the NGUI label of its object the combined color of the menu element that owns it.
 /// </summary>
 [ExecuteInEditMode]
+[RequireComponent(typeof(UILabel))]
 public class UILabelSlave : BaseSlaveColor
 {
-    public UILabel label;
+    private UILabel label;
 
     private BaseSlaveColor _parentColor;
 
@@ -18,6 +19,12 @@ public class UILabelSlave : BaseSlaveColor
             _parentColor = value;
             setParentColor(this, value);
         }
+    }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        label = GetComponent<UILabel>();
     }
 
     protected override void findParentColor()
