@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// A rectangle of the screen (in its object's local space) that the menu cursor hovers and clicks: see MenuManager.
+/// A rectangle of the screen (in its object's local space) that the menu cursor hovers and clicks (see MenuManager;
+/// nothing is hovered while the menu takes no input).
 /// Its state is taken once a frame, from its own Update or from the behaviour that reads it first.
 /// </summary>
 public class ScreenButton : SimpleScreenButton
@@ -59,7 +60,7 @@ public class ScreenButton : SimpleScreenButton
 
         MenuManager menu = Manager.menu;
         mouseOverBefore = mouseOver;
-        mouseOver = enabled && gameObject.activeInHierarchy && menu && menu.isFocused(this);
+        mouseOver = enabled && gameObject.activeInHierarchy && menu && menu.enabled && menu.isFocused(this);
         clicked = mouseOver && menu.isJustUp;
     }
 
