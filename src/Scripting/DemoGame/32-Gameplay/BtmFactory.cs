@@ -79,7 +79,7 @@ public class BtmFactory {
 			return null;
 		}
 
-		ActorBase actor = _instantiate(model, _id, Vector3.zero);
+		ActorBase actor = _instantiateDummy(model, _id);
 		Transform tr = actor.gameObject.transform;
 		tr.parent = _pivot;
 		tr.localPosition = Vector3.zero;
@@ -90,7 +90,7 @@ public class BtmFactory {
 	#endregion
 
 	#region editor
-	// One actor out of level per palette ID the editor shows in some layer, in the order of the palette.
+	// One dummy actor per palette ID the editor shows in some layer, in the order of the palette.
 	public static void BuildDataBase(BtmLevel _level, out List<ActorBase> _database) {
 		BtmLayerPalette layerPalette = _level.Main.m_editorLayerPalette;
 		BtmBlockPalette palette = _level.ActorPalette;
@@ -105,7 +105,7 @@ public class BtmFactory {
 			if (model == null) {
 				continue;
 			}
-			ActorBase actor = _instantiate(model, id, Vector3.zero);
+			ActorBase actor = _instantiateDummy(model, id);
 			actor.LayerID = layerPalette.GetLayerForActor((BtmBlockPalette.PaletteSlot)id);
 			_database.Add(actor);
 		}
@@ -160,6 +160,13 @@ public class BtmFactory {
 			return null;
 		}
 		return item.m_prefab.GetComponent<ActorBase>();
+	}
+
+	// an actor out of any level that only shows its block (the HUD, the editor's inventory): its behaviour doesn't run
+	static ActorBase _instantiateDummy(ActorBase _model, int _id) {
+		ActorBase actor = _instantiate(_model, _id, Vector3.zero);
+		actor.enabled = false;
+		return actor;
 	}
 
 	static ActorBase _instantiate(ActorBase _model, int _id, Vector3 _position) {
