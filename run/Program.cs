@@ -1,0 +1,87 @@
+// The start: does Unity's part and no more. Builds the main scene, registers the scenes that the game loads by
+// name, runs frames at 1/60 s, feeds Input from an input script (or stdin) and stops at Application.Quit.
+//
+//   dotnet run --project run -- [--input FILE] [--frames N] [--save DIR]
+//
+// Input script, one command a line ('#' starts a comment):
+//   wait N            run N frames
+//   key K             press key K (a KeyCode name) for one frame
+//   down K / up K     hold / release key K
+//   mouse X Y         move the mouse to the screen point X Y (pixels, origin bottom left)
+//   click [B]         press mouse button B (default 0) for one frame
+//   gui LABEL         press the IMGUI button that shows LABEL
+//   axis NAME V       set the axis NAME to V
+//   button NAME down|up  hold / release the Input button NAME
+//   quit              Application.Quit
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] _args)
+	{
+		TextReader input = Console.In;
+		int maxFrames = int.MaxValue;
+		string save = null;
+		for (int i = 0; i < _args.Length - 1; i += 2)
+		{
+			switch (_args[i])
+			{
+				case "--input": input = new StreamReader(_args[i + 1]); break;
+				case "--frames": maxFrames = int.Parse(_args[i + 1]); break;
+				case "--save": save = _args[i + 1]; break;
+				default: Console.Error.WriteLine("unknown option " + _args[i]); return 2;
+			}
+		}
+		Play(input, maxFrames, save);
+		return 0;
+	}
+
+	/// <summary>
+	/// Builds the main scene and plays the input script until it ends, the game quits or maxFrames have run.
+	/// </summary>
+	public static void Play(TextReader _input, int _maxFrames, string _saveFolder)
+	{
+		MainScene.Build(_saveFolder);
+		string line;
+		while (!Host.quitRequested && Time.frameCount < _maxFrames && (line = _input.ReadLine()) != null)
+		{
+			string[] words = line.Split('#')[0].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+			{
+				continue;
+			}
+			switch (words[0])
+			{
+				case "wait": Run(int.Parse(words[1]), _maxFrames); break;
+				case "key": Host.SetKey(Key(words[1]), true); Run(1, _maxFrames); Host.SetKey(Key(words[1]), false); break;
+				case "down": Host.SetKey(Key(words[1]), true); break;
+				case "up": Host.SetKey(Key(words[1]), false); break;
+				case "mouse": Host.mousePosition = new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0f); break;
+				case "click":
+					int b = words.Length > 1 ? int.Parse(words[1]) : 0;
+					Host.SetMouseButton(b, true); Run(1, _maxFrames); Host.SetMouseButton(b, false);
+					break;
+				case "gui": Host.PressGuiButton(line.Substring(line.IndexOf("gui") + 3).Trim()); break;
+				case "axis": Host.SetAxis(words[1], float.Parse(words[2])); break;
+				case "button": Host.SetButton(words[1], words[2] == "down"); break;
+				case "quit": Application.Quit(); break;
+				default: Debug.LogWarning("input script: unknown command '" + words[0] + "'"); break;
+			}
+		}
+	}
+
+	static void Run(int _frames, int _maxFrames)
+	{
+		for (int i = 0; i < _frames && !Host.quitRequested && Time.frameCount < _maxFrames; ++i)
+		{
+			Host.Frame();
+		}
+	}
+
+	static KeyCode Key(string _name)
+	{
+		return (KeyCode)Enum.Parse(typeof(KeyCode), _name, true);
+	}
+}
