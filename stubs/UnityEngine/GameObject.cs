@@ -50,6 +50,7 @@ namespace UnityEngine
 				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
 					if (req != null && GetComponent(req) == null) AddComponent(req);
 			Component c = (Component)Activator.CreateInstance(_type, true);
+			if (c is MonoBehaviour) Host.FillSerialized(c);
 			Attach(c);
 			if (activeInHierarchy) Host.Wake(c);
 			return c;

@@ -154,6 +154,31 @@ namespace UnityEngine
 					if (c is MonoBehaviour) Send(c, _method);
 		}
 
+		// ---- serialized fields ---------------------------------------------------------------------------------------
+
+		// as Unity leaves a new component or asset: its serialized fields (public or [SerializeField]) that the code
+		// leaves null hold an empty array, list or string, or a new instance of their [Serializable] class
+		internal static void FillSerialized(object _target, int _depth = 0)
+		{
+			if (_depth > 7) return;
+			for (Type t = _target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(_target) != null) continue;
+					Type ft = f.FieldType;
+					if (ft == typeof(string)) f.SetValue(_target, "");
+					else if (ft.IsArray) f.SetValue(_target, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(_target, Activator.CreateInstance(ft));
+					else if (ft.IsClass && !ft.IsAbstract && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft)
+						&& !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					{
+						object value = Activator.CreateInstance(ft, true);
+						FillSerialized(value, _depth + 1);
+						f.SetValue(_target, value);
+					}
+				}
+		}
+
 		// ---- scenes --------------------------------------------------------------------------------------------------
 
 		public static void RegisterScene(string _name, Action _build) { s_scenes[_name] = _build; }

@@ -202,6 +202,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type _type)
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(_type, true);
+			Host.FillSerialized(so);
 			Host.Enable(so);
 			return so;
 		}

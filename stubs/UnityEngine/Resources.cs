@@ -80,6 +80,7 @@ namespace UnityEngine
 				Type type = FindType(json.GetProperty("type").GetString());
 				ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
 				so.name = Path.GetFileName(_path);
+				Host.FillSerialized(so);
 				SetFields(so, json, null, null);
 				Host.Enable(so);
 				return so;

@@ -21,6 +21,12 @@ public class tk2dAnimatedSprite : tk2dSprite
 		_showFrame();
 	}
 
+	// the clip at that index of the library
+	public void Play(int _clipId)
+	{
+		Play(anim != null && _clipId >= 0 && _clipId < anim.clips.Length ? anim.clips[_clipId].name : null);
+	}
+
 	public bool isPlaying() { return m_playing; }
 	public bool isPlaying(string _name) { return m_playing && m_clipName == _name; }
 

@@ -23,10 +23,11 @@ public class ParticleEffect : MonoBehaviour
 		set { transform.localPosition = value; }
 	}
 
-	public Quaternion localRotation
+	// euler angles, in degrees
+	public Vector3 localRotation
 	{
-		get { return transform.localRotation; }
-		set { transform.localRotation = value; }
+		get { return transform.localEulerAngles; }
+		set { transform.localEulerAngles = value; }
 	}
 
 	public Color startColor

@@ -1,0 +1,158 @@
+// The start's main scene (Unity's scene file, as C# code): the manager objects and the splash screen, which loads the
+// game scene (BtmMain, its camera, rewind and reject arrows); the other scenes that the game loads by name are in Scenes.cs.
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+public static class MainScene
+{
+	public const string GameScene = "Game";
+
+	/// <summary>
+	/// Points Resources at the repo's res/Resources and the save folder at _saveFolder (or this machine's
+	/// ~/.local/share/Tetrobot), registers the scenes and builds the first one.
+	/// </summary>
+	public static void Build(string _saveFolder)
+	{
+		Host.resourcesPath = FindResources();
+		Host.persistentDataPath = _saveFolder ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Tetrobot");
+		Directory.CreateDirectory(Host.persistentDataPath);
+		Scenes.Register();
+		Host.RegisterScene(GameScene, BuildGame);
+
+		GameObject scene = Obj("Splash", null);
+		Transform root = scene.transform;
+
+		// managers, before what uses them: the settings before the input profiles read them
+		Add<UserSettingsManager>(Obj("UserSettingsManager", root));
+		Add<Steamworks>(Obj("Steamworks", root));
+		Add<AudioManager>(Obj("AudioManager", root));
+		Add<ParticleManager>(Obj("ParticleManager", root));
+		Add<CameraEffectManager>(Obj("CameraEffectManager", root));
+		Add<FeedbackManager>(Obj("FeedbackManager", root));
+		Add<CustomManager>(Obj("CustomManager", root));
+		Add<QualitySettingsManager>(Obj("QualitySettingsManager", root));
+		Add<AchievementManager>(Obj("AchievementManager", root));
+		Add<BtmGamepadManager>(Obj("BtmGamepadManager", root));
+		BtmInputManager input = Add<BtmInputManager>(Obj("BtmInputManager", root));
+		input.defaultMouseProfile = Resources.Load<BtmInputProfile>("input/MouseProfile");
+		input.defaultGamepadProfile = Resources.Load<BtmInputProfile>("input/GamepadProfile");
+
+		// the splash: its animation, then the main menu; Escape skips it
+		MenuSplashScreen splash = Add<MenuSplashScreen>(Obj("SplashScreen", root));
+		splash.gameScene.name = GameScene;
+		MasterColor layout = Add<MasterColor>(splash.gameObject);
+		splash.layout = layout;
+		splash.animSplash = Anim<AnimationGroup>(splash.transform, "animSplash", 3f);
+		splash.fader = Sprite(splash.transform, "fader");
+
+		scene.SetActive(true);
+	}
+
+	// the game scene: BtmMain and what it holds
+	static void BuildGame()
+	{
+		GameObject scene = Obj("Game", null);
+		Transform root = scene.transform;
+
+		BtmCamera camera = Add<BtmCamera>(Obj("Camera", root));
+		camera.m_MainCamera = Add<Camera>(Obj("MainCamera", camera.transform));
+		camera.m_MainCamera.gameObject.tag = "MainCamera";
+		camera.m_MainCamera.transform.position = new Vector3(0f, 0f, -50f);
+		camera.m_HudCamera = Add<Camera>(Obj("HudCamera", camera.transform));
+		camera.m_HudCamera.orthographicSize = 11f;
+		camera.m_Vignettage = Add<tk2dSprite>(Obj("Vignettage", camera.m_MainCamera.transform));
+		camera.m_FadeSprite = Obj("FadeSprite", camera.m_MainCamera.transform);
+		Add<MeshRenderer>(camera.m_FadeSprite).sharedMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
+
+		BtmRewind rewind = Add<BtmRewind>(Obj("Rewind", root));
+
+		RejectArrows arrows = Add<RejectArrows>(Obj("RejectArrows", root));
+		arrows.RejectN = Add<RejectArrow>(Obj("RejectN", arrows.transform));
+		arrows.RejectS = Add<RejectArrow>(Obj("RejectS", arrows.transform));
+		arrows.RejectE = Add<RejectArrow>(Obj("RejectE", arrows.transform));
+		arrows.RejectW = Add<RejectArrow>(Obj("RejectW", arrows.transform));
+
+		BtmMain main = Add<BtmMain>(Obj("Main", root));
+		main.m_gameplayTable = Resources.Load<BtmGameplayTable>("tables/GameplayTable");
+		main.m_editorLayerPalette = Resources.Load<BtmLayerPalette>("palettes/LayerPalette");
+		main.m_MainCamera = camera;
+		main.m_Rewind = rewind;
+		main.TempRejectArrows = arrows;
+		main.levelTitle = Add<UILabel>(Obj("LevelTitle", camera.m_HudCamera.transform));
+		main.levelTitleFormat = "{0}\n{1}";
+		main.levelTitleAnim = Anim<AnimationGroup>(main.levelTitle.transform, "levelTitleAnim", 2f);
+		main.mainMenuScene.name = Scenes.MainMenuScene;
+		main.ingameMenuScene.name = Scenes.IngameMenuScene;
+		main.levelEndScene.name = Scenes.LevelEndScene;
+
+		scene.SetActive(true);
+	}
+
+	// ---- building blocks of the scenes ----
+
+	// the repo's res/Resources, above the executable or the current folder
+	static string FindResources()
+	{
+		foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+			for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+			{
+				string path = Path.Combine(dir.FullName, "res", "Resources");
+				if (Directory.Exists(path)) return path;
+			}
+		throw new DirectoryNotFoundException("res/Resources not found above " + AppContext.BaseDirectory);
+	}
+
+	// a scene's root is built inactive, then activated: its objects wake once their fields are set, as a loaded scene's
+	internal static GameObject Obj(string _name, Transform _parent)
+	{
+		GameObject go = new GameObject(_name);
+		if (_parent == null) go.SetActive(false);
+		else go.transform.parent = _parent;
+		return go;
+	}
+
+	internal static T Add<T>(GameObject _go) where T : Component
+	{
+		return _go.AddComponent<T>();
+	}
+
+	// an animation group of one node, whose clip lasts _length seconds
+	internal static T Anim<T>(Transform _parent, string _name, float _length) where T : AnimationGroup
+	{
+		GameObject go = Obj(_name, _parent);
+		Animation animation = Add<Animation>(go);
+		animation.playAutomatically = false;
+		animation.AddClip(new AnimationClip { name = _name, length = _length }, _name);
+		AnimationNode node = Add<AnimationNode>(go);
+		node.animation = animation;
+		T group = Add<T>(go);
+		group.nodes = new[] { node };
+		return group;
+	}
+
+	// every animation field of _owner that is still empty gets one of _length seconds
+	internal static void Anims(MonoBehaviour _owner, float _length)
+	{
+		foreach (FieldInfo f in _owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+		{
+			if (f.GetValue(_owner) as UnityEngine.Object != null) continue;
+			if (typeof(AnimationGroup).IsAssignableFrom(f.FieldType))
+				f.SetValue(_owner, typeof(MainScene).GetMethod("Anim", BindingFlags.Static | BindingFlags.NonPublic)
+					.MakeGenericMethod(f.FieldType).Invoke(null, new object[] { _owner.transform, f.Name, _length }));
+			else if (f.FieldType == typeof(AnimationNode))
+				f.SetValue(_owner, Anim<AnimationGroup>(_owner.transform, f.Name, _length).nodes[0]);
+		}
+	}
+
+	// a flat menu sprite
+	internal static MenuSprite Sprite(Transform _parent, string _name)
+	{
+		GameObject go = Obj(_name, _parent);
+		MenuSprite sprite = Add<MenuSprite>(go);
+		sprite.sprite = Add<PlaneXY>(Obj("plane", go.transform));
+		Add<MeshRenderer>(sprite.sprite.gameObject).sharedMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
+		return sprite;
+	}
+}
