@@ -21,7 +21,7 @@ public class tk2dAnimatedSprite : tk2dSprite
 		_showFrame();
 	}
 
-	// the clip at that index of the library
+	// the clip of that index in the library
 	public void Play(int _clipId)
 	{
 		Play(anim != null && _clipId >= 0 && _clipId < anim.clips.Length ? anim.clips[_clipId].name : null);

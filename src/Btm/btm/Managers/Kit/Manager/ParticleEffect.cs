@@ -23,7 +23,11 @@ public class ParticleEffect : MonoBehaviour
 		set { transform.localPosition = value; }
 	}
 
+<<<<<<< HEAD
 	// euler angles, in degrees
+=======
+	// Euler angles, in degrees.
+>>>>>>> main
 	public Vector3 localRotation
 	{
 		get { return transform.localEulerAngles; }
