@@ -21,14 +21,8 @@ namespace UnityEngine
 		public float xMax { get { return x + width; } set { width = value - x; } }
 		public float yMax { get { return y + height; } set { height = value - y; } }
 
-<<<<<<< HEAD
-		// the point inside (min edges in, max edges out)
-		public bool Contains(Vector2 _point) { return _point.x >= xMin && _point.x < xMax && _point.y >= yMin && _point.y < yMax; }
-		public bool Contains(Vector3 _point) { return Contains(new Vector2(_point.x, _point.y)); }
-=======
 		public bool Contains(Vector2 _point) { return _point.x >= x && _point.x < x + width && _point.y >= y && _point.y < y + height; }
 		public bool Contains(Vector3 _point) { return Contains((Vector2)_point); }
->>>>>>> main
 
 		public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
 	}

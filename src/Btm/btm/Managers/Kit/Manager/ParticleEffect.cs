@@ -23,11 +23,7 @@ public class ParticleEffect : MonoBehaviour
 		set { transform.localPosition = value; }
 	}
 
-<<<<<<< HEAD
-	// euler angles, in degrees
-=======
 	// Euler angles, in degrees.
->>>>>>> main
 	public Vector3 localRotation
 	{
 		get { return transform.localEulerAngles; }
