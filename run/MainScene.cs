@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public static class MainScene
 {
@@ -27,12 +28,8 @@ public static class MainScene
 		// managers, before what uses them: the settings before the input profiles read them
 		Add<UserSettingsManager>(Obj("UserSettingsManager", root));
 		Add<Steamworks>(Obj("Steamworks", root));
-		Add<AudioManager>(Obj("AudioManager", root));
-		Add<ParticleManager>(Obj("ParticleManager", root));
-		Add<CameraEffectManager>(Obj("CameraEffectManager", root));
-		Add<FeedbackManager>(Obj("FeedbackManager", root));
-		Add<CustomManager>(Obj("CustomManager", root));
-		Add<QualitySettingsManager>(Obj("QualitySettingsManager", root));
+		// audio, particle, camera effect, feedback (and its banks), custom and quality managers
+		((GameObject)Object.Instantiate(Resources.Load("managers/FeedbackAndSound"))).transform.parent = root;
 		Add<AchievementManager>(Obj("AchievementManager", root));
 		Add<BtmGamepadManager>(Obj("BtmGamepadManager", root));
 		BtmInputManager input = Add<BtmInputManager>(Obj("BtmInputManager", root));
@@ -46,6 +43,7 @@ public static class MainScene
 		splash.layout = layout;
 		splash.animSplash = Anim<AnimationGroup>(splash.transform, "animSplash", 3f);
 		splash.fader = Sprite(splash.transform, "fader");
+		splash.BackgroundMusicTEMP = Resources.Load<AudioNodes>("audio/Music");
 
 		scene.SetActive(true);
 	}
@@ -56,6 +54,9 @@ public static class MainScene
 		GameObject scene = Obj("Game", null);
 		Transform root = scene.transform;
 
+		// BtmMain first: the others find it awake (BtmMain.Instance)
+		BtmMain main = Add<BtmMain>(Obj("Main", root));
+
 		BtmCamera camera = Add<BtmCamera>(Obj("Camera", root));
 		camera.m_MainCamera = Add<Camera>(Obj("MainCamera", camera.transform));
 		camera.m_MainCamera.gameObject.tag = "MainCamera";
@@ -63,6 +64,7 @@ public static class MainScene
 		camera.m_HudCamera = Add<Camera>(Obj("HudCamera", camera.transform));
 		camera.m_HudCamera.orthographicSize = 11f;
 		camera.m_Vignettage = Add<tk2dSprite>(Obj("Vignettage", camera.m_MainCamera.transform));
+		camera.m_PrefabDockBar = Resources.Load<DockBar>("hud/DockBar");
 		camera.m_FadeSprite = Obj("FadeSprite", camera.m_MainCamera.transform);
 		Add<MeshRenderer>(camera.m_FadeSprite).sharedMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
 
@@ -73,10 +75,13 @@ public static class MainScene
 		arrows.RejectS = Add<RejectArrow>(Obj("RejectS", arrows.transform));
 		arrows.RejectE = Add<RejectArrow>(Obj("RejectE", arrows.transform));
 		arrows.RejectW = Add<RejectArrow>(Obj("RejectW", arrows.transform));
+		Material arrowMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
+		foreach (RejectArrow arrow in new[] { arrows.RejectN, arrows.RejectS, arrows.RejectE, arrows.RejectW })
+			arrow.ArrowMaterial = arrowMaterial;
 
-		BtmMain main = Add<BtmMain>(Obj("Main", root));
 		main.m_gameplayTable = Resources.Load<BtmGameplayTable>("tables/GameplayTable");
 		main.m_editorLayerPalette = Resources.Load<BtmLayerPalette>("palettes/LayerPalette");
+		main.m_PrefabText = Resources.Load<TextMesh>("hud/Text");
 		main.m_MainCamera = camera;
 		main.m_Rewind = rewind;
 		main.TempRejectArrows = arrows;
@@ -137,7 +142,7 @@ public static class MainScene
 	{
 		foreach (FieldInfo f in _owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 		{
-			if (f.GetValue(_owner) as UnityEngine.Object != null) continue;
+			if (f.GetValue(_owner) as Object != null) continue;
 			if (typeof(AnimationGroup).IsAssignableFrom(f.FieldType))
 				f.SetValue(_owner, typeof(MainScene).GetMethod("Anim", BindingFlags.Static | BindingFlags.NonPublic)
 					.MakeGenericMethod(f.FieldType).Invoke(null, new object[] { _owner.transform, f.Name, _length }));
@@ -152,7 +157,7 @@ public static class MainScene
 		GameObject go = Obj(_name, _parent);
 		MenuSprite sprite = Add<MenuSprite>(go);
 		sprite.sprite = Add<PlaneXY>(Obj("plane", go.transform));
-		Add<MeshRenderer>(sprite.sprite.gameObject).sharedMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
+		(sprite.sprite.renderer ?? Add<MeshRenderer>(sprite.sprite.gameObject)).sharedMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
 		return sprite;
 	}
 }

@@ -72,6 +72,7 @@ public static class Scenes
 		community.showGUI = true;
 		menu.screenCommunity = community;
 
+		menu.defaultBackgroundMusic = Resources.Load<AudioNodes>("audio/Music");
 		Anims(menu, c_transition);
 		root.gameObject.SetActive(true);
 	}

@@ -187,6 +187,7 @@ namespace UnityEngine
 			// a [Serializable] class or struct: its fields by name (as Unity, without a constructor when it has no parameterless one)
 			object o = _type.IsValueType || _type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
 				? Activator.CreateInstance(_type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(_type);
+			Host.FillSerialized(o);
 			foreach (JsonProperty p in _value.EnumerateObject())
 				SetMember(o, p.Name, p.Value, _root, _links);
 			return o;
