@@ -57,6 +57,13 @@ public static class MainScene
 		// BtmMain first: the others find it awake (BtmMain.Instance)
 		BtmMain main = Add<BtmMain>(Obj("Main", root));
 
+		// the menus' cursor: one menu manager for the scenes that the game loads (the screen 1:1 around its centre)
+		GameObject menuCamera = Obj("MenuCamera", root);
+		menuCamera.transform.position = new Vector3(0f, 0f, -10f);
+		Camera camera2d = Add<Camera>(menuCamera);
+		camera2d.orthographicSize = Screen.height / 2;
+		Add<MenuManager>(menuCamera).camera = camera2d;
+
 		BtmCamera camera = Add<BtmCamera>(Obj("Camera", root));
 		camera.m_MainCamera = Add<Camera>(Obj("MainCamera", camera.transform));
 		camera.m_MainCamera.gameObject.tag = "MainCamera";

@@ -1,7 +1,8 @@
 // The scenes that the game loads by name (Application.LoadLevelAdditiveAsync), as C# code: the main menu, the ingame
-// menu, the level end screen and the chapter table's cinematics. Each has a LoadableSceneRoot (hidden until activated)
-// and the objects and fields that its scripts look up. The menus are seen by an orthographic camera that maps the
-// 1280x720 screen 1:1 around its centre: a button at screen point (x, y) sits at world point (x - 640, y - 360).
+// menu, the level end screen and the chapter table's cinematics: the objects and fields that their scripts look up.
+// The scenes that the game activates (main menu, cinematics) have a LoadableSceneRoot; the others show at once. The
+// menus are seen by the menu camera of the game scene (MainScene), which maps the 1280x720 screen 1:1 around its
+// centre: a button at screen point (x, y) sits at world point (x - 640, y - 360).
 using UnityEngine;
 using static MainScene;
 
@@ -122,8 +123,9 @@ public static class Scenes
 
 	static void BuildIngameMenu()
 	{
-		Transform root = Root(IngameMenuScene);
-		GameObject go = Obj("IngameMenu", root);
+		// shown at once (no LoadableSceneRoot); IngameMenu is its root, which it destroys when unloaded
+		Transform root = Root(IngameMenuScene, false);
+		GameObject go = root.gameObject;
 		IngameMenu menu = Add<IngameMenu>(go);
 		menu.screen = Gallery(root, false);
 		menu.screen.gameObject.SetActive(true);
@@ -143,7 +145,8 @@ public static class Scenes
 
 	static void BuildLevelEnd()
 	{
-		Transform root = Root(LevelEndScene);
+		// shown at once (no LoadableSceneRoot); ScreenLevelEnd destroys the root when unloaded
+		Transform root = Root(LevelEndScene, false);
 		ScreenLevelEnd screen = Add<ScreenLevelEnd>(Obj("ScreenLevelEnd", root));
 		Transform tr = screen.transform;
 		screen.buttonRetry = Button<ScreenButton>(tr, "buttonRetry", 440, 120, 160, 60);
@@ -152,6 +155,7 @@ public static class Scenes
 		screen.levelTitle = Add<UILabel>(Obj("levelTitle", tr));
 		screen.feedbackMemoryBlockLevels = new FeedbackOneshot[3];
 		screen.feedbackBigMamaEyesLevels = new FeedbackOneshot[3];
+		screen.BackgroundMusicsItem0 = screen.BackgroundMusicsItem1 = screen.BackgroundMusicsItem2 = screen.BackgroundMusicsItemAll = Resources.Load<AudioNodes>("audio/Music");
 		screen.mayaPicturePopup = Popup(tr, "mayaPicturePopup", GalleryTab.Maya);
 		screen.robotPicturePopup = Popup(tr, "robotPicturePopup", GalleryTab.Robot);
 		Anims(screen, c_transition);
@@ -193,17 +197,11 @@ public static class Scenes
 
 	// ---- building blocks ----
 
-	// the scene's root (hidden by its LoadableSceneRoot until activated) and the menu camera and input of its screens
-	static Transform Root(string _scene)
+	// the scene's root, hidden by its LoadableSceneRoot until activated for the scenes that the game activates
+	static Transform Root(string _scene, bool _activated = true)
 	{
 		GameObject root = Obj(_scene, null);
-		LoadableSceneRoot sceneRoot = Add<LoadableSceneRoot>(root);
-		sceneRoot.scene = new SceneReference { name = _scene };
-		GameObject cam = Obj("MenuCamera", root.transform);
-		Camera camera = Add<Camera>(cam);
-		camera.orthographicSize = 360f;
-		cam.transform.position = new Vector3(0f, 0f, -10f);
-		Add<MenuManager>(cam).camera = camera;
+		if (_activated) Add<LoadableSceneRoot>(root).scene = new SceneReference { name = _scene };
 		return root.transform;
 	}
 

@@ -295,6 +295,9 @@ namespace UnityEngine
 				return;
 			}
 			m_done = true;
+			// a coroutine that waits for this one goes on at once, as in Unity
+			foreach (Coroutine co in Host.s_coroutines.ToArray())
+				if (co.m_wait == this && !co.m_done && co.Ready()) co.Step();
 		}
 	}
 

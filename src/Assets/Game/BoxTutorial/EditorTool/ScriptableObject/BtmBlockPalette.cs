@@ -61,6 +61,7 @@ public class BtmBlockPalette : PaletteTemplate<BtmBlockPaletteItem,BtmBlockPalet
 		VoidWater			= 43,	// ground skins
 		VoidMecanic			= 44,
 		VoidSlime			= 45,
+		PortalExit			= 46,	// the level's way out
 	}
 
 	public BtmMaterialPalette	m_materialPalette;
