@@ -215,7 +215,7 @@ namespace UnityEngine
 			if (!s_types.TryGetValue(_name, out type))
 			{
 				Type[] all = AppDomain.CurrentDomain.GetAssemblies().SelectMany(_a => { try { return _a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(_t => _t != null).ToArray(); } }).ToArray();
-				s_types[_name] = type = all.FirstOrDefault(_t => _t.FullName == _name) ?? all.FirstOrDefault(_t => _t.Name == _name) ?? throw new InvalidDataException("no type " + _name);
+				s_types[_name] = type = all.FirstOrDefault(_t => _t.FullName == _name) ?? all.FirstOrDefault(_t => _t.FullName == "UnityEngine." + _name) ?? all.FirstOrDefault(_t => _t.Name == _name) ?? throw new InvalidDataException("no type " + _name);
 			}
 			return type;
 		}
