@@ -52,6 +52,7 @@ public static class Program
 			{
 				continue;
 			}
+			Console.WriteLine("[frame " + Time.frameCount + "] " + string.Join(" ", words));
 			switch (words[0])
 			{
 				case "wait": Run(int.Parse(words[1]), _maxFrames); break;
