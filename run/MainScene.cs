@@ -64,6 +64,13 @@ public static class MainScene
 		camera2d.orthographicSize = Screen.height / 2;
 		Add<MenuManager>(menuCamera).camera = camera2d;
 
+		// the corner buttons of a level: pause, undo, back to the robot, edit
+		IngameButtonManager buttons = Add<IngameButtonManager>(Obj("IngameButtons", root));
+		buttons.buttonPause = IngameButton<IngameButtonPause>(buttons.transform, 1230, 670);
+		buttons.buttonUndo = IngameButton<IngameButtonUndo>(buttons.transform, 1150, 670);
+		buttons.buttonReturnToPsychobot = IngameButton<IngameButtonReturnToPsychobot>(buttons.transform, 1070, 670);
+		buttons.buttonEdit = IngameButton<IngameButtonEdit>(buttons.transform, 50, 670);
+
 		BtmCamera camera = Add<BtmCamera>(Obj("Camera", root));
 		camera.m_MainCamera = Add<Camera>(Obj("MainCamera", camera.transform));
 		camera.m_MainCamera.gameObject.tag = "MainCamera";
@@ -156,6 +163,26 @@ public static class MainScene
 			else if (f.FieldType == typeof(AnimationNode))
 				f.SetValue(_owner, Anim<AnimationGroup>(_owner.transform, f.Name, _length).nodes[0]);
 		}
+	}
+
+	// a button whose rectangle is _w x _h pixels around the screen point (_x, _y)
+	internal static T Button<T>(Transform _parent, string _name, float _x, float _y, float _w, float _h) where T : ScreenButton
+	{
+		GameObject go = Obj(_name, _parent);
+		go.transform.position = new Vector3(_x - 640f, _y - 360f, 0f);
+		T button = Add<T>(go);
+		button.rect = new Rect(-_w / 2, -_h / 2, _w, _h);
+		return button;
+	}
+
+	// a corner button of a level, 60 pixels wide around the screen point (_x, _y)
+	static T IngameButton<T>(Transform _parent, float _x, float _y) where T : IngameButton
+	{
+		ScreenButton button = Button<ScreenButton>(_parent, typeof(T).Name, _x, _y, 60f, 60f);
+		T ingameButton = Add<T>(button.gameObject);
+		ingameButton.button = button;
+		ingameButton.alphaController = Add<MasterColor>(button.gameObject);
+		return ingameButton;
 	}
 
 	// a flat menu sprite

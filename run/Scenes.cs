@@ -212,14 +212,4 @@ public static class Scenes
 		go.SetActive(false);
 		return Add<T>(go);
 	}
-
-	// a button whose rectangle is _w x _h pixels around the screen point (_x, _y)
-	static T Button<T>(Transform _parent, string _name, float _x, float _y, float _w, float _h) where T : ScreenButton
-	{
-		GameObject go = Obj(_name, _parent);
-		go.transform.position = new Vector3(_x - 640f, _y - 360f, 0f);
-		T button = Add<T>(go);
-		button.rect = new Rect(-_w / 2, -_h / 2, _w, _h);
-		return button;
-	}
 }
