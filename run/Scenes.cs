@@ -35,6 +35,7 @@ public static class Scenes
 	static void BuildMainMenu()
 	{
 		Transform root = Root(MainMenuScene);
+		Transform robotPages = Obj("RobotPages", root).transform;	// awake before the gallery hides them
 		MainMenu menu = Add<MainMenu>(Obj("MainMenu", root));
 		Transform tr = menu.transform;
 
@@ -66,7 +67,7 @@ public static class Scenes
 		Anims(play, c_transition);
 		menu.screenPlay = play;
 
-		menu.screenGallery = Gallery(tr, true);
+		menu.screenGallery = Gallery(tr, true, robotPages);
 
 		MenuScreenCommunity community = Screen<MenuScreenCommunity>(tr, "ScreenCommunity");
 		community.buttonBack = Button<ScreenButton>(community.transform, "buttonBack", 80, 660, 120, 60);
@@ -78,8 +79,8 @@ public static class Scenes
 		root.gameObject.SetActive(true);
 	}
 
-	// the gallery's tabs (pictures of Maya: one page per picture of the chapter table) and its page buttons
-	static MenuScreenGallery Gallery(Transform _parent, bool _back)
+	// the gallery's tabs and its page buttons
+	static MenuScreenGallery Gallery(Transform _parent, bool _back, Transform _robotPages)
 	{
 		MenuScreenGallery gallery = Screen<MenuScreenGallery>(_parent, "ScreenGallery");
 		Transform tr = gallery.transform;
@@ -92,22 +93,56 @@ public static class Scenes
 		string[] names = { "Block", "Maya", "Robot", "Music", "Achievement", "Options", "Help" };
 		MenuScreenGallery.TabData[] tabs = { gallery.tabBlock, gallery.tabMaya, gallery.tabRobot, gallery.tabMusic, gallery.tabAchievement, gallery.tabOptions, gallery.tabHelp };
 		ScreenButton[] buttons = new ScreenButton[names.Length];
-		int[] mayaUnlocks = Resources.Load<BtmGameplayTable>("tables/GameplayTable").m_defaultChapters.mayaUnlocks;
 		for (int i = 0; i < names.Length; ++i)
 		{
 			buttons[i] = Button<ScreenButton>(tr, "button" + names[i], 240 + 130 * i, 620, 120, 50);
 			GameObject tab = Obj("tab" + names[i], tr);
-			BaseMenuTab controller = names[i] == "Maya" ? Add<MenuTabMaya>(tab) : Add<BaseMenuTab>(tab);
-			int pages = names[i] == "Maya" ? mayaUnlocks.Length : 1;
-			controller.pages = new GameObject[pages];
-			for (int p = 0; p < pages; ++p)
-			{
-				controller.pages[p] = Obj("page" + p, tab.transform);
-				if (names[i] == "Maya") Add<MenuPageGallery>(controller.pages[p]);
-			}
-			tabs[i].controller = controller;
 			tabs[i].select = Anim<AnimationGroup>(tab.transform, "select", c_transition);
 			tabs[i].mouseOver = Anim<AnimationGroup>(tab.transform, "mouseOver", c_transition);
+		}
+		BtmGameplayTable table = Resources.Load<BtmGameplayTable>("tables/GameplayTable");
+
+		// the faceblocks: a page per block type of the palette shown in the gallery
+		MenuTabFaceblock faceblocks = Add<MenuTabFaceblock>(tabs[0].select.transform.parent.gameObject);
+		var pages = new System.Collections.Generic.List<GameObject>();
+		for (int slot = 0; slot < table.m_defaultBlockPalette.GetItemCount(); ++slot)
+		{
+			BtmBlockPaletteItem item = table.m_defaultBlockPalette.GetItem(slot);
+			if (item == null || !item.showInFaceblock) continue;
+			FaceblockPage page = Add<FaceblockPage>(Obj("page" + (BtmBlockPalette.PaletteSlot)slot, faceblocks.transform));
+			page.blockType = (BtmBlockPalette.PaletteSlot)slot;
+			page.iconPivots = new[] { Obj("icon", page.transform).transform };
+			pages.Add(page.gameObject);
+		}
+		faceblocks.pages = pages.ToArray();
+		tabs[0].controller = faceblocks;
+
+		// the pictures of Maya: a page per picture of the chapter table
+		MenuTabMaya maya = Add<MenuTabMaya>(tabs[1].select.transform.parent.gameObject);
+		maya.pages = new GameObject[table.m_defaultChapters.mayaUnlocks.Length];
+		for (int p = 0; p < maya.pages.Length; ++p)
+			maya.pages[p] = Add<MenuPageGallery>(Obj("page" + p, maya.transform)).gameObject;
+		tabs[1].controller = maya;
+
+		// the robots: a page per robot chapter (a game chapter of more than one level)
+		MenuTabRobot robots = Add<MenuTabRobot>(tabs[2].select.transform.parent.gameObject);
+		pages.Clear();
+		foreach (BtmLevelChapter chapter in table.m_defaultChapters.Chapters)
+		{
+			if (!chapter.isGame || chapter.Levels.Length == 1) continue;
+			MenuPageRobot page = Add<MenuPageRobot>(Obj("page" + chapter.id, _robotPages));
+			page.memoryBlockCountLabel = Add<UILabel>(page.gameObject);
+			pages.Add(page.gameObject);
+		}
+		robots.pages = pages.ToArray();
+		tabs[2].controller = robots;
+
+		// music, achievements, options, help: a page each
+		for (int i = 3; i < names.Length; ++i)
+		{
+			BaseMenuTab controller = Add<BaseMenuTab>(tabs[i].select.transform.parent.gameObject);
+			controller.pages = new[] { Obj("page", controller.transform) };
+			tabs[i].controller = controller;
 		}
 		gallery.buttonBlock = buttons[0];
 		gallery.buttonMaya = buttons[1];
@@ -127,7 +162,8 @@ public static class Scenes
 		Transform root = Root(IngameMenuScene, false);
 		GameObject go = root.gameObject;
 		IngameMenu menu = Add<IngameMenu>(go);
-		menu.screen = Gallery(root, false);
+		Transform robotPages = Obj("RobotPages", root).transform;	// awake before the gallery hides them
+		menu.screen = Gallery(root, false, robotPages);
 		menu.screen.gameObject.SetActive(true);
 		menu.buttonRetry = Button<ScreenButton>(go.transform, "buttonRetry", 440, 80, 160, 60);
 		menu.buttonMainMenu = Button<ScreenButton>(go.transform, "buttonMainMenu", 640, 80, 160, 60);

@@ -89,13 +89,19 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
+		// itself, then each child's subtree in turn (depth first, as Unity wakes and lists them)
 		internal List<GameObject> Subtree()
 		{
-			var list = new List<GameObject> { this };
-			for (int i = 0; i < list.Count; i++)
-				foreach (Transform child in list[i].m_transform.m_children)
-					list.Add(child.gameObject);
+			var list = new List<GameObject>();
+			AddSubtree(list);
 			return list;
+		}
+
+		void AddSubtree(List<GameObject> _list)
+		{
+			_list.Add(this);
+			foreach (Transform child in m_transform.m_children)
+				child.gameObject.AddSubtree(_list);
 		}
 
 		// ---- activation ----------------------------------------------------------------------------------------------
