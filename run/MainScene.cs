@@ -56,6 +56,7 @@ public static class MainScene
 
 		// BtmMain first: the others find it awake (BtmMain.Instance)
 		BtmMain main = Add<BtmMain>(Obj("Main", root));
+		Add<ShaderTweaker>(main.gameObject);
 
 		// the menus' cursor: one menu manager for the scenes that the game loads (the screen 1:1 around its centre)
 		GameObject menuCamera = Obj("MenuCamera", root);
@@ -79,6 +80,8 @@ public static class MainScene
 		camera.m_HudCamera.orthographicSize = 11f;
 		camera.m_Vignettage = Add<tk2dSprite>(Obj("Vignettage", camera.m_MainCamera.transform));
 		camera.m_PrefabDockBar = Resources.Load<DockBar>("hud/DockBar");
+		camera.m_editorMinimap = Add<BtmEditorMiniMap>(Obj("EditorMiniMap", camera.m_HudCamera.transform));
+		camera.m_editorMinimap.BlendVertexColorShader = Shader.Find("BlendVertexColor");
 		camera.m_FadeSprite = Obj("FadeSprite", camera.m_MainCamera.transform);
 		Add<MeshRenderer>(camera.m_FadeSprite).sharedMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
 
