@@ -872,6 +872,14 @@ public class BtmBlockBase : ActorBase, IArchivable
             m_materialBehavior.OnContact(_actorContact);
     }
 
+    // a TNT blow destroys the blocks whose material the palette marks DestroyedByTNT (wood's behavior decides first)
+    public override void OnElementContact(ActorBase _sourceOrNil, eElement _element, int _dirx, int _diry)
+    {
+        base.OnElementContact(_sourceOrNil, _element, _dirx, _diry);
+        if (_element == eElement.TNTBlow && m_level != null && isAlive && CanBeDestroyedByTNT)
+            GppDestroy();
+    }
+
     public override void HandleMoveContinue(ActorBase _actor, int _dirx, int _diry)
     {
         base.HandleMoveContinue(_actor, _dirx, _diry);
