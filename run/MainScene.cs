@@ -72,6 +72,10 @@ public static class MainScene
 		buttons.buttonReturnToPsychobot = IngameButton<IngameButtonReturnToPsychobot>(buttons.transform, 1070, 670);
 		buttons.buttonEdit = IngameButton<IngameButtonEdit>(buttons.transform, 50, 670);
 
+		// the faceblock pop-up: a block type met for the first time
+		FaceblockPopup faceblockPopup = Popup<FaceblockPopup>(root, "FaceblockPopup");
+		faceblockPopup.popupBlockPivot = Obj("pivot", faceblockPopup.transform).transform;
+
 		BtmCamera camera = Add<BtmCamera>(Obj("Camera", root));
 		camera.m_MainCamera = Add<Camera>(Obj("MainCamera", camera.transform));
 		camera.m_MainCamera.gameObject.tag = "MainCamera";
@@ -186,6 +190,21 @@ public static class MainScene
 		ingameButton.button = button;
 		ingameButton.alphaController = Add<MasterColor>(button.gameObject);
 		return ingameButton;
+	}
+
+	// a notification pop-up in the screen's right corner: its full page and close buttons
+	internal static T Popup<T>(Transform _parent, string _name) where T : NotificationPopup
+	{
+		GameObject go = Obj(_name, _parent);
+		FaceblockPopupButtons buttons = Add<FaceblockPopupButtons>(Obj("buttons", go.transform));
+		buttons.buttonShowFullPage = Button<AnimatedScreenButton>(buttons.transform, "buttonShowFullPage", 1100, 300, 200, 120);
+		buttons.buttonClosePopup = Button<AnimatedScreenButton>(buttons.transform, "buttonClosePopup", 1190, 370, 30, 30);
+		Anims(buttons.buttonShowFullPage, 0.5f);
+		Anims(buttons.buttonClosePopup, 0.5f);
+		T popup = Add<T>(go);
+		popup.popupButtons = buttons;
+		Anims(popup, 0.5f);
+		return popup;
 	}
 
 	// a flat menu sprite

@@ -192,25 +192,12 @@ public static class Scenes
 		screen.feedbackMemoryBlockLevels = new FeedbackOneshot[3];
 		screen.feedbackBigMamaEyesLevels = new FeedbackOneshot[3];
 		screen.BackgroundMusicsItem0 = screen.BackgroundMusicsItem1 = screen.BackgroundMusicsItem2 = screen.BackgroundMusicsItemAll = Resources.Load<AudioNodes>("audio/Music");
-		screen.mayaPicturePopup = Popup(tr, "mayaPicturePopup", GalleryTab.Maya);
-		screen.robotPicturePopup = Popup(tr, "robotPicturePopup", GalleryTab.Robot);
+		screen.mayaPicturePopup = Popup<PicturePopup>(tr, "mayaPicturePopup");
+		screen.mayaPicturePopup.galleryTab = GalleryTab.Maya;
+		screen.robotPicturePopup = Popup<PicturePopup>(tr, "robotPicturePopup");
+		screen.robotPicturePopup.galleryTab = GalleryTab.Robot;
 		Anims(screen, c_transition);
 		root.gameObject.SetActive(true);
-	}
-
-	static PicturePopup Popup(Transform _parent, string _name, GalleryTab _tab)
-	{
-		GameObject go = Obj(_name, _parent);
-		FaceblockPopupButtons buttons = Add<FaceblockPopupButtons>(Obj("buttons", go.transform));
-		buttons.buttonShowFullPage = Button<AnimatedScreenButton>(buttons.transform, "buttonShowFullPage", 1100, 300, 200, 120);
-		buttons.buttonClosePopup = Button<AnimatedScreenButton>(buttons.transform, "buttonClosePopup", 1190, 370, 30, 30);
-		Anims(buttons.buttonShowFullPage, c_transition);
-		Anims(buttons.buttonClosePopup, c_transition);
-		PicturePopup popup = Add<PicturePopup>(go);
-		popup.galleryTab = _tab;
-		popup.popupButtons = buttons;
-		Anims(popup, c_transition);
-		return popup;
 	}
 
 	// ---- a cinematic of the chapter table: one shot ----
