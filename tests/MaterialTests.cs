@@ -49,6 +49,59 @@ public class MaterialTests
 		GameRun.Frames(150);
 		Assert.Equal(_later, MaterialAt(_li, _co));
 	}
+
+	const KeyCode CollectKey = (KeyCode)'z';
+	const KeyCode RejectKey = (KeyCode)'x';
+
+	// the robot draws in a slime block and shoots it at the recycler: on the recycler's west side it shakes, then
+	// turns back into a walking slime that walks away west
+	[Fact]
+	public void SlimeBlockShotAtTheRecyclerWalksAgain()
+	{
+		TestLevels.Play("mat_recycle");
+		BtmBlockSlime block = At(1, 2) as BtmBlockSlime;
+		Slime slime = block.AssociatedSlime;
+		Assert.False(slime.isAlive);
+		GameRun.Key(CollectKey);
+		Assert.True(GameRun.Until(() => At(1, 2) == null, 60), "the robot draws the slime block in");
+		GameRun.Frames(30);
+		GameRun.Key(RejectKey);
+		Assert.True(GameRun.Until(() => At(1, 5) == block, 60), "the block stops beside the recycler");
+		Assert.True(GameRun.Until(() => slime.isAlive, 120), "the block turns into the slime");
+		Assert.Null(At(1, 5));
+		Assert.Equal(Character.eMoveState.Walking, slime.MoveState);
+		float x = slime.x;
+		GameRun.Frames(30);
+		Assert.True(slime.x < x, "the slime walks west, away from the recycler");
+	}
+
+	// the border of a screen is void of the level's ground skin: its outer cells merged into one actor whose mesh
+	// holds a quad a cell, the inner ring one void a cell; a block shot at a void glitch breaks on it
+	[Fact]
+	public void VoidBorderAndVoidGlitch()
+	{
+		TestLevels.Play("mat_void");	// 11 x 7 cells in a void border of 2
+		BtmBlockVoid merged = At(0, 0) as BtmBlockVoid;
+		Assert.Equal(eMaterial.VoidWater, merged.Material);
+		Assert.Same(merged, At(10, 7));
+		Assert.Same(merged, At(5, 14));
+		Assert.NotSame(merged, At(1, 1));
+		Assert.Equal(eMaterial.VoidWater, At(1, 1).Material);
+		Assert.Equal(eMaterial.VoidWater, At(5, 13).Material);
+		Assert.Equal(4 * (2 * 15 + 2 * 9), merged.meshFilter.sharedMesh.vertices.Length + (merged.meshFilterFront.gameObject.activeSelf ? merged.meshFilterFront.sharedMesh.vertices.Length : 0));
+		Assert.False(At(1, 1).CanBeSaved());
+		Assert.True(At(3, 9).CanBeSaved());
+
+		GameRun.Key(CollectKey);
+		Assert.True(GameRun.Until(() => At(3, 4) == null, 60), "the robot draws the glass in");
+		GameRun.Frames(30);
+		GameRun.Key(RejectKey);
+		Assert.True(GameRun.Until(() => MaterialAt(3, 8) == "Glass", 60), "the glass slides to the void glitch");
+		GameRun.Frames(10);
+		Assert.Equal("empty", MaterialAt(3, 8));
+		Assert.Equal("VoidGlitch", MaterialAt(3, 9));
+		Assert.Equal("Glass", MaterialAt(3, 11));	// beyond it
+	}
 }
 
 /// <summary>Test levels of tests/data, played as community levels.</summary>
@@ -72,5 +125,6 @@ public static class TestLevels
 		File.Copy(Path.Combine(DataFolder, _name + ".txt"), Path.Combine(BtmLevelFactory.CheckCommunityFolderCreated(), _name + ".txt"), true);
 		BtmMain.Instance.LoadLevel(_name, BtmLevel.LevelMode.Play, BtmLevel.LevelType.Community);
 		Assert.True(GameRun.Until(() => BtmMain.Instance.Level != null && BtmMain.Instance.LevelRootTR.gameObject.activeInHierarchy), "level played");
+		GameRun.Frames(40);	// the robot lands at its spawn
 	}
 }
