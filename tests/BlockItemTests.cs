@@ -70,4 +70,24 @@ public class BlockItemTests
 		Assert.Null(At(2, 9));
 		Assert.False(block.isAlive);
 	}
+
+	// each screen of the level gets its background from its spawner in the level file, centred on it
+	[Fact]
+	public void EachScreenSpawnsItsBackground()
+	{
+		TestLevels.Play("blk_screens");
+		BtmLevel level = BtmMain.Instance.Level;
+		for (int co = 0; co < 2; ++co)
+		{
+			BtmLevelScreen screen = level.GetScreenAt(0, co);
+			ScreenBackgroundSpawner spawner = screen.AttachedBackground;
+			Assert.Same(screen, spawner.AttachedScreen);
+			Assert.Same(spawner, screen.GetBackgroundSpawner());
+			float x, y;
+			screen.GetCenterPos(out x, out y);
+			Assert.NotNull(spawner.ScreenBackground);
+			Assert.Equal(new Vector3(x, y, 0f), spawner.ScreenBackground.transform.position with { z = 0f });
+			Assert.Equal(Color.white, screen.AmbiantColor);
+		}
+	}
 }
