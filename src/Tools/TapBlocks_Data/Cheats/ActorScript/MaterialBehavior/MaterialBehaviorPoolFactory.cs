@@ -72,6 +72,7 @@ public class MaterialBehaviorPoolFactory
 		case eMaterial.Iron:		// attracted by the magnets like the pipes
 		case eMaterial.Pipe:		return new PipeMaterialBehavior();
 		case eMaterial.VoidGlitch:	return new VoidGlitchMaterialBehavior();
+		case eMaterial.Cloud:		// a canon shot breaks the cloud and goes on (BtmBlockCanon._tryReject)
 		case eMaterial.VoidWater:	// blocks can be rejected in: the canon projectiles aren't retained
 		case eMaterial.VoidSlime:	return new VoidMaterialBehavior();
 		default:					return new GroundMaterialBehavior();
