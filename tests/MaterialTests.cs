@@ -102,6 +102,31 @@ public class MaterialTests
 		Assert.Equal("VoidGlitch", MaterialAt(3, 9));
 		Assert.Equal("Glass", MaterialAt(3, 11));	// beyond it
 	}
+
+	// a cloud doesn't hold a canon's shot: the robot shoots the cloud against the loaded canon (its glass drawn in
+	// from its east side); a click on the canon shoots the glass east, through the cloud, which breaks
+	[Fact]
+	public void CanonShotBreaksTheCloudInFront()
+	{
+		TestLevels.Play("mat_canon");
+		Assert.Null(At(1, 4));	// the glass is in the canon
+		GameRun.Key(KeyCode.LeftArrow);	// the robot turns west
+		GameRun.Frames(20);
+		GameRun.Key(CollectKey);
+		Assert.True(GameRun.Until(() => At(1, 7) == null, 60), "the robot draws the cloud in");
+		GameRun.Frames(30);
+		GameRun.Key(RejectKey);
+		Assert.True(GameRun.Until(() => MaterialAt(1, 4) == "Cloud", 90), "the cloud stops before the canon");
+		ActorBase cloud = At(1, 4);
+		GameRun.Frames(30);
+		Host.mousePosition = new Vector3(640f - 2 * 720f / 7f, 360f - 2 * 720f / 7f, 0f);
+		Host.SetMouseButton(0, true);
+		GameRun.Frames(1);
+		Host.SetMouseButton(0, false);
+		Assert.True(GameRun.Until(() => MaterialAt(1, 8) == "Glass", 90), "the glass shot east to the robot");
+		Assert.False(cloud.isAlive);
+		Assert.Equal("empty", MaterialAt(1, 4));
+	}
 }
 
 /// <summary>Test levels of tests/data, played as community levels.</summary>
