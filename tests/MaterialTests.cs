@@ -127,6 +127,19 @@ public class MaterialTests
 		Assert.False(cloud.isAlive);
 		Assert.Equal("empty", MaterialAt(1, 4));
 	}
+
+	// a fire slime block in the level file: its element is set as the level loads (its fire loop starts then)
+	[Fact]
+	public void FireSlimeBlockLoadsWithItsLevel()
+	{
+		TestLevels.Play("mat_slimefire");
+		BtmBlockSlime slime = (BtmBlockSlime)At(1, 5);
+		Assert.Equal(eElement.Fire, slime.SlimeElem);
+		Assert.Equal(eMaterial.SlimeFire, slime.Material);
+		Assert.Equal("Wood", MaterialAt(1, 6));
+		Assert.Equal("Sand", MaterialAt(2, 5));
+		Assert.Equal(1, BtmMain.Instance.MainPlayer.GlobalLiID);
+	}
 }
 
 /// <summary>Test levels of tests/data, played as community levels.</summary>

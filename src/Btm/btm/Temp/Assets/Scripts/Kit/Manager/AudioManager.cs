@@ -16,6 +16,8 @@ public class AudioManager : MonoBehaviour
 		public List<float> distanceFactors = new List<float>();
 		public float fade = 1.0f;
 		public bool stopping = false;
+		// the owner's distance is first taken at the next Update (a block may play as its level loads)
+		public bool distancePending = true;
 	}
 
 	public float m_musicVolume = 1.0f;
@@ -142,7 +144,9 @@ public class AudioManager : MonoBehaviour
 				_release(handler);
 				continue;
 			}
-			_updateVolumes(handler, handler.owner != null && handler.owner.IsAttenuationSourceDirty());
+			bool bDistance = handler.distancePending || (handler.owner != null && handler.owner.IsAttenuationSourceDirty());
+			handler.distancePending = false;
+			_updateVolumes(handler, bDistance);
 		}
 	}
 
@@ -156,7 +160,7 @@ public class AudioManager : MonoBehaviour
 		{
 			AudioNode node = _handler.playingNodes[n];
 			AudioSource source = _handler.sources[n];
-			if (_handler.owner != null && (node.type == AudioNode.AudioNodeType.Loop || _bOneshotDistance))
+			if (_handler.owner != null && !_handler.distancePending && (node.type == AudioNode.AudioNodeType.Loop || _bOneshotDistance))
 			{
 				_handler.distanceFactors[n] = node.Attenuation(_handler.owner.EvalutateDistance(node));
 			}
