@@ -30,6 +30,17 @@ public static class Menus
 		Host.Frame();
 	}
 
+	/// <summary>
+	/// GameRun.Start, and the menus' static state as a new process has it (a test that ends in the middle of a transition
+	/// leaves the menu input off).
+	/// </summary>
+	public static void Start(bool _keepSave = false)
+	{
+		MenuManager.allowInput = true;
+		MenuManager.popupCount = 0;
+		GameRun.Start(_keepSave);
+	}
+
 	/// <summary>A save file whose profile has (or has not) seen the intro.</summary>
 	public static void WriteProfile(bool _introViewed)
 	{
@@ -47,7 +58,7 @@ public static class Menus
 	/// <summary>Past the splash and the title, on the main screen (the profile as it is saved).</summary>
 	public static MainMenu ToMainScreen(bool _keepSave = false)
 	{
-		GameRun.Start(_keepSave);
+		Start(_keepSave);
 		GameRun.Frames(2);
 		GameRun.Key(KeyCode.Escape);
 		Assert.True(GameRun.Until(() => Manager.mainMenu && Manager.mainMenu.screenTitle.focused), "title shown");
@@ -108,7 +119,7 @@ public class MenuTests
 	[InlineData(true)]
 	public void StartShowsTheSplashThenTheTitle(bool _skip)
 	{
-		GameRun.Start();
+		Menus.Start();
 		GameRun.Frames(2);
 		if (_skip) GameRun.Key(KeyCode.Escape);
 		GameRun.Frames(60);
@@ -123,7 +134,7 @@ public class MenuTests
 	{
 		GameRun.Fresh();
 		Menus.WriteProfile(true);
-		GameRun.Start(true);
+		Menus.Start(true);
 		GameRun.Frames(2);
 		Assert.True(BtmGameProfile.current.introViewed);
 	}
@@ -208,7 +219,7 @@ public class MenuTests
 	{
 		GameRun.Fresh();
 		Menus.WriteProfile(true);
-		GameRun.Start(true);
+		Menus.Start(true);
 		if (_locked)
 		{
 			BtmLevelChapter chapter = MetaGame.table.Chapters[Menus.ChapterIndex("chapter1")];
@@ -277,7 +288,7 @@ public class MenuTests
 		string folder = BtmLevelFactory.CommunityLevelsPath;
 		Directory.CreateDirectory(folder);
 		foreach (string file in Directory.GetFiles(folder, "*.txt")) File.Delete(file);
-		File.Copy(Path.Combine(FindLevels(), "levels", "chapter1_1.txt"), Path.Combine(folder, "mine.txt"));
+		File.Copy(GameLevelFile("chapter1_1"), Path.Combine(folder, "mine.txt"));
 
 		MainMenu menu = Menus.ToMainScreen();
 		Menus.Click(((MenuScreenMain)menu.screenMain).buttonCommunity);
@@ -290,12 +301,15 @@ public class MenuTests
 		Assert.Equal(_button == "New level" ? "unnamed" : "mine", level.Name);
 		Assert.Equal(BtmLevel.LevelType.Community, level.Type);
 		Assert.Equal(_mode, level.Mode);
+		Assert.False(BtmMain.Instance.mainMenuScene.loaded);
+		Assert.False(Manager.mainMenu);
 	}
 
-	static string FindLevels()
+	/// <summary>A level file of the game package (res/Resources/levels).</summary>
+	public static string GameLevelFile(string _name)
 	{
-		for (DirectoryInfo dir = new DirectoryInfo(System.AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-			if (Directory.Exists(Path.Combine(dir.FullName, "res", "Resources"))) return Path.Combine(dir.FullName, "res", "Resources");
-		return null;
+		DirectoryInfo dir = new DirectoryInfo(System.AppContext.BaseDirectory);
+		while (!Directory.Exists(Path.Combine(dir.FullName, "res", "Resources"))) dir = dir.Parent;
+		return Path.Combine(dir.FullName, "res", "Resources", "levels", _name + ".txt");
 	}
 }

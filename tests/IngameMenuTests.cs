@@ -1,0 +1,133 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The ingame menu (J13): pause, resume, retry, main menu; the corner buttons of a level.</summary>
+public class IngameMenuTests
+{
+	static BtmMain Main { get { return BtmMain.Instance; } }
+	static IngameButtonManager Buttons { get { return Manager.ingameButtons; } }
+
+	static bool Paused()
+	{
+		return Main.paused && Manager.ingameMenu && Manager.input.paused;
+	}
+
+	static bool Playing()
+	{
+		return !Main.paused && !Manager.ingameMenu && !Manager.input.paused && !Main.ingameMenuScene.loaded;
+	}
+
+	static void Pause()
+	{
+		GameRun.Key(KeyCode.Escape);
+		Shown();
+	}
+
+	// paused, and the menu shown once its appear animation is over (it takes no resume before)
+	static void Shown()
+	{
+		Assert.True(GameRun.Until(Paused), "paused");
+		GameRun.Frames(60);
+	}
+
+	/// <summary>The robot moves one way until it stops (a keyframe for the undo).</summary>
+	static void MoveRobot()
+	{
+		Host.SetKey(KeyCode.RightArrow, true);
+		Host.Frame();
+		Host.SetKey(KeyCode.RightArrow, false);
+		Assert.True(GameRun.Until(() => Main.MainPlayer.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting), "robot moved");
+	}
+
+	static string Cell(ActorBase _actor)
+	{
+		return _actor.GlobalLiID + "," + _actor.GlobalCoID;
+	}
+
+	// Escape or the corner pause button pauses on the gallery's default tab; Escape, Resume or a click beside the panels resumes
+	[Theory]
+	[InlineData("Escape", "Escape")]
+	[InlineData("PauseButton", "Resume")]
+	[InlineData("Escape", "Beside")]
+	public void PauseAndResume(string _pause, string _resume)
+	{
+		Menus.ToLevel();
+		Assert.True(Playing());
+		if (_pause == "Escape") GameRun.Key(KeyCode.Escape);
+		else Menus.Click(Buttons.buttonPause.button);
+		Shown();
+		Assert.True(Manager.ingameMenu.screen.tabOptions.controller.focused);
+		Assert.False(Buttons.buttonPause.visible);
+
+		switch (_resume)
+		{
+			case "Escape": GameRun.Key(KeyCode.Escape); break;
+			case "Resume": Menus.Click(Manager.ingameMenu.buttonResume); break;
+			case "Beside": Menus.Click(Manager.ingameMenu.buttonResumeFullscreen2); break;
+		}
+		Assert.True(GameRun.Until(Playing), "playing again");
+		Assert.True(GameRun.Until(() => Buttons.buttonPause.visible));
+	}
+
+	[Fact]
+	public void RetryRestartsTheLevel()
+	{
+		BtmLevel level = Menus.ToLevel();
+		string start = Cell(Main.MainPlayer);
+		MoveRobot();
+		Assert.NotEqual(start, Cell(Main.MainPlayer));
+		Pause();
+		Menus.Click(Manager.ingameMenu.buttonRetry);
+		Assert.True(GameRun.Until(Playing), "playing again");
+		Assert.NotSame(level, Main.Level);
+		Assert.Equal(level.Name, Main.Level.Name);
+		Assert.True(GameRun.Until(() => Main.MainPlayer != null && Cell(Main.MainPlayer) == start), "robot at its start");
+	}
+
+	[Fact]
+	public void MainMenuButtonGoesBackToThePlayScreen()
+	{
+		Menus.ToLevel();
+		Pause();
+		Menus.Click(Manager.ingameMenu.buttonMainMenu);
+		Assert.True(GameRun.Until(() => Manager.mainMenu && Manager.mainMenu.screenPlay.focused), "play screen shown");
+		Assert.Null(Main.Level);
+		Assert.False(Main.paused);
+		Assert.False(Main.ingameMenuScene.loaded);
+		Assert.False(Buttons.buttonPause.gameObject.activeInHierarchy);
+	}
+
+	// the undo corner button (or U) shows once the robot has moved, and takes back to the last keyframe
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void UndoButtonUndoes(bool _key)
+	{
+		Menus.ToLevel();
+		Assert.False(Buttons.buttonUndo.visible);
+		MoveRobot();
+		Assert.True(GameRun.Until(() => Buttons.buttonUndo.button.button.enabled), "undo button usable");
+		if (_key) GameRun.Key(KeyCode.U);
+		else Menus.Click(Buttons.buttonUndo.button);
+		Assert.True(GameRun.Until(() => !BtmRewind.instance.hasKeyframe && !BtmRewind.instance.isUndoingUntilLastKeyframe), "undone");
+		Assert.True(GameRun.Until(() => !Buttons.buttonUndo.visible));
+	}
+
+	// a community level played from the Community screen: the edit corner button switches to the editor
+	[Fact]
+	public void EditButtonEditsACommunityLevel()
+	{
+		string folder = BtmLevelFactory.CommunityLevelsPath;
+		Directory.CreateDirectory(folder);
+		File.Copy(MenuTests.GameLevelFile("chapter1_1"), Path.Combine(folder, "mine.txt"), true);
+		MainMenu menu = Menus.ToMainScreen();
+		Menus.Click(((MenuScreenMain)menu.screenMain).buttonCommunity);
+		Assert.True(Menus.Focused(menu.screenCommunity));
+		Host.PressGuiButton("Play");
+		Assert.True(GameRun.Until(() => Buttons.buttonEdit.visible && Buttons.buttonEdit.button.button.enabled), "edit button shown");
+		Menus.Click(Buttons.buttonEdit.button);
+		Assert.True(Main.Level.IsInEditMode());
+		Assert.True(GameRun.Until(() => !Buttons.buttonEdit.gameObject.activeInHierarchy), "corner buttons hidden in edit mode");
+	}
+}
