@@ -5,6 +5,9 @@ using Xunit;
 /// <summary>The ingame menu (J13): pause, resume, retry, main menu; the corner buttons of a level.</summary>
 public class IngameMenuTests
 {
+	// the gamepad profile's collect key
+	const KeyCode c_collect = (KeyCode)'z';
+
 	static BtmMain Main { get { return BtmMain.Instance; } }
 	static IngameButtonManager Buttons { get { return Manager.ingameButtons; } }
 
@@ -129,5 +132,45 @@ public class IngameMenuTests
 		Menus.Click(Buttons.buttonEdit.button);
 		Assert.True(Main.Level.IsInEditMode());
 		Assert.True(GameRun.Until(() => !Buttons.buttonEdit.gameObject.activeInHierarchy), "corner buttons hidden in edit mode");
+	}
+
+	// a block type collected for the first time: its pop-up; its full page button opens the gallery on that block's page,
+	// its close button or its time hides it
+	[Theory]
+	[InlineData("FullPage")]
+	[InlineData("Close")]
+	[InlineData("Wait")]
+	public void FaceblockPopupOfANewBlock(string _action)
+	{
+		Menus.ToLevel();
+		FaceblockPopup popup = Main.transform.parent.Find("FaceblockPopup").GetComponent<FaceblockPopup>();
+		Assert.Equal(FaceblockState.Locked, BtmGameProfile.current.faceblocks[BtmBlockPalette.PaletteSlot.Glass]);
+		MoveRobot();
+		GameRun.Key(c_collect);	// the glass block ahead
+		Assert.True(GameRun.Until(() => popup.visible), "pop-up shown");
+		Assert.Equal(FaceblockState.Unlocked, BtmGameProfile.current.faceblocks[BtmBlockPalette.PaletteSlot.Glass]);
+
+		switch (_action)
+		{
+			case "FullPage": Menus.Click(popup.popupButtons.buttonShowFullPage); break;
+			case "Close": Menus.Click(popup.popupButtons.buttonClosePopup); break;
+			case "Wait": GameRun.Frames((int)(popup.popupDuration * 60) + 1); break;
+		}
+		Assert.False(popup.visible);
+		Assert.Equal(0, MenuManager.popupCount);
+		if (_action == "FullPage")
+		{
+			Shown();
+			Assert.Equal(FaceblockState.Viewed, BtmGameProfile.current.faceblocks[BtmBlockPalette.PaletteSlot.Glass]);
+			BaseMenuTab faceblocks = Manager.ingameMenu.screen.tabBlock.controller;
+			Assert.True(faceblocks.focused);
+			FaceblockPage page = System.Array.Find(faceblocks.pages, p => p.activeSelf).GetComponent<FaceblockPage>();
+			Assert.Equal(BtmBlockPalette.PaletteSlot.Glass, page.blockType);
+			Assert.True(page.iconPivots[0].gameObject.activeSelf, "unlocked faceblock shown");
+		}
+		else
+		{
+			Assert.True(Playing());
+		}
 	}
 }

@@ -276,6 +276,9 @@ public class MenuTests
 		GameRun.Key(c_keyQ);
 		GameRun.Key(c_keyQ);
 		Assert.True(gallery.tabBlock.controller.focused);
+		GameObject glass = gallery.tabBlock.controller.pages[0];
+		Assert.True(GameRun.Until(() => glass.activeSelf), "first faceblock shown");
+		Assert.False(glass.GetComponent<FaceblockPage>().iconPivots[0].gameObject.activeSelf, "a locked faceblock is hidden");
 	}
 
 	// the community screen: the levels of the CommunityLevels folder, each played or edited; a new level
