@@ -99,6 +99,10 @@ public class IngameMenuTests
 		Assert.False(Main.paused);
 		Assert.False(Main.ingameMenuScene.loaded);
 		Assert.False(Buttons.buttonPause.gameObject.activeInHierarchy);
+
+		// and the play screen plays again
+		Menus.Click(Menus.LevelButton(Menus.ChapterIndex("chapter1"), 1));
+		Assert.True(GameRun.Until(() => !Manager.mainMenu && Main.Level != null && Main.Level.Name == "chapter1_2"), "next level played");
 	}
 
 	// the undo corner button (or U) shows once the robot has moved, and takes back to the last keyframe

@@ -141,32 +141,39 @@ public class MenuTests
 
 	// J2: the main screen's buttons open their screen, whose back button returns; Return on the title opens the main screen
 	[Theory]
-	[InlineData(MainMenuScreen.Play)]
-	[InlineData(MainMenuScreen.Gallery)]
-	[InlineData(MainMenuScreen.Community)]
-	[InlineData(MainMenuScreen.Title)]
-	public void MainScreenButtonsOpenTheirScreen(MainMenuScreen _screen)
+	[InlineData("Play")]
+	[InlineData("Gallery")]
+	[InlineData("Community")]
+	[InlineData("Title")]
+	[InlineData("Options")]	// the gallery's options tab
+	public void MainScreenButtonsOpenTheirScreen(string _button)
 	{
 		MainMenu menu = Menus.ToMainScreen();
 		var main = (MenuScreenMain)menu.screenMain;
-		switch (_screen)
+		switch (_button)
 		{
-			case MainMenuScreen.Play:
+			case "Play":
 				Menus.Click(main.buttonPlay);
 				Assert.True(Menus.Focused(menu.screenPlay));
 				Menus.Click(menu.screenPlay.buttonBack);
 				break;
-			case MainMenuScreen.Gallery:
+			case "Gallery":
 				Menus.Click(main.buttonGallery);
 				Assert.True(Menus.Focused(menu.screenGallery));
 				Menus.Click(menu.screenGallery.buttonBack);
 				break;
-			case MainMenuScreen.Community:
+			case "Community":
 				Menus.Click(main.buttonCommunity);
 				Assert.True(Menus.Focused(menu.screenCommunity));
 				Menus.Click(((MenuScreenCommunity)menu.screenCommunity).buttonBack);
 				break;
-			case MainMenuScreen.Title:
+			case "Options":
+				Menus.Click(main.buttonOptions);
+				Assert.True(Menus.Focused(menu.screenGallery));
+				Assert.True(menu.screenGallery.tabOptions.controller.focused);
+				Menus.Click(menu.screenGallery.buttonBack);
+				break;
+			case "Title":
 				Menus.Click(main.buttonTitle);
 				Assert.True(Menus.Focused(menu.screenTitle));
 				GameRun.Key(KeyCode.Return);
