@@ -48,16 +48,18 @@ public class IngameMenuTests
 		return _actor.GlobalLiID + "," + _actor.GlobalCoID;
 	}
 
-	// Escape or the corner pause button pauses on the gallery's default tab; Escape, Resume or a click beside the panels resumes
+	// Escape, the gamepad's Start or the corner pause button pauses on the gallery's default tab; Escape, Resume or a click beside the panels resumes
 	[Theory]
 	[InlineData("Escape", "Escape")]
 	[InlineData("PauseButton", "Resume")]
 	[InlineData("Escape", "Beside")]
+	[InlineData("Start", "Start")]
 	public void PauseAndResume(string _pause, string _resume)
 	{
 		Menus.ToLevel();
 		Assert.True(Playing());
 		if (_pause == "Escape") GameRun.Key(KeyCode.Escape);
+		else if (_pause == "Start") GameRun.Key(MenuTests.c_start);
 		else Menus.Click(Buttons.buttonPause.button);
 		Shown();
 		Assert.True(Manager.ingameMenu.screen.tabOptions.controller.focused);
@@ -66,11 +68,13 @@ public class IngameMenuTests
 		switch (_resume)
 		{
 			case "Escape": GameRun.Key(KeyCode.Escape); break;
+			case "Start": GameRun.Key(MenuTests.c_start); break;
 			case "Resume": Menus.Click(Manager.ingameMenu.buttonResume); break;
 			case "Beside": Menus.Click(Manager.ingameMenu.buttonResumeFullscreen2); break;
 		}
 		Assert.True(GameRun.Until(Playing), "playing again");
-		Assert.True(GameRun.Until(() => Buttons.buttonPause.visible));
+		// the pause button is for the mouse: the gamepad's Start leaves it hidden
+		Assert.Equal(_resume != "Start", GameRun.Until(() => Buttons.buttonPause.visible, 60));
 	}
 
 	[Fact]

@@ -115,15 +115,15 @@ public class MenuTests
 {
 	// J1: the splash, then the title of the main menu; Escape skips the splash; a new profile when there is no save
 	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void StartShowsTheSplashThenTheTitle(bool _skip)
+	[InlineData(KeyCode.None)]
+	[InlineData(KeyCode.Escape)]
+	public void StartShowsTheSplashThenTheTitle(KeyCode _skip)
 	{
 		Menus.Start();
 		GameRun.Frames(2);
-		if (_skip) GameRun.Key(KeyCode.Escape);
+		if (_skip != KeyCode.None) GameRun.Key(_skip);
 		GameRun.Frames(60);
-		Assert.Equal(_skip, Manager.mainMenu && Manager.mainMenu.gameObject.activeInHierarchy);
+		Assert.Equal(_skip != KeyCode.None, Manager.mainMenu && Manager.mainMenu.gameObject.activeInHierarchy);
 		Assert.True(GameRun.Until(() => Manager.mainMenu && Manager.mainMenu.screenTitle.focused, 300), "title shown");
 		Assert.False(BtmGameProfile.current.introViewed);
 		Assert.Equal(ChapterState.Unlocked, BtmGameProfile.current.getChapter("chapter1").state);
@@ -252,6 +252,9 @@ public class MenuTests
 			Assert.False(BtmMain.Instance.mainMenuScene.loaded);
 		}
 	}
+
+	// the gamepad's Start button
+	public const KeyCode c_start = KeyCode.JoystickButton7;
 
 	// the gamepad profile's shoulder buttons (Q and E, as the profile maps them; the stand-in's KeyCode has no names for them)
 	const KeyCode c_keyQ = (KeyCode)113, c_keyE = (KeyCode)101;
