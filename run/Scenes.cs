@@ -121,7 +121,12 @@ public static class Scenes
 		MenuTabMaya maya = Add<MenuTabMaya>(tabs[1].select.transform.parent.gameObject);
 		maya.pages = new GameObject[table.m_defaultChapters.mayaUnlocks.Length];
 		for (int p = 0; p < maya.pages.Length; ++p)
-			maya.pages[p] = Add<MenuPageGallery>(Obj("page" + p, maya.transform)).gameObject;
+		{
+			MenuPageGallery page = Add<MenuPageGallery>(Obj("page" + p, maya.transform));
+			page.lockedObjects = new[] { Obj("locked", page.transform) };	// the picture's lock, or the picture
+			page.unlockedObjects = new[] { Obj("picture", page.transform) };
+			maya.pages[p] = page.gameObject;
+		}
 		tabs[1].controller = maya;
 
 		// the robots: a page per robot chapter (a game chapter of more than one level)

@@ -41,13 +41,13 @@ public static class Menus
 		GameRun.Start(_keepSave);
 	}
 
-	/// <summary>A save file whose profile has (or has not) seen the intro.</summary>
-	public static void WriteProfile(bool _introViewed)
+	/// <summary>A save file whose profile has (or has not) seen the intro, and holds the chapters given (JSON).</summary>
+	public static void WriteProfile(bool _introViewed, string _chapters = "")
 	{
 		Directory.CreateDirectory(GameRun.SaveFolder);
 		File.WriteAllText(Path.Combine(GameRun.SaveFolder, BtmGameSave.fileName),
 			"{\"profile\": {\"introViewed\": " + (_introViewed ? "true" : "false") + ", \"lastChapter\": \"\", \"lastLevel\": \"\", "
-			+ "\"chapters\": [], \"faceblocks\": {}, \"musicTracks\": []}, \"achievements\": []}");
+			+ "\"chapters\": [" + _chapters + "], \"faceblocks\": {}, \"musicTracks\": []}, \"achievements\": []}");
 	}
 
 	public static bool Focused(MenuScreen _screen)
@@ -289,6 +289,32 @@ public class MenuTests
 		GameObject glass = gallery.tabBlock.controller.pages[0];
 		Assert.True(GameRun.Until(() => glass.activeSelf), "first faceblock shown");
 		Assert.False(glass.GetComponent<FaceblockPage>().iconPivots[0].gameObject.activeSelf, "a locked faceblock is hidden");
+	}
+
+	// the gallery's pictures and robots as the profile has them: the first picture of Maya unlocked by 3 memory blocks,
+	// the robot page counting the chapter's memory blocks
+	[Fact]
+	public void GalleryPicturesAndRobotsFollowTheProfile()
+	{
+		GameRun.Fresh();
+		Menus.WriteProfile(true, "{\"id\": \"chapter1\", \"state\": \"Unlocked\", \"bigMamaBeaten\": false, \"levels\": ["
+			+ "{\"name\": \"chapter1_1\", \"finished\": true, \"memoryBlocks\": [true, true, true], \"memoryBar\": true, \"bonusKey\": false}]}");
+		MainMenu menu = Menus.ToMainScreen(true);
+		MenuScreenGallery gallery = menu.screenGallery;
+		Menus.Click(((MenuScreenMain)menu.screenMain).buttonGallery);
+		Assert.True(Menus.Focused(gallery));
+
+		Menus.Click(gallery.buttonMaya);
+		GameObject[] pictures = gallery.tabMaya.controller.pages;
+		Assert.True(GameRun.Until(() => pictures[0].activeSelf), "first picture shown");
+		Assert.True(pictures[0].GetComponent<MenuPageGallery>().unlockedObjects[0].activeSelf, "3 memory blocks: first picture unlocked");
+		Menus.Click(gallery.buttonNextPage);
+		Assert.True(pictures[1].GetComponent<MenuPageGallery>().lockedObjects[0].activeSelf, "second picture locked");
+
+		Menus.Click(gallery.buttonRobot);
+		GameObject robot = gallery.tabRobot.controller.pages[0];
+		Assert.True(GameRun.Until(() => robot.activeSelf), "robot page shown");
+		Assert.Equal("3 / 15", robot.GetComponent<MenuPageRobot>().memoryBlockCountLabel.text);
 	}
 
 	// the community screen: the levels of the CommunityLevels folder, each played or edited; a new level
