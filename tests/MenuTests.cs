@@ -317,11 +317,13 @@ public class MenuTests
 		Assert.Equal("3 / 15", robot.GetComponent<MenuPageRobot>().memoryBlockCountLabel.text);
 	}
 
-	// the community screen: the levels of the CommunityLevels folder, each played or edited; a new level
+	// the community screen: the levels of the CommunityLevels folder, each played or edited; a new level; the debug page's
+	// list of the game's levels
 	[Theory]
 	[InlineData("Play", BtmLevel.LevelMode.Play)]
 	[InlineData("Edit", BtmLevel.LevelMode.Edit)]
 	[InlineData("New level", BtmLevel.LevelMode.Edit)]
+	[InlineData("All Levels (DEBUG)", BtmLevel.LevelMode.Play)]
 	public void CommunityScreenPlaysEditsAndCreatesLevels(string _button, BtmLevel.LevelMode _mode)
 	{
 		string folder = BtmLevelFactory.CommunityLevelsPath;
@@ -333,12 +335,18 @@ public class MenuTests
 		Menus.Click(((MenuScreenMain)menu.screenMain).buttonCommunity);
 		Assert.True(Menus.Focused(menu.screenCommunity));
 		Host.PressGuiButton(_button);
-		GameRun.Frames(5);
+		GameRun.Frames(2);
+		bool debugPage = _button.StartsWith("All Levels");
+		if (debugPage)
+		{
+			Host.PressGuiButton("Play");
+			GameRun.Frames(2);
+		}
 
 		BtmLevel level = BtmMain.Instance.Level;
 		Assert.NotNull(level);
-		Assert.Equal(_button == "New level" ? "unnamed" : "mine", level.Name);
-		Assert.Equal(BtmLevel.LevelType.Community, level.Type);
+		Assert.Equal(debugPage ? "chapter1_1" : _button == "New level" ? "unnamed" : "mine", level.Name);
+		Assert.Equal(debugPage ? BtmLevel.LevelType.GamePackage : BtmLevel.LevelType.Community, level.Type);
 		Assert.Equal(_mode, level.Mode);
 		Assert.False(BtmMain.Instance.mainMenuScene.loaded);
 		Assert.False(Manager.mainMenu);
