@@ -188,12 +188,7 @@ public class MenuTests
 		MainMenu menu = Menus.ToMainScreen();
 		Menus.Click(((MenuScreenMain)menu.screenMain).buttonQuit);
 		Assert.True(Host.quitRequested);
-		Assert.True(File.Exists(GameGameSavePath()));
-	}
-
-	static string GameGameSavePath()
-	{
-		return GameSaveUtility.getFilePath(BtmGameSave.fileName);
+		Assert.True(File.Exists(GameSaveUtility.getFilePath(BtmGameSave.fileName)));
 	}
 
 	// the gamepad cursor: the arrows move it onto a button, the interact key (Return) clicks
@@ -229,7 +224,8 @@ public class MenuTests
 		Menus.Start(true);
 		if (_locked)
 		{
-			BtmLevelChapter chapter = MetaGame.table.Chapters[Menus.ChapterIndex("chapter1")];
+			// chapter 1 wants a memory block (the game's chapter table, as loaded for this run)
+			BtmLevelChapter chapter = System.Array.Find(Resources.Load<BtmGameplayTable>("tables/GameplayTable").m_defaultChapters.Chapters, c => c.id == "chapter1");
 			chapter.unlockCondition = ChapterUnlockCondition.MemoryBlockCount;
 			chapter.unlockItemCount = 1;
 		}
@@ -240,6 +236,7 @@ public class MenuTests
 		Assert.True(Menus.Focused(Manager.mainMenu.screenMain));
 		Menus.PlayLevel("chapter1", 1);
 		GameRun.Frames(300);
+		Assert.Equal(_locked ? ChapterState.Locked : ChapterState.Unlocked, BtmGameProfile.current.getChapter("chapter1").state);
 		if (_locked)
 		{
 			Assert.Null(BtmMain.Instance.Level);
