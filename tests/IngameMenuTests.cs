@@ -63,6 +63,7 @@ public class IngameMenuTests
 		else Menus.Click(Buttons.buttonPause.button);
 		Shown();
 		Assert.True(Manager.ingameMenu.screen.tabOptions.controller.focused);
+		Assert.EndsWith("First steps", Manager.ingameMenu.levelTitle.text);	// the level's friendly name in the chapter table
 		Assert.False(Buttons.buttonPause.visible);
 
 		switch (_resume)
