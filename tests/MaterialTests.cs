@@ -140,6 +140,24 @@ public class MaterialTests
 		Assert.Equal("Sand", MaterialAt(2, 5));
 		Assert.Equal(1, BtmMain.Instance.MainPlayer.GlobalLiID);
 	}
+
+	// a burning wood and a lit TNT can't be drawn in: the robot's collect takes nothing (lasers from above light
+	// them; the robot faces east, the wood first in its way, then the TNT, which blows half a second after the wood)
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void LitBlocksCantBeCollected(bool _bTNT)
+	{
+		TestLevels.Play("mat_ignited");
+		if (_bTNT)
+		{
+			Assert.True(GameRun.Until(() => At(1, 3) == null, 100), "the wood burns out");
+			Assert.Equal("TNT", MaterialAt(1, 6));
+		}
+		GameRun.Key(CollectKey);
+		GameRun.Frames(60);
+		Assert.Equal(0, BtmMain.Instance.MainPlayer.Inventory.InventoryActorsNum);
+	}
 }
 
 /// <summary>Test levels of tests/data, played as community levels.</summary>
