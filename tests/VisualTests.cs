@@ -39,6 +39,24 @@ public class VisualTests
 		return go;
 	}
 
+	// the robot's shadow on the ground under it: at rest (its body bone at the origin) it has the size and the
+	// opacity that the distance curves give for its height, once faded in
+	[Fact]
+	public void RobotShadowFadesInUnderIt()
+	{
+		TestLevels.Play("mat_recycle");
+		DecalShadow shadow = BtmMain.Instance.MainPlayer.VisualBase.GetComponentInChildren<DecalShadow>();
+		Assert.NotNull(shadow.owner);
+		Assert.Equal(1f, shadow.leftPart.scale.x, 3);
+		Assert.Equal(1f, shadow.leftPart.color.a, 3);
+		shadow.visible = false;
+		shadow.visible = true;
+		Host.Frame();
+		Assert.True(shadow.leftPart.color.a < 0.1f, "faded out when shown again");
+		GameRun.Frames(30);
+		Assert.Equal(1f, shadow.leftPart.color.a, 3);
+	}
+
 	// each developer test script on its own object in the started game: its keys do what it sets out to do, and
 	// no behaviour fails or logs an error meanwhile
 	[Theory]
