@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -7,12 +8,15 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Starts the game in this process as the start (run/) does: a fresh stand-in engine, the game's static lists
-/// emptied (a new process starts with them empty), an empty save folder; then feeds input and runs frames.
+/// Starts the game in this process as the start (run/) does: a fresh stand-in engine, the game's static fields as a
+/// new process has them, an empty save folder; then feeds input and runs frames.
 /// </summary>
 public static class GameRun
 {
-	public static readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "tetrobot-tests");
+	public static readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "tetrobot-tests-" + Environment.ProcessId);
+
+	// the game's static fields as this process first had them
+	static List<KeyValuePair<FieldInfo, object>> s_statics;
 
 	public static void Start(bool _keepSave = false)
 	{
@@ -24,12 +28,39 @@ public static class GameRun
 	public static void Fresh(bool _keepSave = false)
 	{
 		Host.Reset();
+		RestoreStatics();
 		Empty(typeof(LoadableScene), "loadedScenes");
 		Empty(typeof(Manager), "menuStack");
 		Empty(typeof(Steamworks), "m_clients");
 		if (!_keepSave && Directory.Exists(SaveFolder))
 		{
 			Directory.Delete(SaveFolder, true);
+		}
+	}
+
+	static void RestoreStatics()
+	{
+		if (s_statics == null)
+		{
+			s_statics = new List<KeyValuePair<FieldInfo, object>>();
+			foreach (Type type in typeof(BtmMain).Assembly.GetTypes())
+			{
+				if (type.ContainsGenericParameters)
+				{
+					continue;
+				}
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!field.IsLiteral && !field.IsInitOnly)
+					{
+						s_statics.Add(new KeyValuePair<FieldInfo, object>(field, field.GetValue(null)));
+					}
+				}
+			}
+		}
+		foreach (KeyValuePair<FieldInfo, object> pair in s_statics)
+		{
+			pair.Key.SetValue(null, pair.Value);
 		}
 	}
 

@@ -30,17 +30,6 @@ public static class Menus
 		Host.Frame();
 	}
 
-	/// <summary>
-	/// GameRun.Start, and the menus' static state as a new process has it (a test that ends in the middle of a transition
-	/// leaves the menu input off).
-	/// </summary>
-	public static void Start(bool _keepSave = false)
-	{
-		MenuManager.allowInput = true;
-		MenuManager.popupCount = 0;
-		GameRun.Start(_keepSave);
-	}
-
 	/// <summary>A save file whose profile has (or has not) seen the intro, and holds the chapters given (JSON).</summary>
 	public static void WriteProfile(bool _introViewed, string _chapters = "")
 	{
@@ -58,7 +47,7 @@ public static class Menus
 	/// <summary>Past the splash and the title, on the main screen (the profile as it is saved).</summary>
 	public static MainMenu ToMainScreen(bool _keepSave = false)
 	{
-		Start(_keepSave);
+		GameRun.Start(_keepSave);
 		GameRun.Frames(2);
 		GameRun.Key(KeyCode.Escape);
 		Assert.True(GameRun.Until(() => Manager.mainMenu && Manager.mainMenu.screenTitle.focused), "title shown");
@@ -119,7 +108,7 @@ public class MenuTests
 	[InlineData(KeyCode.Escape)]
 	public void StartShowsTheSplashThenTheTitle(KeyCode _skip)
 	{
-		Menus.Start();
+		GameRun.Start();
 		GameRun.Frames(2);
 		if (_skip != KeyCode.None) GameRun.Key(_skip);
 		GameRun.Frames(60);
@@ -134,7 +123,7 @@ public class MenuTests
 	{
 		GameRun.Fresh();
 		Menus.WriteProfile(true);
-		Menus.Start(true);
+		GameRun.Start(true);
 		GameRun.Frames(2);
 		Assert.True(BtmGameProfile.current.introViewed);
 	}
@@ -221,7 +210,7 @@ public class MenuTests
 	{
 		GameRun.Fresh();
 		Menus.WriteProfile(true);
-		Menus.Start(true);
+		GameRun.Start(true);
 		if (_locked)
 		{
 			// chapter 1 wants a memory block (the game's chapter table, as loaded for this run)
