@@ -542,17 +542,23 @@ public class BtmBlockBase : ActorBase, IArchivable
     }
 
     // what is in the cell and is not of the block's group: a block, the robot, a slime
+    // (the invisible blocks of the player layer, spawn, trigger, exit portal, are passed over)
     protected ActorBase _getObstacle(int _li, int _co)
     {
         ActorBase actor = m_level.GetActorAt(m_layer, _li, _co);
         if (actor != null && actor != this && !_isGroupMember(actor))
             return actor;
 
-        actor = m_level.GetActorAt(BtmLayer.eBtmLayerType.BLT_Player, _li, _co);
+        actor = m_level.GetActorAt(BtmLayer.eBtmLayerType.BLT_Player, _li, _co, _isCharacter);
         if (actor != null && actor != this)
             return actor;
 
         return null;
+    }
+
+    protected static bool _isCharacter(ActorBase _actor)
+    {
+        return _actor is Character;
     }
 
     public bool IsMovingThroughCell(int _li, int _co)
