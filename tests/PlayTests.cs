@@ -208,11 +208,11 @@ public class PlayTests
 	}
 
 	[Theory]
-	[InlineData(0, true)]	// glass against glass
-	[InlineData(1, false)]	// glass against iron
+	[InlineData(2, true)]	// wood against wood
+	[InlineData(1, false)]	// wood against iron
 	public void AShotBlockSticksToABlockOfItsMaterial(int _targetId, bool _sticks)
 	{
-		PlayCommunityLevel("play_stick", _text => _text.Replace("{\"id\": 0, \"li\": 1, \"co\": 9", "{\"id\": " + _targetId + ", \"li\": 1, \"co\": 9"));
+		PlayCommunityLevel("play_stick", _text => _text.Replace("{\"id\": 2, \"li\": 1, \"co\": 9", "{\"id\": " + _targetId + ", \"li\": 1, \"co\": 9"));
 		Press(Collect);
 		Press(Reject);
 		Assert.True(GameRun.Until(() => Block(1, 8) != null && Block(1, 8).Standing), "the block shot against the target");
@@ -253,23 +253,24 @@ public class PlayTests
 
 	// ---- J11: finish a level ----
 
-	static void FinishFirstChapterLevel()
+	/// <summary>Plays chapter1_1 to its end screen; gives the save file as it is when the end screen shows.</summary>
+	static string FinishFirstChapterLevel()
 	{
 		PlayFirstChapterLevel();
 		Press(Collect);		// the glass between the robot and the exit
 		Assert.True(Hold(KeyCode.RightArrow, () => Manager.levelEnd != null), "the level end screen shows");
+		string save = GameSaveUtility.readFile(BtmGameSave.fileName);
 		Assert.True(GameRun.Until(() => Main.levelEndSequencePlaying), "the results shown");
 		Assert.True(GameRun.Until(() => !Main.levelEndSequencePlaying && Manager.levelEnd.buttonNext.enabled, 1200), "the buttons on");
+		return save;
 	}
 
 	[Fact]
 	public void ReachingTheExitShowsTheLevelEndScreenAndSavesTheProgress()
 	{
-		FinishFirstChapterLevel();
+		string profile = FinishFirstChapterLevel();
 		Assert.Equal(BtmLevel.LevelState.Finished, Main.Level.State);
 		Assert.Equal("1-1\nFirst steps", Manager.levelEnd.levelTitle.text);
-
-		string profile = File.ReadAllText(Directory.GetFiles(GameRun.SaveFolder, "*", SearchOption.AllDirectories)[0]);
 		Assert.Contains("{\"name\":\"chapter1_1\",\"finished\":true", profile);
 	}
 
