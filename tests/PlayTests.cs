@@ -222,6 +222,26 @@ public class PlayTests
 		Assert.Equal(_sticks, shot.Group != null && shot.Group == target.Group);
 	}
 
+	[Fact]
+	public void AClickDrawsTheBlockClickedInLineAndOtherwiseWalksTheRobotToTheCell()
+	{
+		PlayCommunityLevel("play_small");
+		BtmBlockBase glass = Block(1, 5);
+		Click(CellX(5), 154);
+		Assert.True(GameRun.Until(() => RobotWaiting() && Robot.Inventory.InventoryActorsNum == 1), "the glass clicked is drawn in");
+		Assert.Same(glass, Robot.Inventory.SelectedActor());
+		Assert.Equal("1,1", Cell(Robot));
+
+		Click(CellX(4), 154);
+		Assert.True(GameRun.Until(() => Robot.GlobalCoID == 4 && RobotWaiting()), "the robot walks to the cell clicked");
+	}
+
+	// the screen point (pixels) of the centre of a column of an 11 x 7 screen (102.5 pixels a cell)
+	static float CellX(int _co)
+	{
+		return 128f + _co * 102.5f;
+	}
+
 	// ---- the issue "the robot, its inventory and the players": a small level played from its spawn to its exit ----
 
 	[Fact]
