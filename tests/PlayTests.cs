@@ -192,6 +192,26 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void ABlockDraggedFromTheDockOverTheLevelIsShotThatWay()
+	{
+		PlayCommunityLevel("play_small");
+		BtmBlockBase glass = Block(1, 5);
+		Press(Collect);
+		Assert.Equal(1, Dock.NumSlotInUse);
+
+		// the first of the 3 slots of the dock, at the bottom of the screen (a slot: a tenth of its height)
+		Host.mousePosition = new Vector3(640f - 72f, 36f, 0f);
+		Host.SetMouseButton(0, true);
+		GameRun.Frames(5);
+		Host.mousePosition = new Vector3(CellX(4), 154f, 0f);
+		GameRun.Frames(5);		// dragged over the level, right of the robot
+		Host.SetMouseButton(0, false);
+		Assert.True(GameRun.Until(() => glass.Level != null && glass.Standing && Block(1, 9) == glass), "the block is shot to the right");
+		Assert.Equal(0, Robot.Inventory.InventoryActorsNum);
+		Assert.Equal("1,1", Cell(Robot));
+	}
+
+	[Fact]
 	public void AFullInventoryCollectsNothingAndAnEmptyOneRejectsNothing()
 	{
 		PlayCommunityLevel("play_stick");	// an inventory of one slot

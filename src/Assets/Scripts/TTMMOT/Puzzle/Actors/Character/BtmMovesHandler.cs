@@ -885,6 +885,9 @@ public class BtmMovesHandler
         float x, y;
         BtmGridUtil.SnapToGrid(li, co, out x, out y);
 
+        // on its start cell first: the level root is the one of the screen of that cell (not of the dock nor of the drag)
+        _actor.x = x;
+        _actor.y = y;
         _actor.Level = m_level;
         _actor.LayerID = BtmLayer.eBtmLayerType.BLT_Physics;
         _actor.AttachToLevelRoot();
