@@ -183,12 +183,15 @@ public class PlayTests
 		Assert.Same(glass, Robot.Inventory.SelectedActor());
 		Assert.Equal(1, Dock.NumSlotInUse);
 		Assert.True(Under(glass.transform, Dock.transform.parent), "the block shows in the HUD inventory bar");
+		InventoryBar bar = Dock.transform.parent.GetComponent<InventoryBar>();
+		Assert.True(GameRun.Until(() => bar.Visible), "the inventory bar shows");
 
 		Press(Reject);
 		Assert.Equal(0, Robot.Inventory.InventoryActorsNum);
 		Assert.Equal(0, Dock.NumSlotInUse);
 		// slid until the wall, over the exit portal
 		Assert.True(GameRun.Until(() => glass.Standing && Block(1, 9) == glass), "the block stops against the wall");
+		Assert.True(GameRun.Until(() => !bar.gameObject.activeSelf), "the empty inventory bar hides");
 	}
 
 	[Fact]
