@@ -29,11 +29,13 @@ public class PlayTests
 	}
 
 	/// <summary>
-	/// To the main menu of a new game. A new process starts with the robot's inventory and BtmMain's events empty:
-	/// they are emptied here as GameRun empties the other static lists.
+	/// To the main menu of a new game. A new process starts with the robot's inventory and BtmMain's events empty
+	/// and the menu input allowed: so they are here, as GameRun empties the other static lists.
 	/// </summary>
 	static void ToMainMenu()
 	{
+		MenuManager.allowInput = true;
+		MenuManager.popupCount = 0;
 		foreach (string name in new[] { "m_inventory", "m_alimentaryStack", "m_alimentaryStackHUD" })
 		{
 			typeof(Psychobot).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
