@@ -157,6 +157,26 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void ALevelOfTheCommunityFolderIsPlayedFromTheCommunityScreen()
+	{
+		if (Directory.Exists(BtmLevelFactory.CommunityLevelsPath)) Directory.Delete(BtmLevelFactory.CommunityLevelsPath, true);
+		Directory.CreateDirectory(BtmLevelFactory.CommunityLevelsPath);
+		File.Copy(DataFile("play_small"), BtmLevelFactory.GetLevelPath("mine", BtmLevel.LevelType.Community));
+		ToMainMenu();
+		Click(640, 400);	// the title
+		GameRun.Frames(60);
+		Click(640, 300);	// Community
+		GameRun.Frames(60);
+		Host.PressGuiButton("Play");
+		Assert.True(GameRun.Until(RobotAppearing), "the level is played");
+		Assert.Equal("mine", Main.Level.Name);
+		Assert.Equal(BtmLevel.LevelType.Community, Main.Level.Type);
+		Assert.Null(Manager.mainMenu);
+		Assert.True(GameRun.Until(RobotWaiting));
+		Assert.Equal("1,1", Cell(Robot));
+	}
+
+	[Fact]
 	public void WalkingIntoTheNextScreenChangesTheScreenAndTheCameraFollows()
 	{
 		PlayCommunityLevel("play_screens");

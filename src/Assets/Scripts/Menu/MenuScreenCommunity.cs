@@ -56,6 +56,7 @@ public class MenuScreenCommunity : MenuScreen
         )
     {
         BtmMain.Instance.LoadLevel(level, BtmLevel.LevelMode.Play, _type, false);
+        BtmMain.Instance.unloadMainMenu();
     }
 
     private void onEditLevel(
