@@ -190,6 +190,24 @@ public class PlayTests
 		Assert.True(GameRun.Until(() => Mathf.Abs(camera.transform.position.x - x0 - 11f) < 0.01f), "the camera moved one screen right");
 	}
 
+	[Fact]
+	public void EverySpawnOfALevelGetsARobotAndTheFirstOneIsPlayed()
+	{
+		// a second spawn at 1,3
+		PlayCommunityLevel("play_small", _text => _text.Replace("{\"id\": 39, \"li\": 1, \"co\": 1, \"actor\": {}},",
+			"{\"id\": 39, \"li\": 1, \"co\": 1, \"actor\": {}}, {\"id\": 39, \"li\": 1, \"co\": 3, \"actor\": {}},"));
+		Psychobot second = Main.PlayerManager.GetPlayer(1);
+		Assert.NotSame(Robot, second);
+		Assert.True(second.Visible);
+		Assert.Equal("1,3", Cell(second));
+		Assert.Equal("1,1", Cell(Robot));
+
+		Press(KeyCode.RightArrow);
+		Press(KeyCode.RightArrow);			// the second robot is in the way
+		Assert.Equal("1,2", Cell(Robot));
+		Assert.Equal("1,3", Cell(second));
+	}
+
 	// ---- J4: collect and reject blocks ----
 
 	[Fact]
