@@ -308,7 +308,9 @@ public class BtmMovesHandler
             m_owner.SnoreFeedback.StartSnore();
         }
 
-        if (m_owner != m_level.Main.PlayerManager.CurrentPlayer || Manager.input.paused || !m_level.InputFocusAllowed(m_owner))
+        // no input while the level is still loading (the spawn has not placed the robot yet)
+        if (m_level.State != BtmLevel.LevelState.Active
+            || m_owner != m_level.Main.PlayerManager.CurrentPlayer || Manager.input.paused || !m_level.InputFocusAllowed(m_owner))
         {
             return;
         }
