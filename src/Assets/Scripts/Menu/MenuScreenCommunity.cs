@@ -65,11 +65,13 @@ public class MenuScreenCommunity : MenuScreen
         )
     {
         BtmMain.Instance.LoadLevel(level, BtmLevel.LevelMode.Edit, _type, false);
+        BtmMain.Instance.unloadMainMenu();
     }
 
     private void onNewLevel()
     {
         BtmMain.Instance.CreateNewLevel(BtmLevel.LevelType.Community, newLevelName);
+        BtmMain.Instance.unloadMainMenu();
     }
 
     private void drawLevelPages()
