@@ -308,7 +308,9 @@ public class BtmMovesHandler
             m_owner.SnoreFeedback.StartSnore();
         }
 
-        if (m_owner != m_level.Main.PlayerManager.CurrentPlayer || Manager.input.paused || !m_level.InputFocusAllowed(m_owner))
+        // no input while the level is still loading (the spawn has not placed the robot yet)
+        if (m_level.State != BtmLevel.LevelState.Active
+            || m_owner != m_level.Main.PlayerManager.CurrentPlayer || Manager.input.paused || !m_level.InputFocusAllowed(m_owner))
         {
             return;
         }
@@ -885,6 +887,9 @@ public class BtmMovesHandler
         float x, y;
         BtmGridUtil.SnapToGrid(li, co, out x, out y);
 
+        // on its start cell first: the level root is the one of the screen of that cell (not of the dock nor of the drag)
+        _actor.x = x;
+        _actor.y = y;
         _actor.Level = m_level;
         _actor.LayerID = BtmLayer.eBtmLayerType.BLT_Physics;
         _actor.AttachToLevelRoot();
