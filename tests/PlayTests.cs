@@ -28,32 +28,13 @@ public class PlayTests
 		return Path.Combine(dir, "tests", "data", _name + ".txt");
 	}
 
-	/// <summary>
-	/// To the main menu of a new game. A new process starts with the robot's inventory and BtmMain's events empty
-	/// and the menu input allowed: so they are here, as GameRun empties the other static lists.
-	/// </summary>
-	static void ToMainMenu()
-	{
-		MenuManager.allowInput = true;
-		MenuManager.popupCount = 0;
-		foreach (string name in new[] { "m_inventory", "m_alimentaryStack", "m_alimentaryStackHUD" })
-		{
-			typeof(Psychobot).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		}
-		foreach (FieldInfo field in typeof(BtmMain).GetFields(BindingFlags.Static | BindingFlags.Public))
-		{
-			if (typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
-		}
-		GameRun.ToMainMenu();
-	}
-
 	/// <summary>Puts a test level in the community levels folder and plays it as the Community screen's Play does.</summary>
 	static void PlayCommunityLevel(string _name, Func<string, string> _edit = null)
 	{
 		string text = File.ReadAllText(DataFile(_name));
 		Directory.CreateDirectory(BtmLevelFactory.CommunityLevelsPath);
 		File.WriteAllText(BtmLevelFactory.GetLevelPath(_name, BtmLevel.LevelType.Community), _edit != null ? _edit(text) : text);
-		ToMainMenu();
+		GameRun.ToMainMenu();
 		Main.LoadLevel(_name, BtmLevel.LevelMode.Play, BtmLevel.LevelType.Community);
 		Assert.True(GameRun.Until(RobotAppearing), "the robot appears at its spawn");
 		Assert.True(GameRun.Until(RobotWaiting), "the robot came out of its portal");
@@ -62,7 +43,7 @@ public class PlayTests
 	/// <summary>The first level of chapter 1, from the Play screen of a new profile (the intro cinematic plays first).</summary>
 	static void PlayFirstChapterLevel()
 	{
-		ToMainMenu();
+		GameRun.ToMainMenu();
 		Click(640, 400);	// the title
 		GameRun.Frames(60);
 		Click(640, 460);	// Play
@@ -162,7 +143,7 @@ public class PlayTests
 		if (Directory.Exists(BtmLevelFactory.CommunityLevelsPath)) Directory.Delete(BtmLevelFactory.CommunityLevelsPath, true);
 		Directory.CreateDirectory(BtmLevelFactory.CommunityLevelsPath);
 		File.Copy(DataFile("play_small"), BtmLevelFactory.GetLevelPath("mine", BtmLevel.LevelType.Community));
-		ToMainMenu();
+		GameRun.ToMainMenu();
 		Click(640, 400);	// the title
 		GameRun.Frames(60);
 		Click(640, 300);	// Community
