@@ -77,8 +77,11 @@ public class BtmAlimentaryStack
 
     public bool AddItem(ActorBase _actor)
     {
+        // in the editor the inventory is the block selector: memory blocks and the key take a slot as any block
+        bool bCollectable = !BtmMain.Instance.Level.IsInEditMode();
+
         BtmBlockMemory memoryBlock = _actor as BtmBlockMemory;
-        if (memoryBlock != null)
+        if (memoryBlock != null && bCollectable)
         {
             m_memoryBlocks[(int)memoryBlock.MemoryType] = memoryBlock;
             m_hud.AddActor(_actor, true);
@@ -87,7 +90,7 @@ public class BtmAlimentaryStack
         }
 
         BtmBlockKey keyBlock = _actor as BtmBlockKey;
-        if (keyBlock != null)
+        if (keyBlock != null && bCollectable)
         {
             m_keyBlock = keyBlock;
             m_hud.AddActor(_actor, true);

@@ -1,0 +1,87 @@
+using System.IO;
+using Boomlagoon.Json;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+public class EditorTests
+{
+	readonly ITestOutputHelper m_out;
+	public EditorTests(ITestOutputHelper _out) { m_out = _out; }
+
+	static BtmLevel Level { get { return BtmMain.Instance.Level; } }
+
+	// the screen point of a cell's centre
+	static Vector3 Cell(int _li, int _co)
+	{
+		return BtmMain.Instance.MainCamera.m_MainCamera.WorldToScreenPoint(new Vector3(_co + 0.5f, _li + 0.5f, 0f));
+	}
+
+	static ActorBase At(BtmLayer.eBtmLayerType _layer, int _li, int _co)
+	{
+		return Level.GetActorAt(_layer, _li, _co);
+	}
+
+	// turns the mouse wheel until the editor's inventory selects the block _slot
+	static void SelectBlock(BtmBlockPalette.PaletteSlot _slot)
+	{
+		Assert.True(GameRun.Until(() =>
+		{
+			Host.SetAxis("Mouse ScrollWheel", Level.editor.EditingInventory.SelectedActor().ID == (int)_slot ? 0f : 0.1f);
+			return Level.editor.EditingInventory.SelectedActor().ID == (int)_slot;
+		}, 200), "selected " + _slot);
+		Host.SetAxis("Mouse ScrollWheel", 0f);
+		Host.Frame();
+	}
+
+	// a new community level from the community screen: blocks placed and removed by layer, saved from the
+	// editor's save menu (its L button and IMGUI Save button), played (F5) and edited again
+	[Fact]
+	public void NewLevelIsBuiltSavedAndPlayed()
+	{
+		TestLevels.Put(null, null);
+		TestLevels.OpenFromCommunityScreen("New level");
+		Assert.True(Level.IsInEditMode());
+		int block = Level.editor.EditingInventory.SelectedActor().ID;
+		Assert.Equal(BtmLayer.eBtmLayerType.BLT_Physics, Level.editor.EditingLayer);
+
+		TestLevels.Click(Cell(5, 5));
+		TestLevels.Click(Cell(5, 6));
+		TestLevels.Click(Cell(5, 6), 1);		// right click removes
+		Assert.Equal(block, At(BtmLayer.eBtmLayerType.BLT_Physics, 5, 5).ID);
+		Assert.Null(At(BtmLayer.eBtmLayerType.BLT_Physics, 5, 6));
+
+		SelectBlock(BtmBlockPalette.PaletteSlot.PlayerSpawn);
+		Assert.Equal(BtmLayer.eBtmLayerType.BLT_Player, Level.editor.EditingLayer);
+		TestLevels.Click(Cell(6, 5));
+		Assert.Equal((int)BtmBlockPalette.PaletteSlot.PlayerSpawn, At(BtmLayer.eBtmLayerType.BLT_Player, 6, 5).ID);
+		Assert.Null(At(BtmLayer.eBtmLayerType.BLT_Physics, 6, 5));
+
+		BtmMenuSaveLoad menu = BtmMain.Instance.MenuManager.GetMenuOfType<BtmMenuSaveLoad>();
+		TestLevels.Click(new Vector3(1037, 36, 0));	// the editor's L button (81% of the width, 5% of the height)
+		Assert.True(menu.Visible);
+		Host.PressGuiButton("Save");
+		GameRun.Frames(5);
+		Assert.False(menu.Visible);
+		string saved = JsonObject.Parse(File.ReadAllText(TestLevels.PathOf("unnamed"))).ToString();
+		Assert.Contains("{\"id\":0,\"items\":[{\"id\":" + block + ",\"li\":5,\"co\":5,\"actor\":{}}]}", saved);
+		Assert.Contains("{\"id\":1,\"items\":[{\"id\":39,\"li\":6,\"co\":5,\"actor\":{}}]}", saved);
+		Assert.Equal(block, At(BtmLayer.eBtmLayerType.BLT_Physics, 5, 5).ID);	// the reloaded level
+		Assert.True(Level.IsInEditMode());
+
+		// test play: F5 saves the level and plays it from the first empty cell; F5 again edits it
+		File.Delete(TestLevels.PathOf("unnamed"));
+		GameRun.Key(KeyCode.F5);
+		GameRun.Frames(10);
+		Assert.Equal(BtmLevel.LevelMode.Test, Level.Mode);
+		Assert.False(Level.IsInEditMode());
+		Assert.True(File.Exists(TestLevels.PathOf("unnamed")));
+		Assert.True(Level.Player.Visible);
+		Assert.Equal(new[] { 3, 3 }, new[] { Level.Player.GlobalLiID, Level.Player.GlobalCoID });
+		GameRun.Key(KeyCode.F5);
+		GameRun.Frames(10);
+		Assert.True(Level.IsInEditMode());
+		Assert.False(Level.Player.Visible);
+		Assert.Equal((int)BtmBlockPalette.PaletteSlot.PlayerSpawn, At(BtmLayer.eBtmLayerType.BLT_Player, 6, 5).ID);
+	}
+}
