@@ -85,3 +85,55 @@ public class EditorTests
 		Assert.Equal((int)BtmBlockPalette.PaletteSlot.PlayerSpawn, At(BtmLayer.eBtmLayerType.BLT_Player, 6, 5).ID);
 	}
 }
+
+public class EditorScreenTests
+{
+	static BtmLevel Level { get { return BtmMain.Instance.Level; } }
+
+	// presses an arrow key (with Ctrl held: on to the next screen that exists in that direction); false if the frame hangs
+	static bool Arrow(KeyCode _key, bool _ctrl)
+	{
+		System.Threading.Tasks.Task press = System.Threading.Tasks.Task.Run(() =>
+		{
+			Host.SetKey(KeyCode.LeftControl, _ctrl);
+			GameRun.Key(_key);
+			Host.SetKey(KeyCode.LeftControl, false);
+		});
+		return press.Wait(System.TimeSpan.FromSeconds(20));
+	}
+
+	static int[] ScreenID { get { return new[] { Level.CurrentScreen.ID.x, Level.CurrentScreen.ID.y }; } }
+
+	// the editor's arrows move over the level's 100 x 100 screens, making the missing ones; with Ctrl they jump to
+	// the next screen that exists on that line, or make the next one when there is none
+	[Fact]
+	public void ArrowsMoveOverTheScreensUpToTheGridsEdge()
+	{
+		TestLevels.Put(null, null);
+		TestLevels.OpenFromCommunityScreen("New level");
+		System.IO.StringWriter errors = new System.IO.StringWriter();
+		System.IO.TextWriter stderr = System.Console.Error;
+		System.Console.SetError(errors);
+		try
+		{
+			Assert.True(Arrow(KeyCode.RightArrow, false));
+			Assert.True(Arrow(KeyCode.RightArrow, false));
+			Assert.Equal(new[] { 2, 0 }, ScreenID);
+			Assert.True(Level.CurrentScreen.EditorEmpty);
+			Assert.True(Arrow(KeyCode.LeftArrow, false));
+			Assert.True(Arrow(KeyCode.LeftArrow, false));
+			Assert.True(Arrow(KeyCode.RightArrow, true));	// on to the next screen of the line
+			Assert.Equal(new[] { 1, 0 }, ScreenID);
+			Assert.True(Arrow(KeyCode.UpArrow, true), "Ctrl+Up with no screen above ends");
+			Assert.Equal(new[] { 1, 1 }, ScreenID);
+			for (int i = 0; i < 100; ++i)
+				Assert.True(Arrow(KeyCode.RightArrow, false));
+			Assert.Equal(new[] { 99, 1 }, ScreenID);
+		}
+		finally
+		{
+			System.Console.SetError(stderr);
+		}
+		Assert.Equal("", errors.ToString());
+	}
+}

@@ -885,9 +885,9 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
     private BtmLevelScreen _getNextNotNulScreen(BtmCellID _fromId, int _dirx, int _diry)
     //=========================================================================
     {
-        for (int i = _fromId.y; i < 100 && i >= 0; i += _diry)
+        for (int i = _fromId.y; i < 100 && i >= 0; i += (_diry != 0 ? _diry : 100))
         {
-            for (int j = _fromId.x; j < 100 && j >= 0; j += _dirx)
+            for (int j = _fromId.x; j < 100 && j >= 0; j += (_dirx != 0 ? _dirx : 100))
             {
                 BtmLevelScreen s = m_screenGrid.GetElemAt(i, j);
                 if (s != null)
@@ -943,8 +943,8 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
             }
         }
 
-        id.x = Mathf.Clamp(id.x, 0, 100);
-        id.y = Mathf.Clamp(id.y, 0, 100);
+        id.x = Mathf.Clamp(id.x, 0, 99);
+        id.y = Mathf.Clamp(id.y, 0, 99);
 
         BtmLevelScreen nextScreen = m_screenGrid.GetElemAt(id.y, id.x);
 
