@@ -22,12 +22,12 @@ public class EditorTests
 		return Level.GetActorAt(_layer, _li, _co);
 	}
 
-	// turns the mouse wheel until the editor's inventory selects the block _slot
-	static void SelectBlock(BtmBlockPalette.PaletteSlot _slot)
+	// turns the mouse wheel (forward, or back: _wheel < 0) until the editor's inventory selects the block _slot
+	static void SelectBlock(BtmBlockPalette.PaletteSlot _slot, float _wheel = 0.1f)
 	{
 		Assert.True(GameRun.Until(() =>
 		{
-			Host.SetAxis("Mouse ScrollWheel", Level.editor.EditingInventory.SelectedActor().ID == (int)_slot ? 0f : 0.1f);
+			Host.SetAxis("Mouse ScrollWheel", Level.editor.EditingInventory.SelectedActor().ID == (int)_slot ? 0f : _wheel);
 			return Level.editor.EditingInventory.SelectedActor().ID == (int)_slot;
 		}, 200), "selected " + _slot);
 		Host.SetAxis("Mouse ScrollWheel", 0f);
@@ -84,6 +84,55 @@ public class EditorTests
 		Assert.False(Level.Player.Visible);
 		Assert.Equal((int)BtmBlockPalette.PaletteSlot.PlayerSpawn, At(BtmLayer.eBtmLayerType.BLT_Player, 6, 5).ID);
 	}
+
+	// the editor's L button opens the save menu; from there the load menu lists the community levels and opens one
+	[Fact]
+	public void LoadMenuOpensACommunityLevel()
+	{
+		TestLevels.Put("two-screens", "t-level");
+		TestLevels.OpenFromCommunityScreen("New level");
+		BtmMenuSaveLoad menu = BtmMain.Instance.MenuManager.GetMenuOfType<BtmMenuSaveLoad>();
+		TestLevels.Click(new Vector3(1037, 36, 0));	// L
+		Host.PressGuiButton("Switch to load menu");
+		GameRun.Frames(1);
+		Host.PressGuiButton("Community");
+		GameRun.Frames(1);
+		Host.PressGuiButton("t-level");
+		GameRun.Frames(10);
+		Assert.False(menu.Visible);
+		Assert.Equal("t-level", Level.Name);
+		Assert.Equal(BtmLevel.LevelType.Community, Level.Type);
+		Assert.True(Level.IsInEditMode());
+		Assert.Equal((int)BtmBlockPalette.PaletteSlot.Wood, At(BtmLayer.eBtmLayerType.BLT_Physics, 1, 14).ID);
+	}
+
+	// in tweak mode (the Twk button) a click on a block opens the tweak menu, whose toggles set the block's
+	// properties; the level saves them
+	[Fact]
+	public void TweakMenuSetsABlocksPropertyThatIsSaved()
+	{
+		TestLevels.Put(null, null);
+		TestLevels.OpenFromCommunityScreen("New level");
+		SelectBlock(BtmBlockPalette.PaletteSlot.Glass, -0.1f);
+		TestLevels.Click(Cell(5, 5));
+		BtmMenuTweak tweak = BtmMain.Instance.MenuManager.GetMenuOfType<BtmMenuTweak>();
+		TestLevels.Click(new Vector3(1126, 36, 0));	// Twk (88% of the width): the click tweaks what is under it too
+		Host.PressGuiButton("Done");
+		GameRun.Frames(1);
+		TestLevels.Click(Cell(5, 5));
+		Assert.True(tweak.Visible);
+		Host.PressGuiButton("StickN");
+		GameRun.Frames(1);
+		Host.PressGuiButton("Done");
+		GameRun.Frames(1);
+		Assert.False(tweak.Visible);
+		Assert.True(((BtmBlockBase)At(BtmLayer.eBtmLayerType.BLT_Physics, 5, 5)).StickN);
+
+		TestLevels.Click(new Vector3(1037, 36, 0));	// L
+		Host.PressGuiButton("Save");
+		GameRun.Frames(5);
+		Assert.Contains("\"li\":5,\"co\":5,\"actor\":{\"StickN\":true}", JsonObject.Parse(File.ReadAllText(TestLevels.PathOf("unnamed"))).ToString());
+	}
 }
 
 public class EditorScreenTests
@@ -105,7 +154,7 @@ public class EditorScreenTests
 	static int[] ScreenID { get { return new[] { Level.CurrentScreen.ID.x, Level.CurrentScreen.ID.y }; } }
 
 	// the editor's arrows move over the level's 100 x 100 screens, making the missing ones; with Ctrl they jump to
-	// the next screen that exists on that line, or make the next one when there is none
+	// the next screen that exists on that line, or make the next one when there is none; the minimap follows
 	[Fact]
 	public void ArrowsMoveOverTheScreensUpToTheGridsEdge()
 	{
@@ -116,6 +165,8 @@ public class EditorScreenTests
 		System.Console.SetError(errors);
 		try
 		{
+			GameRun.Key(KeyCode.RightControl);		// the minimap, shown while moving
+			Assert.True(BtmMain.Instance.MainCamera.m_editorMinimap.visible);
 			Assert.True(Arrow(KeyCode.RightArrow, false));
 			Assert.True(Arrow(KeyCode.RightArrow, false));
 			Assert.Equal(new[] { 2, 0 }, ScreenID);

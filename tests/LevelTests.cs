@@ -40,6 +40,17 @@ public class LevelTests
 		BtmLevelFactory.SaveLevel(level);
 		Assert.Equal(json.ToString(), JsonObject.Parse(File.ReadAllText(TestLevels.PathOf("t-level"))).ToString());
 	}
+
+	// the first save of a community level when the community folder is missing (removed while editing) makes it
+	[Fact]
+	public void CommunityLevelSavesWhenItsFolderIsMissing()
+	{
+		TestLevels.Put("two-screens", "t-level");
+		TestLevels.OpenFromCommunityScreen("Edit");
+		TestLevels.Put(null, null);
+		BtmLevelFactory.SaveLevel(BtmMain.Instance.Level);
+		Assert.True(File.Exists(TestLevels.PathOf("t-level")));
+	}
 }
 
 /// <summary>The test levels under tests/data, put in the community levels folder, where the game reads them.</summary>

@@ -53,6 +53,7 @@ public class BtmLevelFactory  {
 			}
 		}
 		else {
+			CheckCommunityFolderCreated();
 			_save(_level, _level.Type);
 		}
 	}
