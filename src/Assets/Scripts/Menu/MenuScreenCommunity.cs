@@ -56,6 +56,7 @@ public class MenuScreenCommunity : MenuScreen
         )
     {
         BtmMain.Instance.LoadLevel(level, BtmLevel.LevelMode.Play, _type, false);
+        BtmMain.Instance.unloadMainMenu();
     }
 
     private void onEditLevel(
@@ -64,11 +65,13 @@ public class MenuScreenCommunity : MenuScreen
         )
     {
         BtmMain.Instance.LoadLevel(level, BtmLevel.LevelMode.Edit, _type, false);
+        BtmMain.Instance.unloadMainMenu();
     }
 
     private void onNewLevel()
     {
         BtmMain.Instance.CreateNewLevel(BtmLevel.LevelType.Community, newLevelName);
+        BtmMain.Instance.unloadMainMenu();
     }
 
     private void drawLevelPages()

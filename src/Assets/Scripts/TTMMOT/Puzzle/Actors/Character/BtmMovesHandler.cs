@@ -470,6 +470,11 @@ public class BtmMovesHandler
 
         if (m_state != MovesHandlerState.eMHS_Moving && m_state != MovesHandlerState.eMHS_Impulse)
         {
+            // the undo comes back to the cell the robot leaves (a push marks its own key frame)
+            if (m_chain != MoveChain.Impulse)
+            {
+                BtmRewind.instance.MarkLastFrameAsKeyFrame();
+            }
             m_owner.OnTweenMoveStart();
         }
         return true;
@@ -603,7 +608,6 @@ public class BtmMovesHandler
     {
         _stopChain();
         _goToState(MovesHandlerState.eMHS_Waiting);
-        BtmRewind.instance.MarkLastFrameAsKeyFrame();
 
         // the robot stops: the actors around it (a canon facing it) may take it
         m_owner.PropagateCustomMessage(BtmLayer.eBtmLayerType.BLT_Physics);
@@ -791,6 +795,8 @@ public class BtmMovesHandler
         m_owner.SetAttractionSource(_block.x, _block.y);
         if (_block.DirectAttrack(m_owner))
         {
+            // the undo comes back to before the block flew
+            BtmRewind.instance.MarkLastFrameAsKeyFrame();
             m_collectTarget = _block;
             _goToState(MovesHandlerState.eMHS_Collecting);
         }
@@ -840,7 +846,6 @@ public class BtmMovesHandler
         if (m_state == MovesHandlerState.eMHS_Collecting)
         {
             _goToState(MovesHandlerState.eMHS_Waiting);
-            BtmRewind.instance.MarkLastFrameAsKeyFrame();
         }
     }
     #endregion
