@@ -2,13 +2,9 @@ using System.IO;
 using Boomlagoon.Json;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class EditorTests
 {
-	readonly ITestOutputHelper m_out;
-	public EditorTests(ITestOutputHelper _out) { m_out = _out; }
-
 	static BtmLevel Level { get { return BtmMain.Instance.Level; } }
 
 	// the screen point of a cell's centre
@@ -66,8 +62,10 @@ public class EditorTests
 		string saved = JsonObject.Parse(File.ReadAllText(TestLevels.PathOf("unnamed"))).ToString();
 		Assert.Contains("{\"id\":0,\"items\":[{\"id\":" + block + ",\"li\":5,\"co\":5,\"actor\":{}}]}", saved);
 		Assert.Contains("{\"id\":1,\"items\":[{\"id\":39,\"li\":6,\"co\":5,\"actor\":{}}]}", saved);
-		Assert.Equal(block, At(BtmLayer.eBtmLayerType.BLT_Physics, 5, 5).ID);	// the reloaded level
+		Assert.Equal(block, At(BtmLayer.eBtmLayerType.BLT_Physics, 5, 5).ID);	// the reloaded level, edited on
 		Assert.True(Level.IsInEditMode());
+		TestLevels.Click(Cell(5, 7));
+		Assert.Equal(block, At(BtmLayer.eBtmLayerType.BLT_Physics, 5, 7).ID);
 
 		// test play: F5 saves the level and plays it from the first empty cell; F5 again edits it
 		File.Delete(TestLevels.PathOf("unnamed"));
