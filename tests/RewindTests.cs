@@ -46,20 +46,35 @@ public class RewindTests
 		Assert.Equal(new[] { 1, 3 }, RobotCell);
 	}
 
-	// the undo button (top right) puts back a block the robot drew in: in the level at its cell, out of the inventory
+	// the undo button (top right) takes back a shot (the block back in the inventory) then the collect (the block
+	// back at its cell)
 	[Fact]
-	public void UndoButtonPutsBackACollectedBlock()
+	public void UndoButtonTakesBackAShotAndACollect()
 	{
 		Play();
-		Press((KeyCode)122);	// Z: collect
+		Press((KeyCode)122);	// Z: collect the glass block in front
 		GameRun.Frames(60);
-		Assert.Null(BtmMain.Instance.Level.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, 1, 8));
+		Assert.Null(Glass(1, 8));
 		Assert.Equal(1, Robot.Inventory.InventoryActorsNum);
+		Press((KeyCode)120);	// X: shoot it back
+		GameRun.Frames(60);
+		Assert.Equal(0, Robot.Inventory.InventoryActorsNum);
+		Assert.NotNull(Glass(1, 10));	// it flies to the end of the line
 
 		TestLevels.Click(new Vector3(1150, 670, 0));
 		GameRun.Frames(40);
-		Assert.Equal((int)BtmBlockPalette.PaletteSlot.Glass, BtmMain.Instance.Level.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, 1, 8).ID);
+		Assert.Equal(1, Robot.Inventory.InventoryActorsNum);
+		Assert.Null(Glass(1, 10));
+		TestLevels.Click(new Vector3(1150, 670, 0));
+		GameRun.Frames(40);
 		Assert.Equal(0, Robot.Inventory.InventoryActorsNum);
+		Assert.NotNull(Glass(1, 8));
 		Assert.Equal(new[] { 1, 2 }, RobotCell);
+	}
+
+	static ActorBase Glass(int _li, int _co)
+	{
+		ActorBase actor = BtmMain.Instance.Level.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, _li, _co);
+		return actor != null && actor.ID == (int)BtmBlockPalette.PaletteSlot.Glass ? actor : null;
 	}
 }
