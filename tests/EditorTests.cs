@@ -131,6 +131,42 @@ public class EditorTests
 		GameRun.Frames(5);
 		Assert.Contains("\"li\":5,\"co\":5,\"actor\":{\"StickN\":true}", JsonObject.Parse(File.ReadAllText(TestLevels.PathOf("unnamed"))).ToString());
 	}
+
+	// F6 leaves the editor for a play of the level: the robot comes out of the level's spawn
+	[Fact]
+	public void F6PlaysTheLevelFromItsSpawn()
+	{
+		TestLevels.Put("floor", "t-floor");
+		TestLevels.OpenFromCommunityScreen("Edit");
+		GameRun.Key(KeyCode.F6);
+		GameRun.Frames(30);
+		Assert.Equal(BtmLevel.LevelMode.Play, Level.Mode);
+		Assert.False(Level.IsInEditMode());
+		Assert.True(Level.Player.Visible);
+		Assert.Equal(new[] { 1, 2 }, new[] { Level.Player.GlobalLiID, Level.Player.GlobalCoID });
+	}
+
+	// Shift+C copies the current screen, Shift+V pastes it in another one: the same blocks at the same places
+	[Fact]
+	public void CopiedScreenIsPastedInAnother()
+	{
+		TestLevels.Put("floor", "t-floor");
+		TestLevels.OpenFromCommunityScreen("Edit");
+		Host.SetKey(KeyCode.LeftShift, true);
+		GameRun.Key(KeyCode.C);
+		Host.SetKey(KeyCode.LeftShift, false);
+		GameRun.Key(KeyCode.RightArrow);
+		Host.SetKey(KeyCode.LeftShift, true);
+		GameRun.Key(KeyCode.V);
+		Host.SetKey(KeyCode.LeftShift, false);
+		GameRun.Frames(2);
+		Assert.Equal(1, Level.CurrentScreen.ID.x);
+		Assert.False(Level.CurrentScreen.EditorEmpty);
+		for (int co = 0; co < 11; ++co)
+			Assert.Equal((int)BtmBlockPalette.PaletteSlot.Obsidian, At(BtmLayer.eBtmLayerType.BLT_Physics, 0, 11 + co).ID);
+		Assert.Equal((int)BtmBlockPalette.PaletteSlot.Glass, At(BtmLayer.eBtmLayerType.BLT_Physics, 1, 19).ID);
+		Assert.Null(At(BtmLayer.eBtmLayerType.BLT_Player, 1, 13));	// the player spawn is not copied
+	}
 }
 
 public class EditorScreenTests
