@@ -167,6 +167,36 @@ public class EditorTests
 		Assert.Equal((int)BtmBlockPalette.PaletteSlot.Glass, At(BtmLayer.eBtmLayerType.BLT_Physics, 1, 19).ID);
 		Assert.Null(At(BtmLayer.eBtmLayerType.BLT_Player, 1, 13));	// the player spawn is not copied
 	}
+
+	// the Add/Del button (12% of the width) swaps the mouse buttons: the left one removes, the right one places
+	[Fact]
+	public void DeleteModeSwapsTheMouseButtons()
+	{
+		TestLevels.Put(null, null);
+		TestLevels.OpenFromCommunityScreen("New level");
+		int block = Level.editor.EditingInventory.SelectedActor().ID;
+		TestLevels.Click(new Vector3(154, 36, 0));
+		TestLevels.Click(Cell(5, 5), 1);
+		Assert.Equal(block, At(BtmLayer.eBtmLayerType.BLT_Physics, 5, 5).ID);
+		TestLevels.Click(Cell(5, 5));
+		Assert.Null(At(BtmLayer.eBtmLayerType.BLT_Physics, 5, 5));
+	}
+
+	// a middle click picks a block of the level: the next ones placed are the same block with the same properties
+	[Fact]
+	public void MiddleClickPicksABlockWithItsProperties()
+	{
+		TestLevels.Put("two-screens", "t-level");
+		TestLevels.OpenFromCommunityScreen("Edit");
+		GameRun.Key(KeyCode.LeftArrow);		// on to the first screen (the level opens on the last one edited)
+		GameRun.Frames(10);
+		TestLevels.Click(Cell(1, 6), 2);	// the glass block that sticks east
+		Assert.Equal((int)BtmBlockPalette.PaletteSlot.Glass, Level.editor.EditingInventory.SelectedActor().ID);
+		TestLevels.Click(Cell(3, 4));
+		BtmBlockBase copy = (BtmBlockBase)At(BtmLayer.eBtmLayerType.BLT_Physics, 3, 4);
+		Assert.Equal((int)BtmBlockPalette.PaletteSlot.Glass, copy.ID);
+		Assert.True(copy.StickE);
+	}
 }
 
 public class EditorScreenTests
