@@ -197,6 +197,27 @@ public class EditorTests
 		Assert.Equal((int)BtmBlockPalette.PaletteSlot.Glass, copy.ID);
 		Assert.True(copy.StickE);
 	}
+
+	// a screen added left of the first one shifts the level one screen right: its blocks, and their saved cells
+	[Fact]
+	public void ScreenAddedLeftOfTheFirstShiftsTheLevel()
+	{
+		TestLevels.Put("floor", "t-floor");
+		TestLevels.OpenFromCommunityScreen("Edit");
+		GameRun.Key(KeyCode.LeftArrow);
+		GameRun.Frames(10);
+		Assert.Equal(0, Level.CurrentScreen.ID.x);
+		Assert.Equal((int)BtmBlockPalette.PaletteSlot.Glass, At(BtmLayer.eBtmLayerType.BLT_Physics, 1, 19).ID);
+		Assert.Equal((int)BtmBlockPalette.PaletteSlot.PlayerSpawn, At(BtmLayer.eBtmLayerType.BLT_Player, 1, 13).ID);
+		int block = Level.editor.EditingInventory.SelectedActor().ID;
+		TestLevels.Click(Cell(2, 4));
+
+		BtmLevelFactory.SaveLevel(Level);
+		string saved = JsonObject.Parse(File.ReadAllText(TestLevels.PathOf("t-floor"))).ToString();
+		Assert.Contains("{\"li\":0,\"co\":0,\"layers\":[{\"id\":0,\"items\":[{\"id\":" + block + ",\"li\":2,\"co\":4,", saved);
+		Assert.Contains("{\"id\":0,\"li\":1,\"co\":19,\"actor\":{}}", saved);
+		Assert.Contains("{\"id\":39,\"li\":1,\"co\":13,\"actor\":{}}", saved);
+	}
 }
 
 public class EditorScreenTests
