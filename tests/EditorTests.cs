@@ -132,18 +132,24 @@ public class EditorTests
 		Assert.Contains("\"li\":5,\"co\":5,\"actor\":{\"StickN\":true}", JsonObject.Parse(File.ReadAllText(TestLevels.PathOf("unnamed"))).ToString());
 	}
 
-	// F6 leaves the editor for a play of the level: the robot comes out of the level's spawn
+	// F6 leaves the editor for a play of the level: the robot comes out of the level's spawn; the edit corner
+	// button (top left) goes back to the editor
 	[Fact]
 	public void F6PlaysTheLevelFromItsSpawn()
 	{
 		TestLevels.Put("floor", "t-floor");
 		TestLevels.OpenFromCommunityScreen("Edit");
 		GameRun.Key(KeyCode.F6);
-		GameRun.Frames(30);
+		GameRun.Frames(60);
 		Assert.Equal(BtmLevel.LevelMode.Play, Level.Mode);
 		Assert.False(Level.IsInEditMode());
 		Assert.True(Level.Player.Visible);
 		Assert.Equal(new[] { 1, 2 }, new[] { Level.Player.GlobalLiID, Level.Player.GlobalCoID });
+
+		TestLevels.Click(new Vector3(50, 670, 0));
+		GameRun.Frames(10);
+		Assert.True(Level.IsInEditMode());
+		Assert.False(Level.Player.Visible);
 	}
 
 	// Shift+C copies the current screen, Shift+V pastes it in another one: the same blocks at the same places
