@@ -224,6 +224,21 @@ public class EditorTests
 		Assert.Contains("{\"id\":0,\"li\":1,\"co\":19,\"actor\":{}}", saved);
 		Assert.Contains("{\"id\":39,\"li\":1,\"co\":13,\"actor\":{}}", saved);
 	}
+
+	// the save menu's skin buttons set the level's ground skin, save the level and open it again: the void border
+	// round its screens takes the skin
+	[Fact]
+	public void SkinButtonSavesTheLevelWithItsGroundSkin()
+	{
+		TestLevels.Put(null, null);
+		TestLevels.OpenFromCommunityScreen("New level");
+		TestLevels.Click(new Vector3(1037, 36, 0));	// L
+		Host.PressGuiButton("Slime Skin");
+		GameRun.Frames(5);
+		Assert.Contains("\"groundSkin\":45,", JsonObject.Parse(File.ReadAllText(TestLevels.PathOf("unnamed"))).ToString());
+		Assert.Equal(BtmBlockPalette.PaletteSlot.VoidSlime, Level.GroundSkin);
+		Assert.Same(BtmFactory.GetActorModel((int)BtmBlockPalette.PaletteSlot.VoidSlime), At(BtmLayer.eBtmLayerType.BLT_Physics, 2, 5).Prefab);
+	}
 }
 
 public class EditorScreenTests
