@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Switches, electricity, doors and timers (J5): small levels from tests/data, loaded as community levels and played.
+/// </summary>
+public class SwitchTests
+{
+	[Fact]
+	public void RobotNextToAProximitySwitchOpensTheDoorWithItsID()
+	{
+		BtmLevel level = Levels.Play("switch_proximity_door");
+		BtmBlockDoorBase door = Levels.Block<BtmBlockDoorBase>(1, 8);
+		Assert.False(door.Activated);
+		Levels.Walk(KeyCode.RightArrow, 3);
+		Assert.True(Levels.Block<BtmBlockProximitySwitch>(1, 4).IsSwitchActive());
+		Assert.True(GameRun.Until(() => door.Activated, 120));
+		Assert.True(GameRun.Until(() => Levels.Block<BtmBlockDoorItem>(3, 8) != null, 120), "the door grows north");
+		Levels.Walk(KeyCode.LeftArrow, 2);
+		Assert.True(GameRun.Until(() => Levels.Block<ActorBase>(2, 8) == null, 120), "the door closes when the robot leaves");
+	}
+}
+
+/// <summary>Loads the test levels (tests/data) as community levels and plays them.</summary>
+public static class Levels
+{
+	static string DataFolder([CallerFilePath] string _path = "")
+	{
+		return Path.Combine(Path.GetDirectoryName(_path), "data");
+	}
+
+	/// <summary>Starts the game, loads the level tests/data/NAME.txt from the community folder and waits until it plays.</summary>
+	public static BtmLevel Play(string _name)
+	{
+		GameRun.ToMainMenu();
+		string folder = BtmLevelFactory.CheckCommunityFolderCreated();
+		File.Copy(Path.Combine(DataFolder(), _name + ".txt"), Path.Combine(folder, _name + ".txt"), true);
+		Manager.mainMenu.gameObject.SetActive(false);
+		BtmMain.Instance.LoadLevel(_name, BtmLevel.LevelMode.Play, BtmLevel.LevelType.Community);
+		Assert.True(GameRun.Until(() => BtmMain.Instance.Level != null && BtmMain.Instance.Level.Activated), "level plays");
+		return BtmMain.Instance.Level;
+	}
+
+	public static T Block<T>(int _li, int _co) where T : ActorBase
+	{
+		return (T)BtmMain.Instance.Level.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, _li, _co);
+	}
+
+	public static Psychobot Robot
+	{
+		get { return BtmMain.Instance.MainPlayer; }
+	}
+
+	/// <summary>Holds the key until the robot stands on the column _co (or fails after 5 s).</summary>
+	public static void Walk(KeyCode _key, int _co)
+	{
+		Host.SetKey(_key, true);
+		bool arrived = GameRun.Until(() => Robot.GlobalCoID == _co, 300);
+		Host.SetKey(_key, false);
+		Assert.True(arrived, "robot at column " + _co + ", stands at " + Robot.GlobalCoID);
+		GameRun.Until(() => !Robot.IsMoving(), 60);
+	}
+}
