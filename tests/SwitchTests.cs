@@ -62,6 +62,6 @@ public static class Levels
 		bool arrived = GameRun.Until(() => Robot.GlobalCoID == _co, 300);
 		Host.SetKey(_key, false);
 		Assert.True(arrived, "robot at column " + _co + ", stands at " + Robot.GlobalCoID);
-		GameRun.Until(() => !Robot.IsMoving(), 60);
+		GameRun.Until(() => Robot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting, 60);
 	}
 }

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 // An end of a pipe: actors go in and out of the pipe network here, out towards EndDirection.
 // It follows the pipes linked to it up to the entrance at the other end, and gives both entrances to every pipe
 // on the way (BtmBlockPipe.SetEntrances lights them up); a broken way gives them none.
+// An actor that moves into it against EndDirection is taken (hidden) through the pipes of the way, a cell each
+// PipeTimeMove, to the other entrance, and comes out of it towards that one's EndDirection once the cell there is free.
 public class BtmBlockPipeEntrance : BtmBlockPipe
 {
     [HideInInspector]
@@ -11,6 +13,10 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
     protected eDirection m_endDirection = eDirection.North;
 
     protected List<BtmBlockPipe> m_way = new List<BtmBlockPipe>();
+
+    protected ActorBase m_traveller;
+    protected int m_travelIndex;
+    protected float m_travelTime;
 
     [BtmEditorData("EndDirection", "Direction the actors leave the pipe by")]
     public eDirection EndDirection
@@ -22,6 +28,104 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
     public override bool CanBeExited()
     {
         return true;
+    }
+
+    public override bool IsActorCanEnter(ActorBase _actor, int _dirMove)
+    {
+        return m_traveller == null && _actor != this && _otherEntrance() != null && _dirMove == OppositeDirId((int)m_endDirection);
+    }
+
+    public override eDirection EnterDirection()
+    {
+        return (eDirection)OppositeDirId((int)m_endDirection);
+    }
+
+    public override bool HandleEnter(ActorBase _actor)
+    {
+        if (_actor == null || !IsActorCanEnter(_actor, OppositeDirId((int)m_endDirection)))
+        {
+            return false;
+        }
+
+        m_traveller = _actor;
+        m_travelIndex = 0;
+        m_travelTime = 0f;
+        IActorHandler handler = _actor.GetIActorHandler();
+        handler.OnHandlingBegin();
+        handler.OnHandlingMove(x, y);
+        handler.OnHandlingHide();
+
+        m_level.BlockManager.AddToPipeHandling(this);
+        m_level.BlockManager.AddToPipeHandling(_otherEntrance());
+        foreach (BtmBlockPipe pipe in m_way)
+        {
+            m_level.BlockManager.AddToPipeHandling(pipe);
+        }
+        return true;
+    }
+
+    protected override void Update()
+    {
+        base.Update();
+        if (m_traveller == null)
+        {
+            return;
+        }
+
+        m_travelTime += BtmTime.frozenDeltaTime;
+        if (m_travelTime < BtmGameplayTable.Current.PipeTimeMove)
+        {
+            return;
+        }
+        m_travelTime = 0f;
+
+        IActorHandler handler = m_traveller.GetIActorHandler();
+        BtmBlockPipeEntrance exit = _otherEntrance();
+        if (m_travelIndex < m_way.Count)
+        {
+            BtmBlockPipe pipe = m_way[m_travelIndex++];
+            handler.OnHandlingMove(pipe.x, pipe.y);
+            return;
+        }
+        if (m_travelIndex == m_way.Count)
+        {
+            m_travelIndex++;
+            handler.OnHandlingMove(exit.x, exit.y);
+            return;
+        }
+
+        // out of the other entrance, once the cell in front of it is free
+        int dirId = (int)exit.EndDirection;
+        int li = exit.GlobalLiID + Neighbour[dirId, 1];
+        int co = exit.GlobalCoID + Neighbour[dirId, 0];
+        if (m_level.GetScreenAtSafe(li, co) == null || m_level.GetActorAt(m_layer, li, co) != null || m_level.GetPlayerAt(li, co) != null)
+        {
+            return;
+        }
+
+        float outx;
+        float outy;
+        BtmGridUtil.SnapToGrid(li, co, out outx, out outy);
+        m_traveller = null;
+        _endPipeHandling(exit);
+        handler.OnHandlingMove(outx, outy);
+        handler.OnHandlingShow();
+        handler.OnHandlingEnd(Neighbour[dirId, 0], Neighbour[dirId, 1]);
+    }
+
+    protected void _endPipeHandling(BtmBlockPipeEntrance _exit)
+    {
+        m_level.BlockManager.RemoveFromPipeHandling(this);
+        m_level.BlockManager.RemoveFromPipeHandling(_exit);
+        foreach (BtmBlockPipe pipe in m_way)
+        {
+            m_level.BlockManager.RemoveFromPipeHandling(pipe);
+        }
+    }
+
+    protected BtmBlockPipeEntrance _otherEntrance()
+    {
+        return m_entrance1 == this ? m_entrance2 : m_entrance1;
     }
 
     protected override void _computeLinkMask(bool _bStart = false)

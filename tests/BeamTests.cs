@@ -1,0 +1,22 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Lasers and mirrors (J6), fans, magnets and pipes (J7): small levels from tests/data, loaded and played.
+/// </summary>
+public class BeamTests
+{
+	[Fact]
+	public void RobotWalkingIntoAPipeEntranceComesOutOfTheOtherEnd()
+	{
+		Levels.Play("pipe_robot");
+		Levels.Walk(KeyCode.RightArrow, 3);
+		Host.SetKey(KeyCode.RightArrow, true);
+		GameRun.Frames(2);
+		Host.SetKey(KeyCode.RightArrow, false);
+		Assert.True(GameRun.Until(() => Levels.Robot.GlobalCoID == 7 && Levels.Robot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting, 300), "robot at " + Levels.Robot.GlobalLiID + "," + Levels.Robot.GlobalCoID + " " + Levels.Robot.MovesHandlerState);
+		Assert.Equal(1, Levels.Robot.GlobalLiID);
+		Assert.True(Levels.Robot.Visible);
+		Assert.False(BtmMain.Instance.Level.BlockManager.PipeMoveHandlingOccuring);
+	}
+}
