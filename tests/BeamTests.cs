@@ -19,4 +19,17 @@ public class BeamTests
 		Assert.True(Levels.Robot.Visible);
 		Assert.False(BtmMain.Instance.Level.BlockManager.PipeMoveHandlingOccuring);
 	}
+
+	// the laser shoots east into a mirror under the receiver: LeftTop turns the beam north, RightTop doesn't take it
+	[Theory]
+	[InlineData("LeftTop", true)]
+	[InlineData("RightTop", false)]
+	public void LaserReflectedByAMirrorActivatesTheReceiverThatOpensTheDoor(string _mirror, bool _lit)
+	{
+		int direction = (int)System.Enum.Parse<BtmBlockLaserMirror.eMirrorDirection>(_mirror);
+		Levels.Play("laser_mirror_receiver", "\"co\": 5, \"actor\": {\"Direction\": 0}", "\"co\": 5, \"actor\": {\"Direction\": " + direction + "}");
+		BtmBlockReceiver receiver = Levels.Block<BtmBlockReceiver>(4, 5);
+		BtmBlockDoorBase door = Levels.Block<BtmBlockDoorBase>(1, 8);
+		Assert.Equal(_lit, GameRun.Until(() => receiver.IsSwitchActive() && door.Activated, 120));
+	}
 }

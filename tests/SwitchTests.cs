@@ -34,11 +34,18 @@ public static class Levels
 	}
 
 	/// <summary>Starts the game, loads the level tests/data/NAME.txt from the community folder and waits until it plays.</summary>
-	public static BtmLevel Play(string _name)
+	/// <summary>_edits: pairs of text to replace in the level file and their replacement (a variant of the level).</summary>
+	public static BtmLevel Play(string _name, params string[] _edits)
 	{
 		GameRun.ToMainMenu();
 		string folder = BtmLevelFactory.CheckCommunityFolderCreated();
-		File.Copy(Path.Combine(DataFolder(), _name + ".txt"), Path.Combine(folder, _name + ".txt"), true);
+		string text = File.ReadAllText(Path.Combine(DataFolder(), _name + ".txt"));
+		for (int i = 0; i + 1 < _edits.Length; i += 2)
+		{
+			Assert.Contains(_edits[i], text);
+			text = text.Replace(_edits[i], _edits[i + 1]);
+		}
+		File.WriteAllText(Path.Combine(folder, _name + ".txt"), text);
 		Manager.mainMenu.gameObject.SetActive(false);
 		BtmMain.Instance.LoadLevel(_name, BtmLevel.LevelMode.Play, BtmLevel.LevelType.Community);
 		Assert.True(GameRun.Until(() => BtmMain.Instance.Level != null && BtmMain.Instance.Level.Activated), "level plays");
