@@ -32,4 +32,15 @@ public class BeamTests
 		BtmBlockDoorBase door = Levels.Block<BtmBlockDoorBase>(1, 8);
 		Assert.Equal(_lit, GameRun.Until(() => receiver.IsSwitchActive() && door.Activated, 120));
 	}
+
+	// a fan blows east: the cloud flies off until the wall (a fan waiting for a switch doesn't blow)
+	[Theory]
+	[InlineData("None", 7)]
+	[InlineData("Red", 5)]
+	public void FanBlowsTheCloudToTheWall(string _switchID, int _cloudCo)
+	{
+		Levels.Play("fan_cloud", "\"SwitchID\": \"None\"", "\"SwitchID\": \"" + _switchID + "\"");
+		GameRun.Frames(180);
+		Assert.Equal(eMaterial.Cloud, Levels.Block<BtmBlockBase>(1, _cloudCo).Material);
+	}
 }
