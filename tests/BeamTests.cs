@@ -43,4 +43,15 @@ public class BeamTests
 		GameRun.Frames(180);
 		Assert.Equal(eMaterial.Cloud, Levels.Block<BtmBlockBase>(1, _cloudCo).Material);
 	}
+
+	// a magnet facing west draws the iron block to it; a glass block there stays
+	[Theory]
+	[InlineData(1, eMaterial.Iron, 7)]
+	[InlineData(0, eMaterial.Glass, 4)]
+	public void MagnetDrawsIronToIt(int _blockID, eMaterial _material, int _co)
+	{
+		Levels.Play("magnet_iron", "{\"id\": 1, \"li\": 1, \"co\": 4", "{\"id\": " + _blockID + ", \"li\": 1, \"co\": 4");
+		GameRun.Frames(180);
+		Assert.Equal(_material, Levels.Block<BtmBlockBase>(1, _co).Material);
+	}
 }
