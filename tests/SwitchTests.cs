@@ -49,6 +49,7 @@ public static class Levels
 		Manager.mainMenu.gameObject.SetActive(false);
 		BtmMain.Instance.LoadLevel(_name, BtmLevel.LevelMode.Play, BtmLevel.LevelType.Community);
 		Assert.True(GameRun.Until(() => BtmMain.Instance.Level != null && BtmMain.Instance.Level.Activated), "level plays");
+		Assert.NotNull(Block<ActorBase>(0, 0));	// the test levels' floor: the level file was read
 		return BtmMain.Instance.Level;
 	}
 
@@ -60,6 +61,14 @@ public static class Levels
 	public static Psychobot Robot
 	{
 		get { return BtmMain.Instance.MainPlayer; }
+	}
+
+	/// <summary>Puts the mouse on the cell's centre.</summary>
+	public static void Mouse(int _li, int _co)
+	{
+		float x, y;
+		BtmGridUtil.SnapToGrid(_li, _co, out x, out y);
+		Host.mousePosition = BtmMain.Instance.MainCamera.m_MainCamera.WorldToScreenPoint(new Vector3(x, y, 0f));
 	}
 
 	/// <summary>Holds the key until the robot stands on the column _co (or fails after 5 s).</summary>

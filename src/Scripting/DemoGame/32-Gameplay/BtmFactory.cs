@@ -58,7 +58,8 @@ public class BtmFactory {
 			return null;
 		}
 
-		ActorBase actor = _instantiate(model, _id, new Vector3(_x, _y, 0.0f));
+		// made at the origin as its model stands, then moved (what its Awake builds under it, the canon's model, moves with it)
+		ActorBase actor = _instantiate(model, _id, Vector3.zero);
 		actor.Level = _level;
 		actor.LayerID = _layer.Type;
 		actor.x = _x;

@@ -1,0 +1,30 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The canon (J8): it takes the robot or a block that stops in front of it and shoots it where the mouse or the keys aim.
+/// </summary>
+public class CanonTests
+{
+	[Fact]
+	public void CanonTakesTheRobotAndShootsItWhereTheMouseDrags()
+	{
+		Levels.Play("canon_robot");
+		BtmBlockCanon canon = Levels.Block<BtmBlockCanon>(1, 4);
+		Levels.Walk(KeyCode.RightArrow, 3);
+		Assert.True(GameRun.Until(() => canon.DBG_CanonState == "Loaded", 120), "canon loaded: " + canon.DBG_CanonState);
+		Assert.False(Levels.Robot.Visible);
+		Assert.Equal(4, Levels.Robot.GlobalCoID);	// drawn into the canon's mouth
+
+		Levels.Mouse(1, 4);
+		Host.SetMouseButton(0, true);
+		GameRun.Frames(2);
+		Levels.Mouse(1, 7);
+		GameRun.Frames(30);	// the canon turns east
+		Host.SetMouseButton(0, false);
+		Assert.True(GameRun.Until(() => Levels.Robot.GlobalCoID == 8 && Levels.Robot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting, 300),
+			"robot shot to the wall: " + Levels.Robot.GlobalLiID + "," + Levels.Robot.GlobalCoID + " " + Levels.Robot.MovesHandlerState + ", canon " + canon.DBG_CanonState);
+		Assert.True(Levels.Robot.Visible);
+		Assert.Equal("Empty", canon.DBG_CanonState);
+	}
+}
