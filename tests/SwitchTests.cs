@@ -23,6 +23,32 @@ public class SwitchTests
 		Levels.Walk(KeyCode.LeftArrow, 2);
 		Assert.True(GameRun.Until(() => Levels.Block<ActorBase>(2, 8) == null, 120), "the door closes when the robot leaves");
 	}
+
+	// a door on tick channel 1 (a tick a second) is open on the ticks it has set: it changes every second or every two
+	[Theory]
+	[InlineData("\"Tick3\": true", 60)]
+	[InlineData("\"Tick2\": true", 120)]
+	public void DoorOnATickChannelOpensOnItsTicks(string _secondTick, int _period)
+	{
+		Levels.Play("tick_door", "\"Tick3\": true", _secondTick);
+		BtmBlockDoorBase door = Levels.Block<BtmBlockDoorBase>(1, 8);
+		System.Collections.Generic.List<int> changes = new System.Collections.Generic.List<int>();
+		bool open = door.Activated;
+		for (int frame = 0; frame < 500; ++frame)
+		{
+			GameRun.Frames(1);
+			if (door.Activated != open)
+			{
+				open = door.Activated;
+				changes.Add(frame);
+			}
+		}
+		Assert.True(changes.Count >= 3, "door changes " + changes.Count);
+		for (int i = 1; i < changes.Count; ++i)
+		{
+			Assert.InRange(changes[i] - changes[i - 1], _period - 1, _period + 1);
+		}
+	}
 }
 
 /// <summary>Loads the test levels (tests/data) as community levels and plays them.</summary>
