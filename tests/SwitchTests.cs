@@ -49,6 +49,19 @@ public class SwitchTests
 			Assert.InRange(changes[i] - changes[i - 1], _period - 1, _period + 1);
 		}
 	}
+
+	// a battery charges the links joined to it by facing connectors, one after the other
+	[Theory]
+	[InlineData("", "", true, true)]
+	[InlineData("\"co\": 6, \"actor\": {\"ConnectorW\": true}", "\"co\": 6, \"actor\": {\"ConnectorW\": false}", true, false)]
+	[InlineData("{\"ConnectorE\": true}", "{\"ConnectorE\": true, \"StartCharged\": false}", false, false)]
+	public void BatteryChargesTheLinksJoinedToIt(string _from, string _to, bool _first, bool _second)
+	{
+		Levels.Play("electric_chain", _from == "" ? new string[0] : new[] { _from, _to });
+		GameRun.Frames(10);
+		Assert.Equal(_first, Levels.Block<BtmBlockElectric>(1, 5).IsCharged());
+		Assert.Equal(_second, Levels.Block<BtmBlockElectric>(1, 6).IsCharged());
+	}
 }
 
 /// <summary>Loads the test levels (tests/data) as community levels and plays them.</summary>
