@@ -62,6 +62,19 @@ public class SwitchTests
 		Assert.Equal(_first, Levels.Block<BtmBlockElectric>(1, 5).IsCharged());
 		Assert.Equal(_second, Levels.Block<BtmBlockElectric>(1, 6).IsCharged());
 	}
+
+	// the fan blows a cloud into the ghost switch's cell, against the wall behind it: resting there, it turns the
+	// switch on (a fan that doesn't blow leaves the switch off)
+	[Theory]
+	[InlineData("None", true)]
+	[InlineData("Blu", false)]
+	public void BlockRestingInAGhostSwitchOpensTheDoor(string _fanSwitchID, bool _opens)
+	{
+		Levels.Play("ghost_switch", "\"SwitchID\": \"None\"", "\"SwitchID\": \"" + _fanSwitchID + "\"");
+		BtmBlockDoorBase door = Levels.Block<BtmBlockDoorBase>(1, 8);
+		Assert.False(door.Activated);
+		Assert.Equal(_opens, GameRun.Until(() => door.Activated, 300));
+	}
 }
 
 /// <summary>Loads the test levels (tests/data) as community levels and plays them.</summary>
