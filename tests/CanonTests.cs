@@ -27,4 +27,25 @@ public class CanonTests
 		Assert.True(Levels.Robot.Visible);
 		Assert.Equal("Empty", canon.DBG_CanonState);
 	}
+
+	// keyboard: the cursor on the canon, Return held, an arrow aims, Return released shoots
+	[Fact]
+	public void CanonShootsTheRobotWhereTheArrowAims()
+	{
+		Levels.Play("canon_robot");
+		BtmBlockCanon canon = Levels.Block<BtmBlockCanon>(1, 4);
+		Levels.Walk(KeyCode.RightArrow, 3);
+		Assert.True(GameRun.Until(() => canon.DBG_CanonState == "Loaded", 120), "canon loaded: " + canon.DBG_CanonState);
+
+		Levels.Cursor(1, 4);
+		Host.SetKey(KeyCode.Return, true);
+		GameRun.Frames(2);
+		Host.SetKey(KeyCode.RightArrow, true);
+		GameRun.Frames(30);	// the canon turns east
+		Host.SetKey(KeyCode.Return, false);
+		GameRun.Frames(2);
+		Host.SetKey(KeyCode.RightArrow, false);
+		Assert.True(GameRun.Until(() => Levels.Robot.GlobalCoID == 8 && Levels.Robot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting, 300),
+			"robot shot to the wall: " + Levels.Robot.GlobalLiID + "," + Levels.Robot.GlobalCoID + " " + Levels.Robot.MovesHandlerState + ", canon " + canon.DBG_CanonState);
+	}
 }

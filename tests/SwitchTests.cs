@@ -86,11 +86,18 @@ public static class Levels
 	}
 
 	/// <summary>Starts the game, loads the level tests/data/NAME.txt from the community folder and waits until it plays.</summary>
-	/// <summary>_edits: pairs of text to replace in the level file and their replacement (a variant of the level).</summary>
+	/// <summary>
+	/// Starts the game, puts tests/data/NAME.txt alone in the community levels folder and plays it from the community
+	/// screen of the main menu. _edits: pairs of text to replace in the level file and their replacement (a variant).
+	/// </summary>
 	public static BtmLevel Play(string _name, params string[] _edits)
 	{
 		GameRun.ToMainMenu();
 		string folder = BtmLevelFactory.CheckCommunityFolderCreated();
+		foreach (string file in Directory.GetFiles(folder, "*.txt"))
+		{
+			File.Delete(file);
+		}
 		string text = File.ReadAllText(Path.Combine(DataFolder(), _name + ".txt"));
 		for (int i = 0; i + 1 < _edits.Length; i += 2)
 		{
@@ -98,10 +105,17 @@ public static class Levels
 			text = text.Replace(_edits[i], _edits[i + 1]);
 		}
 		File.WriteAllText(Path.Combine(folder, _name + ".txt"), text);
-		Manager.mainMenu.gameObject.SetActive(false);
-		BtmMain.Instance.LoadLevel(_name, BtmLevel.LevelMode.Play, BtmLevel.LevelType.Community);
+
+		Manager.mainMenu.goToScreen(MainMenuScreen.Main);	// past the title
+		GameRun.Frames(60);
+		Manager.mainMenu.goToScreen(MainMenuScreen.Community);	// the main screen's Community button
+		GameRun.Frames(60);
+		Host.PressGuiButton("Play");
 		Assert.True(GameRun.Until(() => BtmMain.Instance.Level != null && BtmMain.Instance.Level.Activated), "level plays");
+		Assert.Equal(_name, BtmMain.Instance.Level.Name);
 		Assert.NotNull(Block<ActorBase>(0, 0));	// the test levels' floor: the level file was read
+		BtmMain.Instance.unloadMainMenu();	// as the play screen does once its level starts (the community screen leaves it)
+		GameRun.Frames(1);
 		return BtmMain.Instance.Level;
 	}
 
@@ -121,6 +135,22 @@ public static class Levels
 		float x, y;
 		BtmGridUtil.SnapToGrid(_li, _co, out x, out y);
 		Host.mousePosition = BtmMain.Instance.MainCamera.m_MainCamera.WorldToScreenPoint(new Vector3(x, y, 0f));
+	}
+
+	/// <summary>Moves the classic (keyboard) cursor cell by cell with the arrow keys onto the cell.</summary>
+	public static void Cursor(int _li, int _co)
+	{
+		for (int i = 0; i < 40; ++i)
+		{
+			BtmCellID cell = BtmGridUtil.GetCellID(Manager.input.InputWorldPositionX, Manager.input.InputWorldPositionY);
+			if (cell.y == _li && cell.x == _co)
+			{
+				return;
+			}
+			GameRun.Key(cell.x < _co ? KeyCode.RightArrow : cell.x > _co ? KeyCode.LeftArrow : cell.y < _li ? KeyCode.UpArrow : KeyCode.DownArrow);
+			GameRun.Frames(20);
+		}
+		Assert.Fail("cursor on " + _li + "," + _co);
 	}
 
 	/// <summary>Holds the key until the robot stands on the column _co (or fails after 5 s).</summary>
