@@ -75,6 +75,20 @@ public class SwitchTests
 		Assert.False(door.Activated);
 		Assert.Equal(_opens, GameRun.Until(() => door.Activated, 300));
 	}
+
+	// a click on the manual switch turns it on (the door opens), another turns it off
+	[Fact]
+	public void ClickOnAManualSwitchTogglesTheDoor()
+	{
+		Levels.Play("manual_switch_door");
+		BtmBlockDoorBase door = Levels.Block<BtmBlockDoorBase>(1, 8);
+		Levels.Mouse(1, 4);
+		GameRun.Frames(2);
+		Levels.Click();
+		Assert.True(GameRun.Until(() => door.Activated, 120), "door opened");
+		Levels.Click();
+		Assert.True(GameRun.Until(() => !door.Activated, 120), "door closed");
+	}
 }
 
 /// <summary>Loads the test levels (tests/data) as community levels and plays them.</summary>
@@ -115,7 +129,8 @@ public static class Levels
 		Assert.Equal(_name, BtmMain.Instance.Level.Name);
 		Assert.NotNull(Block<ActorBase>(0, 0));	// the test levels' floor: the level file was read
 		BtmMain.Instance.unloadMainMenu();	// as the play screen does once its level starts (the community screen leaves it)
-		GameRun.Frames(1);
+		Assert.True(GameRun.Until(() => Robot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_PortalAppearing, 120), "robot's portal");
+		Assert.True(GameRun.Until(() => Robot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting, 120), "robot out of its portal");
 		return BtmMain.Instance.Level;
 	}
 
@@ -135,6 +150,14 @@ public static class Levels
 		float x, y;
 		BtmGridUtil.SnapToGrid(_li, _co, out x, out y);
 		Host.mousePosition = BtmMain.Instance.MainCamera.m_MainCamera.WorldToScreenPoint(new Vector3(x, y, 0f));
+	}
+
+	public static void Click()
+	{
+		Host.SetMouseButton(0, true);
+		GameRun.Frames(2);
+		Host.SetMouseButton(0, false);
+		GameRun.Frames(2);
 	}
 
 	/// <summary>Moves the classic (keyboard) cursor cell by cell with the arrow keys onto the cell.</summary>
