@@ -6,15 +6,19 @@ using Xunit;
 /// </summary>
 public class BeamTests
 {
-	[Fact]
-	public void RobotWalkingIntoAPipeEntranceComesOutOfTheOtherEnd()
+	// the robot walks east into the entrance whose mouth faces west: the pipes take it to the other entrance, which lets it
+	// out east; with a pipe of the way turned away, the entrance leads nowhere and the robot can't go in
+	[Theory]
+	[InlineData("{}", 7)]
+	[InlineData("{\"PipeW\": false, \"PipeN\": true}", 3)]
+	public void RobotWalkingIntoAPipeEntranceComesOutOfTheOtherEnd(string _middlePipe, int _co)
 	{
-		Levels.Play("pipe_robot");
+		Levels.Play("pipe_robot", "\"li\": 2, \"co\": 5, \"actor\": {}", "\"li\": 2, \"co\": 5, \"actor\": " + _middlePipe);
 		Levels.Walk(KeyCode.RightArrow, 3);
 		Host.SetKey(KeyCode.RightArrow, true);
 		GameRun.Frames(2);
 		Host.SetKey(KeyCode.RightArrow, false);
-		Assert.True(GameRun.Until(() => Levels.Robot.GlobalCoID == 7 && Levels.Robot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting, 300), "robot at " + Levels.Robot.GlobalLiID + "," + Levels.Robot.GlobalCoID + " " + Levels.Robot.MovesHandlerState);
+		Assert.True(GameRun.Until(() => Levels.Robot.GlobalCoID == _co && Levels.Robot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting, 300), "robot at " + Levels.Robot.GlobalLiID + "," + Levels.Robot.GlobalCoID + " " + Levels.Robot.MovesHandlerState);
 		Assert.Equal(1, Levels.Robot.GlobalLiID);
 		Assert.True(Levels.Robot.Visible);
 		Assert.False(BtmMain.Instance.Level.BlockManager.PipeMoveHandlingOccuring);
