@@ -48,4 +48,24 @@ public class CanonTests
 		Assert.True(GameRun.Until(() => Levels.Robot.GlobalCoID == 8 && Levels.Robot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting, 300),
 			"robot shot to the wall: " + Levels.Robot.GlobalLiID + "," + Levels.Robot.GlobalCoID + " " + Levels.Robot.MovesHandlerState + ", canon " + canon.DBG_CanonState);
 	}
+
+	// the fan blows a cloud into the canon's mouth: the canon takes it, and shoots it east to the wall
+	[Fact]
+	public void CanonTakesABlockBlownIntoItsMouthAndShootsIt()
+	{
+		Levels.Play("canon_cloud");
+		BtmBlockCanon canon = Levels.Block<BtmBlockCanon>(1, 5);
+		Assert.True(GameRun.Until(() => canon.DBG_CanonState == "Loaded", 300), "canon loaded: " + canon.DBG_CanonState);
+		Assert.Equal("Cloud", canon.DBG_InsideActor);
+
+		Levels.Mouse(1, 5);
+		Host.SetMouseButton(0, true);
+		GameRun.Frames(2);
+		Levels.Mouse(1, 8);
+		GameRun.Frames(30);
+		Host.SetMouseButton(0, false);
+		Assert.True(GameRun.Until(() => Levels.Block<BtmBlockBase>(1, 8) != null && Levels.Block<BtmBlockBase>(1, 8).Standing, 300), "cloud shot to the wall, canon " + canon.DBG_CanonState);
+		Assert.Equal(eMaterial.Cloud, Levels.Block<BtmBlockBase>(1, 8).Material);
+		Assert.Equal("Empty", canon.DBG_CanonState);
+	}
 }
