@@ -89,6 +89,17 @@ public class SwitchTests
 		Levels.Click();
 		Assert.True(GameRun.Until(() => !door.Activated, 120), "door closed");
 	}
+
+	// a door triggered by a shock of the robot opens when the laser hits the robot (not when it shoots the other way)
+	[Theory]
+	[InlineData(2, true)]
+	[InlineData(3, false)]
+	public void RobotShockedByTheLaserOpensTheShockDoor(int _laserDirection, bool _opens)
+	{
+		Levels.Play("shock_door", "\"Direction\": 2", "\"Direction\": " + _laserDirection);
+		BtmBlockDoorBase door = Levels.Block<BtmBlockDoorBase>(1, 8);
+		Assert.Equal(_opens, GameRun.Until(() => door.Activated, 120));
+	}
 }
 
 /// <summary>Loads the test levels (tests/data) as community levels and plays them.</summary>
