@@ -68,4 +68,24 @@ public class CanonTests
 		Assert.Equal(eMaterial.Cloud, Levels.Block<BtmBlockBase>(1, 8).Material);
 		Assert.Equal("Empty", canon.DBG_CanonState);
 	}
+
+	// the canon shoots the robot into a pipe entrance: the pipes take it out of the other end
+	[Fact]
+	public void CanonShootsTheRobotThroughAPipe()
+	{
+		Levels.Play("canon_pipe");
+		BtmBlockCanon canon = Levels.Block<BtmBlockCanon>(1, 4);
+		Levels.Walk(KeyCode.RightArrow, 3);
+		Assert.True(GameRun.Until(() => canon.DBG_CanonState == "Loaded", 120), "canon loaded: " + canon.DBG_CanonState);
+		Levels.Mouse(1, 4);
+		Host.SetMouseButton(0, true);
+		GameRun.Frames(2);
+		Levels.Mouse(1, 7);
+		GameRun.Frames(30);
+		Host.SetMouseButton(0, false);
+		Assert.True(GameRun.Until(() => Levels.Robot.GlobalCoID == 8 && Levels.Robot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting, 300),
+			"robot out of the pipe: " + Levels.Robot.GlobalLiID + "," + Levels.Robot.GlobalCoID + " " + Levels.Robot.MovesHandlerState + ", canon " + canon.DBG_CanonState);
+		Assert.Equal(1, Levels.Robot.GlobalLiID);
+		Assert.True(Levels.Robot.Visible);
+	}
 }
