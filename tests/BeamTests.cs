@@ -37,6 +37,17 @@ public class BeamTests
 		Assert.Equal(_lit, GameRun.Until(() => receiver.IsSwitchActive() && door.Activated, 120));
 	}
 
+	// the antenna's high voltage beam reaches a receiver that reacts to it (not to one waiting for a laser)
+	[Theory]
+	[InlineData(7, true)]
+	[InlineData(5, false)]
+	public void AntennaBeamActivatesTheReceiverThatOpensTheDoor(int _reactionElement, bool _opens)
+	{
+		Levels.Play("antenna_receiver", "\"ReactionElement\": 7", "\"ReactionElement\": " + _reactionElement);
+		BtmBlockDoorBase door = Levels.Block<BtmBlockDoorBase>(1, 8);
+		Assert.Equal(_opens, GameRun.Until(() => door.Activated, 120));
+	}
+
 	// a fan blows east: the cloud flies off until the wall (a fan waiting for a switch doesn't blow)
 	[Theory]
 	[InlineData("None", 7)]
