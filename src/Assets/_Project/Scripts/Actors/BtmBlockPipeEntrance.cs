@@ -15,6 +15,7 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
     protected List<BtmBlockPipe> m_way = new List<BtmBlockPipe>();
 
     protected ActorBase m_traveller;
+    protected BtmBlockPipeEntrance m_exit;
     protected int m_travelIndex;
     protected float m_travelTime;
 
@@ -48,6 +49,7 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
         }
 
         m_traveller = _actor;
+        m_exit = _otherEntrance();
         m_travelIndex = 0;
         m_travelTime = 0f;
         IActorHandler handler = _actor.GetIActorHandler();
@@ -56,7 +58,7 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
         handler.OnHandlingHide();
 
         m_level.BlockManager.AddToPipeHandling(this);
-        m_level.BlockManager.AddToPipeHandling(_otherEntrance());
+        m_level.BlockManager.AddToPipeHandling(m_exit);
         foreach (BtmBlockPipe pipe in m_way)
         {
             m_level.BlockManager.AddToPipeHandling(pipe);
@@ -80,7 +82,6 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
         m_travelTime = 0f;
 
         IActorHandler handler = m_traveller.GetIActorHandler();
-        BtmBlockPipeEntrance exit = _otherEntrance();
         if (m_travelIndex < m_way.Count)
         {
             BtmBlockPipe pipe = m_way[m_travelIndex++];
@@ -90,14 +91,14 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
         if (m_travelIndex == m_way.Count)
         {
             m_travelIndex++;
-            handler.OnHandlingMove(exit.x, exit.y);
+            handler.OnHandlingMove(m_exit.x, m_exit.y);
             return;
         }
 
         // out of the other entrance, once the cell in front of it is free
-        int dirId = (int)exit.EndDirection;
-        int li = exit.GlobalLiID + Neighbour[dirId, 1];
-        int co = exit.GlobalCoID + Neighbour[dirId, 0];
+        int dirId = (int)m_exit.EndDirection;
+        int li = m_exit.GlobalLiID + Neighbour[dirId, 1];
+        int co = m_exit.GlobalCoID + Neighbour[dirId, 0];
         if (m_level.GetScreenAtSafe(li, co) == null || m_level.GetActorAt(m_layer, li, co) != null || m_level.GetPlayerAt(li, co) != null)
         {
             return;
@@ -106,17 +107,27 @@ public class BtmBlockPipeEntrance : BtmBlockPipe
         float outx;
         float outy;
         BtmGridUtil.SnapToGrid(li, co, out outx, out outy);
-        m_traveller = null;
-        _endPipeHandling(exit);
+        _endTravel();
         handler.OnHandlingMove(outx, outy);
         handler.OnHandlingShow();
         handler.OnHandlingEnd(Neighbour[dirId, 0], Neighbour[dirId, 1]);
     }
 
-    protected void _endPipeHandling(BtmBlockPipeEntrance _exit)
+    // a rewind puts the actor back where it was: the travel is over
+    protected override void onRewindLoadEnd()
     {
+        if (m_traveller != null)
+        {
+            _endTravel();
+        }
+        base.onRewindLoadEnd();
+    }
+
+    protected void _endTravel()
+    {
+        m_traveller = null;
         m_level.BlockManager.RemoveFromPipeHandling(this);
-        m_level.BlockManager.RemoveFromPipeHandling(_exit);
+        m_level.BlockManager.RemoveFromPipeHandling(m_exit);
         foreach (BtmBlockPipe pipe in m_way)
         {
             m_level.BlockManager.RemoveFromPipeHandling(pipe);
