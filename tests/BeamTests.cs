@@ -59,9 +59,10 @@ public class BeamTests
 		Assert.Equal(eMaterial.Cloud, Levels.Block<BtmBlockBase>(1, _cloudCo).Material);
 	}
 
-	// a magnet facing west draws the iron block to it; a glass block there stays
+	// a magnet facing west draws the iron block (and a pipe) to it; a glass block there stays
 	[Theory]
 	[InlineData(1, eMaterial.Iron, 7)]
+	[InlineData(32, eMaterial.Pipe, 7)]
 	[InlineData(0, eMaterial.Glass, 4)]
 	public void MagnetDrawsIronToIt(int _blockID, eMaterial _material, int _co)
 	{
