@@ -24,6 +24,20 @@ public class SwitchTests
 		Assert.True(GameRun.Until(() => Levels.Block<ActorBase>(2, 8) == null, 120), "the door closes when the robot leaves");
 	}
 
+	// a door with SwitchCount 2 opens once both switches with its ID are on: the robot stands by the sides of both,
+	// or by one only when the other is worked from its east side
+	[Theory]
+	[InlineData("\"S\": true", true)]
+	[InlineData("\"E\": true", false)]
+	public void DoorOpensWhenItsSwitchCountIsOn(string _secondSwitchSide, bool _opens)
+	{
+		Levels.Play("two_switches_door", "\"S\": true", _secondSwitchSide);
+		BtmBlockDoorBase door = Levels.Block<BtmBlockDoorBase>(1, 8);
+		Levels.Walk(KeyCode.RightArrow, 3);
+		Assert.True(Levels.Block<BtmBlockSwitch>(1, 4).IsSwitchActive());
+		Assert.Equal(_opens, GameRun.Until(() => door.Activated, 120));
+	}
+
 	// a door on tick channel 1 (a tick a second) is open on the ticks it has set: it changes every second or every two
 	[Theory]
 	[InlineData("\"Tick3\": true", 60)]
