@@ -10,10 +10,15 @@ using Xunit;
 /// </summary>
 public class SwitchTests
 {
-	[Fact]
-	public void RobotNextToAProximitySwitchOpensTheDoorWithItsID()
+	// the robot steps next to the proximity switch (its west side): the door with the switch's ID opens; when the robot
+	// steps away it closes again, unless the switch is one shot or toggles on each arrival
+	[Theory]
+	[InlineData("", false)]
+	[InlineData(", \"OneShot\": true", true)]
+	[InlineData(", \"ToggleActivation\": true, \"ToggleActivationSenseW\": true", true)]
+	public void RobotNextToAProximitySwitchOpensTheDoorWithItsID(string _switchParams, bool _staysOpen)
 	{
-		BtmLevel level = Levels.Play("switch_proximity_door");
+		Levels.Play("switch_proximity_door", "\"W\": true}", "\"W\": true" + _switchParams + "}");
 		BtmBlockDoorBase door = Levels.Block<BtmBlockDoorBase>(1, 8);
 		Assert.False(door.Activated);
 		Levels.Walk(KeyCode.RightArrow, 3);
@@ -21,7 +26,9 @@ public class SwitchTests
 		Assert.True(GameRun.Until(() => door.Activated, 120));
 		Assert.True(GameRun.Until(() => Levels.Block<BtmBlockDoorItem>(3, 8) != null, 120), "the door grows north");
 		Levels.Walk(KeyCode.LeftArrow, 2);
-		Assert.True(GameRun.Until(() => Levels.Block<ActorBase>(2, 8) == null, 120), "the door closes when the robot leaves");
+		GameRun.Frames(120);
+		Assert.Equal(_staysOpen, door.Activated);
+		Assert.Equal(_staysOpen, Levels.Block<ActorBase>(2, 8) != null);
 	}
 
 	// a door with SwitchCount 2 opens once both switches with its ID are on: the robot stands by the sides of both,
