@@ -28,6 +28,23 @@ public class CanonTests
 		Assert.Equal("Empty", canon.DBG_CanonState);
 	}
 
+	// a one direction canon shoots where it faces on a tap on it; a four direction one waits for a drag
+	[Theory]
+	[InlineData(1, true)]
+	[InlineData(0, false)]
+	public void OneDirectionCanonShootsWhereItFacesOnATap(int _canonType, bool _shoots)
+	{
+		Levels.Play("canon_robot", "\"StartDirection\": 2", "\"StartDirection\": 2, \"CanonType\": " + _canonType);
+		BtmBlockCanon canon = Levels.Block<BtmBlockCanon>(1, 4);
+		Levels.Walk(KeyCode.RightArrow, 3);
+		Assert.True(GameRun.Until(() => canon.DBG_CanonState == "Loaded", 120), "canon loaded: " + canon.DBG_CanonState);
+		Levels.Mouse(1, 4);
+		GameRun.Frames(2);
+		Levels.Click();
+		Assert.Equal(_shoots, GameRun.Until(() => Levels.Robot.GlobalCoID == 0 && Levels.Robot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting, 300));
+		Assert.Equal(_shoots ? "Empty" : "Loaded", canon.DBG_CanonState);
+	}
+
 	// keyboard: the cursor on the canon, Return held, an arrow aims, Return released shoots
 	[Fact]
 	public void CanonShootsTheRobotWhereTheArrowAims()
