@@ -37,6 +37,21 @@ public class BeamTests
 		Assert.Equal(_lit, GameRun.Until(() => receiver.IsSwitchActive() && door.Activated, 120));
 	}
 
+	// the robot walking east can't cross the laser beam that shines down before it (it can when the laser is off)
+	[Theory]
+	[InlineData("None", 4)]
+	[InlineData("Red", 8)]
+	public void LaserBeamStopsTheRobot(string _laserSwitchID, int _co)
+	{
+		Levels.Play("laser_robot", "\"SwitchID\": \"None\"", "\"SwitchID\": \"" + _laserSwitchID + "\"");
+		GameRun.Frames(30);
+		Host.SetKey(KeyCode.RightArrow, true);
+		GameRun.Frames(180);
+		Host.SetKey(KeyCode.RightArrow, false);
+		GameRun.Frames(30);
+		Assert.Equal(_co, Levels.Robot.GlobalCoID);
+	}
+
 	// the antenna's high voltage beam reaches a receiver that reacts to it (not to one waiting for a laser)
 	[Theory]
 	[InlineData(7, true)]
