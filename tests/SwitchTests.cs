@@ -31,6 +31,18 @@ public class SwitchTests
 		Assert.Equal(_staysOpen, Levels.Block<ActorBase>(2, 8) != null);
 	}
 
+	// a door growing north breaks the glass block in its way and goes on; an iron block stops it
+	[Theory]
+	[InlineData(0, 6)]
+	[InlineData(1, 2)]
+	public void DoorBreaksGlassButStopsAtIron(int _blockID, int _lastItemLi)
+	{
+		Levels.Play("door_block", "{\"id\": 0, \"li\": 3", "{\"id\": " + _blockID + ", \"li\": 3");
+		GameRun.Frames(240);
+		Assert.IsType<BtmBlockDoorItem>(Levels.Block<ActorBase>(_lastItemLi, 8));
+		Assert.False(Levels.Block<ActorBase>(_lastItemLi + 1, 8) is BtmBlockDoorItem);
+	}
+
 	// a door with SwitchCount 2 opens once both switches with its ID are on: the robot stands by the sides of both,
 	// or by one only when the other is worked from its east side
 	[Theory]
