@@ -66,11 +66,14 @@ public class CanonTests
 			"robot shot to the wall: " + Levels.Robot.GlobalLiID + "," + Levels.Robot.GlobalCoID + " " + Levels.Robot.MovesHandlerState + ", canon " + canon.DBG_CanonState);
 	}
 
-	// the fan blows a cloud into the canon's mouth: the canon takes it, and shoots it east to the wall
-	[Fact]
-	public void CanonTakesABlockBlownIntoItsMouthAndShootsIt()
+	// the fan blows a cloud into the canon's mouth: the canon takes it, and shoots it east to the wall (or into a pipe
+	// that lets it out before the wall)
+	[Theory]
+	[InlineData("canon_cloud")]
+	[InlineData("canon_cloud_pipe")]
+	public void CanonTakesABlockBlownIntoItsMouthAndShootsIt(string _level)
 	{
-		Levels.Play("canon_cloud");
+		Levels.Play(_level);
 		BtmBlockCanon canon = Levels.Block<BtmBlockCanon>(1, 5);
 		Assert.True(GameRun.Until(() => canon.DBG_CanonState == "Loaded", 300), "canon loaded: " + canon.DBG_CanonState);
 		Assert.Equal("Cloud", canon.DBG_InsideActor);
