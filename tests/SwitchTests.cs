@@ -173,7 +173,6 @@ public static class Levels
 		Assert.Equal(_name, BtmMain.Instance.Level.Name);
 		File.Delete(Path.Combine(folder, _name + ".txt"));	// read: the folder is left as it was found, empty
 		Assert.NotNull(Block<ActorBase>(0, 0));	// the test levels' floor: the level file was read
-		BtmMain.Instance.unloadMainMenu();	// as the play screen does once its level starts (the community screen leaves it)
 		Assert.True(GameRun.Until(() => Robot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_PortalAppearing, 120), "robot's portal");
 		Assert.True(GameRun.Until(() => Robot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting, 120), "robot out of its portal");
 		return BtmMain.Instance.Level;
