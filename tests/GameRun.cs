@@ -32,6 +32,7 @@ public static class GameRun
 		Empty(typeof(LoadableScene), "loadedScenes");
 		Empty(typeof(Manager), "menuStack");
 		Empty(typeof(Steamworks), "m_clients");
+		Empty(typeof(BtmMenuButton), "m_AnimatedSpriteModels");
 		if (!_keepSave && Directory.Exists(SaveFolder))
 		{
 			Directory.Delete(SaveFolder, true);

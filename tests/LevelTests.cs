@@ -78,7 +78,6 @@ public static class TestLevels
 	/// <summary>Empties the community levels folder (or removes it: _file null) and puts the test level _file there as _name.</summary>
 	public static string Put(string _file, string _name)
 	{
-		FreshStatics();
 		if (Directory.Exists(BtmLevelFactory.CommunityLevelsPath))
 			Directory.Delete(BtmLevelFactory.CommunityLevelsPath, true);
 		if (_file == null) return null;
@@ -86,20 +85,6 @@ public static class TestLevels
 		Directory.CreateDirectory(BtmLevelFactory.CommunityLevelsPath);
 		File.WriteAllText(PathOf(_name), text);
 		return text;
-	}
-
-	/// <summary>
-	/// The game's static state that a new process starts with (GameRun.Fresh leaves it): the robot's inventory and
-	/// its HUD shared by the robots from level to level, the editor buttons' background models, the load menu's tab.
-	/// </summary>
-	static void FreshStatics()
-	{
-		BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic;
-		foreach (string field in new[] { "m_inventory", "m_alimentaryStack", "m_alimentaryStackHUD" })
-			typeof(Psychobot).GetField(field, flags).SetValue(null, null);
-		typeof(Psychobot).GetField("m_inventoryCleanDone", flags).SetValue(null, false);
-		((System.Collections.IDictionary)typeof(BtmMenuButton).GetField("m_AnimatedSpriteModels", flags).GetValue(null)).Clear();
-		typeof(BtmMenuSaveLoad).GetField("TabLoad", flags).SetValue(null, BtmLevelFactory.eLevelListType.GamePackage);
 	}
 
 	/// <summary>Starts the game and opens the one community level from the community screen (its Play or Edit button).</summary>

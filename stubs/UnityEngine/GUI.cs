@@ -13,6 +13,7 @@ namespace UnityEngine
 		internal static void Press(string _label) { s_pressed.Add(_label); }
 		// true once per press of that label
 		internal static bool Take(string _label) { return s_pressed.Remove(_label); }
+		internal static void Clear() { s_pressed.Clear(); }
 	}
 
 	public class GUIStyle

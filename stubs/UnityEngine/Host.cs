@@ -223,6 +223,7 @@ namespace UnityEngine
 			s_keys.Clear(); s_keysDown.Clear(); s_keysUp.Clear();
 			s_buttons.Clear(); s_buttonsDown.Clear(); s_buttonsUp.Clear();
 			s_axes.Clear();
+			GuiInput.Clear();
 			Array.Clear(s_mouse, 0, 3); Array.Clear(s_mouseDown, 0, 3); Array.Clear(s_mouseUp, 0, 3);
 			mousePosition = Vector3.zero;
 			quitRequested = false;
