@@ -308,7 +308,9 @@ public class BtmMovesHandler
             m_owner.SnoreFeedback.StartSnore();
         }
 
-        if (m_owner != m_level.Main.PlayerManager.CurrentPlayer || Manager.input.paused || !m_level.InputFocusAllowed(m_owner))
+        // no input while the level is still loading (the spawn has not placed the robot yet)
+        if (m_level.State != BtmLevel.LevelState.Active
+            || m_owner != m_level.Main.PlayerManager.CurrentPlayer || Manager.input.paused || !m_level.InputFocusAllowed(m_owner))
         {
             return;
         }
@@ -470,6 +472,11 @@ public class BtmMovesHandler
 
         if (m_state != MovesHandlerState.eMHS_Moving && m_state != MovesHandlerState.eMHS_Impulse)
         {
+            // the undo comes back to the cell the robot leaves (a push marks its own key frame)
+            if (m_chain != MoveChain.Impulse)
+            {
+                BtmRewind.instance.MarkLastFrameAsKeyFrame();
+            }
             m_owner.OnTweenMoveStart();
         }
         return true;
@@ -603,7 +610,6 @@ public class BtmMovesHandler
     {
         _stopChain();
         _goToState(MovesHandlerState.eMHS_Waiting);
-        BtmRewind.instance.MarkLastFrameAsKeyFrame();
 
         // the robot stops: the actors around it (a canon facing it) may take it
         m_owner.PropagateCustomMessage(BtmLayer.eBtmLayerType.BLT_Physics);
@@ -791,6 +797,8 @@ public class BtmMovesHandler
         m_owner.SetAttractionSource(_block.x, _block.y);
         if (_block.DirectAttrack(m_owner))
         {
+            // the undo comes back to before the block flew
+            BtmRewind.instance.MarkLastFrameAsKeyFrame();
             m_collectTarget = _block;
             _goToState(MovesHandlerState.eMHS_Collecting);
         }
@@ -840,7 +848,6 @@ public class BtmMovesHandler
         if (m_state == MovesHandlerState.eMHS_Collecting)
         {
             _goToState(MovesHandlerState.eMHS_Waiting);
-            BtmRewind.instance.MarkLastFrameAsKeyFrame();
         }
     }
     #endregion
@@ -885,6 +892,9 @@ public class BtmMovesHandler
         float x, y;
         BtmGridUtil.SnapToGrid(li, co, out x, out y);
 
+        // on its start cell first: the level root is the one of the screen of that cell (not of the dock nor of the drag)
+        _actor.x = x;
+        _actor.y = y;
         _actor.Level = m_level;
         _actor.LayerID = BtmLayer.eBtmLayerType.BLT_Physics;
         _actor.AttachToLevelRoot();
