@@ -32,7 +32,7 @@ public class BlockItemTests
 	[Fact]
 	public void MemoryBlockTriggerAndInventoryCleanerOnTheRobotsWay()
 	{
-		TestLevels.Play("blk_items");
+		TestLevelPlay.Play("blk_items");
 		Assert.Null(At(1, 7));
 		Assert.NotNull(At(1, 9));	// iron, out of the beams
 		BtmBlockMemory memory = (BtmBlockMemory)At(1, 3);
@@ -60,7 +60,7 @@ public class BlockItemTests
 	[Fact]
 	public void ManualBreakBreaksOnClick()
 	{
-		TestLevels.Play("blk_items");
+		TestLevelPlay.Play("blk_items");
 		Click(1, 9);
 		GameRun.Frames(10);
 		Assert.NotNull(At(1, 9));
@@ -75,7 +75,7 @@ public class BlockItemTests
 	[Fact]
 	public void EachScreenSpawnsItsBackground()
 	{
-		TestLevels.Play("blk_screens");
+		TestLevelPlay.Play("blk_screens");
 		BtmLevel level = BtmMain.Instance.Level;
 		for (int co = 0; co < 2; ++co)
 		{

@@ -21,7 +21,7 @@ public class MaterialTests
 	[Fact]
 	public void FireSpreadsFromWoodToWoodSandAndTNT()
 	{
-		TestLevels.Play("mat_fire");
+		TestLevelPlay.Play("mat_fire");
 		Assert.True(GameRun.Until(() => MaterialAt(1, 9) == "Sand", 60), "the sand falls from row 4");
 		Assert.True(GameRun.Until(() => At(1, 3) == null, 150), "the wood in the beam burns out");
 		Assert.Equal("Glass", MaterialAt(2, 3));
@@ -43,7 +43,7 @@ public class MaterialTests
 	[InlineData(5, 3, "Wood", "empty")]	// wood burns for a second and a half
 	public void LaserBeamReactsWithTheMaterial(int _li, int _co, string _soon, string _later)
 	{
-		TestLevels.Play("mat_laser");
+		TestLevelPlay.Play("mat_laser");
 		GameRun.Frames(30);
 		Assert.Equal(_soon, MaterialAt(_li, _co));
 		GameRun.Frames(150);
@@ -58,7 +58,7 @@ public class MaterialTests
 	[Fact]
 	public void SlimeBlockShotAtTheRecyclerWalksAgain()
 	{
-		TestLevels.Play("mat_recycle");
+		TestLevelPlay.Play("mat_recycle");
 		BtmBlockSlime block = At(1, 2) as BtmBlockSlime;
 		Slime slime = block.AssociatedSlime;
 		Assert.False(slime.isAlive);
@@ -80,7 +80,7 @@ public class MaterialTests
 	[Fact]
 	public void VoidBorderAndVoidGlitch()
 	{
-		TestLevels.Play("mat_void");	// 11 x 7 cells in a void border of 2
+		TestLevelPlay.Play("mat_void");	// 11 x 7 cells in a void border of 2
 		BtmBlockVoid merged = At(0, 0) as BtmBlockVoid;
 		Assert.Equal(eMaterial.VoidWater, merged.Material);
 		Assert.Same(merged, At(10, 7));
@@ -108,7 +108,7 @@ public class MaterialTests
 	[Fact]
 	public void CanonShotBreaksTheCloudInFront()
 	{
-		TestLevels.Play("mat_canon");
+		TestLevelPlay.Play("mat_canon");
 		Assert.Null(At(1, 4));	// the glass is in the canon
 		GameRun.Key(KeyCode.LeftArrow);	// the robot turns west
 		GameRun.Frames(20);
@@ -132,7 +132,7 @@ public class MaterialTests
 	[Fact]
 	public void FireSlimeBlockLoadsWithItsLevel()
 	{
-		TestLevels.Play("mat_slimefire");
+		TestLevelPlay.Play("mat_slimefire");
 		BtmBlockSlime slime = (BtmBlockSlime)At(1, 5);
 		Assert.Equal(eElement.Fire, slime.SlimeElem);
 		Assert.Equal(eMaterial.SlimeFire, slime.Material);
@@ -148,7 +148,7 @@ public class MaterialTests
 	[InlineData(true)]
 	public void LitBlocksCantBeCollected(bool _bTNT)
 	{
-		TestLevels.Play("mat_ignited");
+		TestLevelPlay.Play("mat_ignited");
 		if (_bTNT)
 		{
 			Assert.True(GameRun.Until(() => At(1, 3) == null, 100), "the wood burns out");
@@ -160,25 +160,14 @@ public class MaterialTests
 	}
 }
 
-/// <summary>Test levels of tests/data, played as community levels.</summary>
-public static class TestLevels
+/// <summary>Plays a test level of tests/data as a community level.</summary>
+public static class TestLevelPlay
 {
-	public static string DataFolder
-	{
-		get
-		{
-			string dir = AppContext.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "tests", "data")))
-				dir = Path.GetDirectoryName(dir);
-			return Path.Combine(dir, "tests", "data");
-		}
-	}
-
-	/// <summary>Starts the game and plays the level tests/data/_name.txt from the community folder.</summary>
+	/// <summary>Starts the game and plays the level tests/data/_name.txt, its robot landed.</summary>
 	public static void Play(string _name)
 	{
 		GameRun.ToMainMenu();
-		File.Copy(Path.Combine(DataFolder, _name + ".txt"), Path.Combine(BtmLevelFactory.CheckCommunityFolderCreated(), _name + ".txt"), true);
+		TestLevels.Put(_name, _name);
 		BtmMain.Instance.LoadLevel(_name, BtmLevel.LevelMode.Play, BtmLevel.LevelType.Community);
 		Assert.True(GameRun.Until(() => BtmMain.Instance.Level != null && BtmMain.Instance.LevelRootTR.gameObject.activeInHierarchy), "level played");
 		GameRun.Frames(40);	// the robot lands at its spawn

@@ -44,7 +44,7 @@ public class VisualTests
 	[Fact]
 	public void RobotShadowFadesInUnderIt()
 	{
-		TestLevels.Play("mat_recycle");
+		TestLevelPlay.Play("mat_recycle");
 		DecalShadow shadow = BtmMain.Instance.MainPlayer.VisualBase.GetComponentInChildren<DecalShadow>();
 		Assert.NotNull(shadow.owner);
 		Assert.Equal(1f, shadow.leftPart.scale.x, 3);
