@@ -56,6 +56,7 @@ public static class MainScene
 
 		// BtmMain first: the others find it awake (BtmMain.Instance)
 		BtmMain main = Add<BtmMain>(Obj("Main", root));
+		Add<ShaderTweaker>(main.gameObject);
 
 		// the menus' cursor: one menu manager for the scenes that the game loads (the screen 1:1 around its centre)
 		GameObject menuCamera = Obj("MenuCamera", root);
@@ -63,6 +64,13 @@ public static class MainScene
 		Camera camera2d = Add<Camera>(menuCamera);
 		camera2d.orthographicSize = Screen.height / 2;
 		Add<MenuManager>(menuCamera).camera = camera2d;
+
+		// the corner buttons of a level: pause, undo, back to the robot, edit
+		IngameButtonManager buttons = Add<IngameButtonManager>(Obj("IngameButtons", root));
+		buttons.buttonPause = IngameButton<IngameButtonPause>(buttons.transform, 1230, 670);
+		buttons.buttonUndo = IngameButton<IngameButtonUndo>(buttons.transform, 1150, 670);
+		buttons.buttonReturnToPsychobot = IngameButton<IngameButtonReturnToPsychobot>(buttons.transform, 1070, 670);
+		buttons.buttonEdit = IngameButton<IngameButtonEdit>(buttons.transform, 50, 670);
 
 		BtmCamera camera = Add<BtmCamera>(Obj("Camera", root));
 		camera.m_MainCamera = Add<Camera>(Obj("MainCamera", camera.transform));
@@ -72,6 +80,8 @@ public static class MainScene
 		camera.m_HudCamera.orthographicSize = 11f;
 		camera.m_Vignettage = Add<tk2dSprite>(Obj("Vignettage", camera.m_MainCamera.transform));
 		camera.m_PrefabDockBar = Resources.Load<DockBar>("hud/DockBar");
+		camera.m_editorMinimap = Add<BtmEditorMiniMap>(Obj("EditorMiniMap", camera.m_HudCamera.transform));
+		camera.m_editorMinimap.BlendVertexColorShader = Shader.Find("BlendVertexColor");
 		camera.m_FadeSprite = Obj("FadeSprite", camera.m_MainCamera.transform);
 		Add<MeshRenderer>(camera.m_FadeSprite).sharedMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
 
@@ -156,6 +166,26 @@ public static class MainScene
 			else if (f.FieldType == typeof(AnimationNode))
 				f.SetValue(_owner, Anim<AnimationGroup>(_owner.transform, f.Name, _length).nodes[0]);
 		}
+	}
+
+	// a button whose rectangle is _w x _h pixels around the screen point (_x, _y)
+	internal static T Button<T>(Transform _parent, string _name, float _x, float _y, float _w, float _h) where T : ScreenButton
+	{
+		GameObject go = Obj(_name, _parent);
+		go.transform.position = new Vector3(_x - 640f, _y - 360f, 0f);
+		T button = Add<T>(go);
+		button.rect = new Rect(-_w / 2, -_h / 2, _w, _h);
+		return button;
+	}
+
+	// a corner button of a level, 60 pixels wide around the screen point (_x, _y)
+	static T IngameButton<T>(Transform _parent, float _x, float _y) where T : IngameButton
+	{
+		ScreenButton button = Button<ScreenButton>(_parent, typeof(T).Name, _x, _y, 60f, 60f);
+		T ingameButton = Add<T>(button.gameObject);
+		ingameButton.button = button;
+		ingameButton.alphaController = Add<MasterColor>(button.gameObject);
+		return ingameButton;
 	}
 
 	// a flat menu sprite
