@@ -3,8 +3,8 @@ using System.Collections;
 
 public class WwwRequest : MonoBehaviour
 {
-	protected const string m_ListFileRequest = "http://www.gamestudio.example/phptacrequest/listFiles.php";
-	protected const string m_DownloadLevelRequest = "http://gamestudio.example/TAC/Levels/";
+	public static string m_ListFileRequest = "http://www.gamestudio.example/phptacrequest/listFiles.php";
+	public static string m_DownloadLevelRequest = "http://gamestudio.example/TAC/Levels/";
 
 	public static readonly char[] SplitCharLevelsAttribs = new char[] { '|' };
 	public static readonly char[] SplitCharLevelsItems = new char[] { ';' };

@@ -11,6 +11,9 @@ public class TestWWW : MonoBehaviour
 
 	private char[] m_splitCharArray = new char[1] { '|' };
 
+	public string listFilesUrl = "http://www.levels-studio.example/phptacrequest/listFiles.php";
+	public string levelsUrl = "http://levels-studio.example/TAC/Levels/";
+
 	void Start()
 	{
 
@@ -27,7 +30,7 @@ public class TestWWW : MonoBehaviour
 
 		if (Input.GetKeyDown(KeyCode.UpArrow))
 		{
-			StartCoroutine(_makeWwwRequest("http://www.levels-studio.example/phptacrequest/listFiles.php", _listingDoneDelegate, null));
+			StartCoroutine(_makeWwwRequest(listFilesUrl, _listingDoneDelegate, null));
 		}
 		else if (Input.GetKeyDown(KeyCode.DownArrow))
 		{
@@ -66,7 +69,7 @@ public class TestWWW : MonoBehaviour
 				{
 					string levelDisplayName = levels[0];
 					levelDisplayName = levelDisplayName.Replace(" ", "%20");
-					string url = "http://levels-studio.example/TAC/Levels/" + levelDisplayName + ".xml";
+					string url = levelsUrl + levelDisplayName + ".xml";
 
 					Debug.Log("Trying to download the level: " + url);
 					StartCoroutine(_makeWwwRequest(url, _onLevelDownloadedDelegate, levels[0]));
