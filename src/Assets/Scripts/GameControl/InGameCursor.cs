@@ -121,7 +121,7 @@ public class InGameCursor : BaseMonoBehaviour
 
         mouseCursorVisible = isMenuScheme;
         classicCursorVisible = !isMenuScheme;
-        classicCellVisible = isMenuScheme && !Manager.input.classicPaused;
+        classicCellVisible = !isMenuScheme && !Manager.input.classicPaused;
     }
 
     private void updateClassicCellPosition(float _smooth)
