@@ -59,6 +59,7 @@ public class BtmGameProfile
 		int chapterIndex = Array.IndexOf(m_table.Chapters, _chapter);
 		ChapterSave chapterSave = m_chapters[chapterIndex];
 		int levelIndex = _chapter.findLevelIndex(_level.Name);
+		if (levelIndex < 0) return null; // a level out of the chapter (the chapter is let go once it is loaded)
 
 		return new LevelInfo {
 			chapterIndex	= chapterIndex,
