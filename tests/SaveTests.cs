@@ -50,7 +50,7 @@ public class SaveTests
 	public void FinishedLevelIsSavedAndFoundAtTheNextStart()
 	{
 		FinishFirstLevel();
-		Assert.True(File.Exists(GameSaveUtility.getFilePath(BtmGameSave.fileName)));
+		Assert.True(File.Exists(Path.Combine(GameRun.SaveFolder, BtmGameSave.fileName)));
 
 		Restart();
 		Assert.True(BtmGameProfile.current.getLevel("chapter1", "chapter1_1").finished);
@@ -158,5 +158,18 @@ public class SaveTests
 		Assert.Equal(_achieved, BtmGameSave.achievements.useRewind25Times.completed);
 		JsonArray saved = JsonObject.Parse(File.ReadAllText(GameSaveUtility.getFilePath(BtmGameSave.fileName))).GetArray("achievements");
 		Assert.Equal(_achieved ? 1 : 0, saved.Length);
+	}
+
+	[Fact]
+	public void WatchingTheCreditsGetsItsAchievement()
+	{
+		GameRun.ToMainMenu();
+		Manager.mainMenu.screenPlay.playCinematic(MetaGame.table.creditsCinematic.cinematicScene);
+		GameRun.Frames(120);
+		Host.SetKey(KeyCode.Escape, true);
+		GameRun.Frames(1);
+		Host.SetKey(KeyCode.Escape, false);
+		Assert.True(GameRun.Until(() => BtmGameSave.achievements.watchTheCredits.completed));
+		Assert.False(BtmGameSave.achievements.useRewind25Times.completed);
 	}
 }
