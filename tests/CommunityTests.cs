@@ -39,7 +39,7 @@ public class CommunityTests : IDisposable
 			{
 				HttpListenerContext context = m_server.GetContext();
 				string path = Uri.UnescapeDataString(context.Request.Url.AbsolutePath);
-				string body = path == "/phptacrequest/listFiles.php" ? "my level.xml|readme.txt|other.xml"
+				string body = path == "/phptacrequest/listFiles.php" ? "readme.txt|my level.xml|other.xml"
 					: path == "/TAC/Levels/my level.xml" ? Level : null;
 				context.Response.StatusCode = body != null ? 200 : 404;
 				byte[] bytes = Encoding.UTF8.GetBytes(body ?? "not found");
@@ -67,7 +67,7 @@ public class CommunityTests : IDisposable
 	[Fact]
 	public void TestWwwListsTheServerLevelsAndDownloadsTheFirstOne()
 	{
-		GameRun.Start();
+		GameRun.ToMainMenu();
 		TestWWW test = new GameObject("TestWWW").AddComponent<TestWWW>();
 		test.listFilesUrl = m_root + "phptacrequest/listFiles.php";
 		test.levelsUrl = m_root + "TAC/Levels/";
@@ -85,7 +85,7 @@ public class CommunityTests : IDisposable
 	[InlineData("missing", false, null)]
 	public void WwwRequestDownloadsALevelOrReportsTheError(string _level, bool _success, string _expected)
 	{
-		GameRun.Start();
+		GameRun.ToMainMenu();
 		WwwRequest.m_ListFileRequest = m_root + "phptacrequest/listFiles.php";
 		WwwRequest.m_DownloadLevelRequest = m_root + "TAC/Levels/";
 		new GameObject("WwwRequest").AddComponent<WwwRequest>();
