@@ -172,4 +172,51 @@ public class SaveTests
 		Assert.True(GameRun.Until(() => BtmGameSave.achievements.watchTheCredits.completed));
 		Assert.False(BtmGameSave.achievements.useRewind25Times.completed);
 	}
+
+	// the test's level (tests/data, reached from the Resources folder): three memory blocks between the robot and the exit
+	const string MemoryLevel = "levels/../../../tests/data/t-meta-memory";
+
+	/// <summary>Starts the game to its main menu with the test's level as chapter 1's third level.</summary>
+	static string StartWithMemoryLevel(bool _keepSave)
+	{
+		GameRun.Start(_keepSave);
+		TextAsset memoryLevel = Resources.Load<TextAsset>(MemoryLevel);
+		memoryLevel.name = MemoryLevel.Substring("levels/".Length);
+		Resources.Load<BtmLevelChapters>("tables/Chapters").Chapters[1].Levels[2] = memoryLevel;
+		GameRun.Frames(2);
+		GameRun.Key(KeyCode.Escape);
+		Assert.True(GameRun.Until(() => Manager.mainMenu && Manager.mainMenu.gameObject.activeInHierarchy), "main menu shown");
+		return memoryLevel.name;
+	}
+
+	[Fact]
+	public void MemoryBlocksBroughtToTheExitAreUnlockedAndSaved()
+	{
+		string levelName = StartWithMemoryLevel(false);
+		BtmMain.Instance.PlayLevel(1, 2);
+		BtmMain.Instance.unloadMainMenu();
+		Assert.True(GameRun.Until(() => BtmMain.Instance.Level != null && BtmMain.Instance.Level.State == BtmLevel.LevelState.Active));
+
+		Psychobot bot = BtmMain.Instance.MainPlayer;
+		for (int i = 0; i < BtmAlimentaryStack.MemoryBlockCount; ++i)
+		{
+			Host.SetKey(KeyCode.RightArrow, true);
+			Assert.True(GameRun.Until(() => bot.GlobalCoID == 3 + i && bot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting));
+			Host.SetKey(KeyCode.RightArrow, false);
+			GameRun.Key(Collect);
+			Assert.True(GameRun.Until(() => bot.Inventory.GetMemoryBlock(i) != null), "memory block " + i);
+		}
+		Host.SetKey(KeyCode.RightArrow, true);
+		Assert.True(GameRun.Until(() => BtmMain.Instance.Level.State == BtmLevel.LevelState.Finished), "level finished");
+		Host.SetKey(KeyCode.RightArrow, false);
+		Assert.True(BtmGameSave.achievements.collect1MemoryBar.completed);
+		Application.Quit();
+
+		StartWithMemoryLevel(true);
+		LevelSave level = BtmGameProfile.current.getLevel("chapter1", levelName);
+		Assert.Equal(new[] { true, true, true }, level.memoryBlockUnlocks);
+		Assert.True(level.memoryBar && level.finished);
+		Assert.Equal(3, BtmGameProfile.current.memoryBlockCount);
+		Assert.True(BtmGameSave.achievements.collect1MemoryBar.completed);
+	}
 }
