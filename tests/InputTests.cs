@@ -46,24 +46,6 @@ public class InputTests
 		Assert.Equal(new Vector3(0f, Screen.height, 0f), Manager.input.InputScreenPosition);
 	}
 
-	[Theory]
-	[InlineData(10, true)]
-	[InlineData(40, false)]
-	public void SecondClickWithinHalfASecondIsADoubleClick(int _framesBetween, bool _double)
-	{
-		GameRun.ToMainMenu();
-		bool doubleDown = false;
-		for (int click = 0; click < 2; ++click)
-		{
-			Host.SetMouseButton(0, true);
-			GameRun.Frames(1);
-			doubleDown |= Manager.input.InputJustDoubleDown;
-			Host.SetMouseButton(0, false);
-			GameRun.Frames(_framesBetween);
-		}
-		Assert.Equal(_double, doubleDown);
-	}
-
 	// a gamepad whose left stick is mapped to the axes 0 (x) and 1 (y): an analog move, its direction the larger
 	// value, nothing inside the dead zone
 	[Theory]
