@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Boomlagoon.Json;
 using UnityEngine;
@@ -98,7 +99,7 @@ public class SaveTests
 		BtmLevelChapter template = MetaGame.table.findChapter("chapter1");
 		TextAsset[] levels = new TextAsset[6];
 		for (int i = 0; i < levels.Length; ++i) levels[i] = template.Levels[i % template.Levels.Length];
-		BtmLevelChapters table = (BtmLevelChapters)Object.Instantiate(MetaGame.table);
+		BtmLevelChapters table = (BtmLevelChapters)UnityEngine.Object.Instantiate(MetaGame.table);
 		table.Chapters = new[] {
 			new BtmLevelChapter { type = ChapterType.Game, id = "A", Levels = levels },
 			new BtmLevelChapter { type = ChapterType.Game, id = "B", Levels = levels,
@@ -206,10 +207,17 @@ public class SaveTests
 			GameRun.Key(Collect);
 			Assert.True(GameRun.Until(() => bot.Inventory.GetMemoryBlock(i) != null), "memory block " + i);
 		}
+		LevelInfo finished = null;
+		Action<LevelInfo, BtmAlimentaryStack, BtmLevel> onFinished = (info, inventory, lvl) => finished = info;
+		BtmMain.onLevelFinished += onFinished;
 		Host.SetKey(KeyCode.RightArrow, true);
 		Assert.True(GameRun.Until(() => BtmMain.Instance.Level.State == BtmLevel.LevelState.Finished), "level finished");
 		Host.SetKey(KeyCode.RightArrow, false);
+		BtmMain.onLevelFinished -= onFinished;
 		Assert.True(BtmGameSave.achievements.collect1MemoryBar.completed);
+		// the first Maya picture comes with the third memory block (the chapter table's mayaUnlocks)
+		Assert.Equal(new[] { 0 }, finished.mayaPicturesUnlocked);
+		Assert.Equal(-1, finished.robotPictureUnlocked);
 		Application.Quit();
 
 		StartWithMemoryLevel(true);
