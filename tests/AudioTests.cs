@@ -72,14 +72,13 @@ public class AudioTests
 		Host.SetKey(KeyCode.RightArrow, true);
 		Assert.True(GameRun.Until(() => bot.GlobalCoID == 5 && bot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting));
 		Host.SetKey(KeyCode.RightArrow, false);
-		int carried = bot.Inventory.InventoryActorsNum;
 		GameRun.Key((KeyCode)122);
-		Assert.True(GameRun.Until(() => bot.Inventory.InventoryActorsNum == carried + 1), "glass collected");
+		Assert.True(GameRun.Until(() => bot.Inventory.InventoryActorsNum == 1), "glass collected");
 		GameRun.Frames(30);
 		Assert.Equal(0, listener.heard);
 
 		GameRun.Key(KeyCode.U);
 		Assert.True(GameRun.Until(() => listener.heard > 0, 30));
-		Assert.True(GameRun.Until(() => bot.Inventory.InventoryActorsNum == carried), "rewound");
+		Assert.True(GameRun.Until(() => bot.Inventory.InventoryActorsNum == 0), "rewound");
 	}
 }

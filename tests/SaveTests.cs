@@ -12,9 +12,20 @@ public class SaveTests
 {
 	const KeyCode Collect = (KeyCode)122; // Z
 
+	/// <summary>
+	/// The robot's inventory as a new process finds it: none (Psychobot keeps it in a static that GameRun.Fresh leaves).
+	/// </summary>
+	internal static void NoInventory()
+	{
+		var flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+		typeof(Psychobot).GetField("m_inventory", flags).SetValue(null, null);
+		typeof(Psychobot).GetField("m_inventoryCleanDone", flags).SetValue(null, false);
+	}
+
 	/// <summary>Starts a chapter 1 level from the main menu as the play screen does.</summary>
 	internal static void PlayChapterLevel(int _level)
 	{
+		NoInventory();
 		GameRun.ToMainMenu();
 		BtmMain.Instance.PlayLevel(1, _level);
 		BtmMain.Instance.unloadMainMenu();
@@ -29,9 +40,8 @@ public class SaveTests
 		Host.SetKey(KeyCode.RightArrow, true);
 		Assert.True(GameRun.Until(() => bot.GlobalCoID == 5 && bot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting), "at the glass");
 		Host.SetKey(KeyCode.RightArrow, false);
-		int carried = bot.Inventory.InventoryActorsNum;
 		GameRun.Key(Collect);
-		Assert.True(GameRun.Until(() => bot.Inventory.InventoryActorsNum == carried + 1), "glass collected");
+		Assert.True(GameRun.Until(() => bot.Inventory.InventoryActorsNum == 1), "glass collected");
 		BtmMain.Instance.Level.rewindUseCount = _rewindUseCount;
 		Host.SetKey(KeyCode.RightArrow, true);
 		Assert.True(GameRun.Until(() => BtmMain.Instance.Level.State == BtmLevel.LevelState.Finished), "level finished");
@@ -177,24 +187,38 @@ public class SaveTests
 	// the test's level (tests/data, reached from the Resources folder): three memory blocks between the robot and the exit
 	const string MemoryLevel = "levels/../../../tests/data/t-meta-memory";
 
-	/// <summary>Starts the game to its main menu with the test's level as chapter 1's third level.</summary>
-	static string StartWithMemoryLevel(bool _keepSave)
+	/// <summary>
+	/// Starts the game to its main menu with chapter 1 made of _levelCount levels, the test's level at _levelIndex
+	/// (the other places keep chapter 1's levels); returns the test level's name.
+	/// </summary>
+	static string StartWithMemoryLevel(bool _keepSave, int _levelCount, int _levelIndex)
 	{
+		NoInventory();
 		GameRun.Start(_keepSave);
 		TextAsset memoryLevel = Resources.Load<TextAsset>(MemoryLevel);
 		memoryLevel.name = MemoryLevel.Substring("levels/".Length);
-		Resources.Load<BtmLevelChapters>("tables/Chapters").Chapters[1].Levels[2] = memoryLevel;
+		BtmLevelChapters table = Resources.Load<BtmLevelChapters>("tables/Chapters");
+		BtmLevelChapter chapter = table.Chapters[1];
+		TextAsset[] levels = new TextAsset[_levelCount];
+		for (int i = 0; i < _levelCount; ++i) levels[i] = i == _levelIndex ? memoryLevel : chapter.Levels[i % chapter.Levels.Length];
+		chapter.Levels = levels;
+		table.LevelKeyTracklist = table.DefaultTracklist; // the shipped chapter has no bonus level
 		GameRun.Frames(2);
 		GameRun.Key(KeyCode.Escape);
 		Assert.True(GameRun.Until(() => Manager.mainMenu && Manager.mainMenu.gameObject.activeInHierarchy), "main menu shown");
 		return memoryLevel.name;
 	}
 
-	[Fact]
-	public void MemoryBlocksBroughtToTheExitAreUnlockedAndSaved()
+	// the three memory blocks brought to the exit: a normal level keeps them (and the memory bar), a bonus level (the
+	// sixth) only a key, a chapter of one level is a Big Mama's, beaten
+	[Theory]
+	[InlineData(3, 2, true, false)]
+	[InlineData(6, 5, false, false)]
+	[InlineData(1, 0, false, true)]
+	public void MemoryBlocksBroughtToTheExitAreKeptByANormalLevel(int _levelCount, int _levelIndex, bool _kept, bool _bigMama)
 	{
-		string levelName = StartWithMemoryLevel(false);
-		BtmMain.Instance.PlayLevel(1, 2);
+		string levelName = StartWithMemoryLevel(false, _levelCount, _levelIndex);
+		BtmMain.Instance.PlayLevel(1, _levelIndex);
 		BtmMain.Instance.unloadMainMenu();
 		Assert.True(GameRun.Until(() => BtmMain.Instance.Level != null && BtmMain.Instance.Level.State == BtmLevel.LevelState.Active));
 
@@ -214,17 +238,21 @@ public class SaveTests
 		Assert.True(GameRun.Until(() => BtmMain.Instance.Level.State == BtmLevel.LevelState.Finished), "level finished");
 		Host.SetKey(KeyCode.RightArrow, false);
 		BtmMain.onLevelFinished -= onFinished;
-		Assert.True(BtmGameSave.achievements.collect1MemoryBar.completed);
 		// the first Maya picture comes with the third memory block (the chapter table's mayaUnlocks)
-		Assert.Equal(new[] { 0 }, finished.mayaPicturesUnlocked);
+		Assert.Equal(_kept ? new[] { 0 } : new int[0], finished.mayaPicturesUnlocked);
 		Assert.Equal(-1, finished.robotPictureUnlocked);
 		Application.Quit();
 
-		StartWithMemoryLevel(true);
-		LevelSave level = BtmGameProfile.current.getLevel("chapter1", levelName);
-		Assert.Equal(new[] { true, true, true }, level.memoryBlockUnlocks);
-		Assert.True(level.memoryBar && level.finished);
-		Assert.Equal(3, BtmGameProfile.current.memoryBlockCount);
+		StartWithMemoryLevel(true, _levelCount, _levelIndex);
+		ChapterSave chapter = BtmGameProfile.current.getChapter("chapter1");
+		LevelSave level = chapter.levels[_levelIndex];
+		Assert.Equal(levelName, level.name);
+		Assert.True(level.finished);
+		Assert.Equal(new[] { _kept, _kept, _kept }, level.memoryBlockUnlocks);
+		Assert.Equal(_kept, level.memoryBar);
+		Assert.False(level.bonusKey);
+		Assert.Equal(_bigMama, chapter.bigMamaBeaten);
 		Assert.True(BtmGameSave.achievements.collect1MemoryBar.completed);
+		Assert.Equal(_bigMama, BtmGameSave.achievements.wakeAnyBigMama.completed);
 	}
 }
