@@ -12,20 +12,9 @@ public class SaveTests
 {
 	const KeyCode Collect = (KeyCode)122; // Z
 
-	/// <summary>
-	/// The robot's inventory as a new process finds it: none (Psychobot keeps it in a static that GameRun.Fresh leaves).
-	/// </summary>
-	internal static void NoInventory()
-	{
-		var flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-		typeof(Psychobot).GetField("m_inventory", flags).SetValue(null, null);
-		typeof(Psychobot).GetField("m_inventoryCleanDone", flags).SetValue(null, false);
-	}
-
 	/// <summary>Starts a chapter 1 level from the main menu as the play screen does.</summary>
 	internal static void PlayChapterLevel(int _level)
 	{
-		NoInventory();
 		GameRun.ToMainMenu();
 		BtmMain.Instance.PlayLevel(1, _level);
 		BtmMain.Instance.unloadMainMenu();
@@ -193,7 +182,6 @@ public class SaveTests
 	/// </summary>
 	static string StartWithMemoryLevel(bool _keepSave, int _levelCount, int _levelIndex)
 	{
-		NoInventory();
 		GameRun.Start(_keepSave);
 		TextAsset memoryLevel = Resources.Load<TextAsset>(MemoryLevel);
 		memoryLevel.name = MemoryLevel.Substring("levels/".Length);
