@@ -59,9 +59,14 @@ public static class GameRun
 				}
 			}
 		}
+		// (an engine object that Host.Reset destroyed stays: it counts as null, and the finalizers that still reach
+		// through it, as the input listeners' do, find it)
 		foreach (KeyValuePair<FieldInfo, object> pair in s_statics)
 		{
-			pair.Key.SetValue(null, pair.Value);
+			if (!(pair.Key.GetValue(null) is UnityEngine.Object))
+			{
+				pair.Key.SetValue(null, pair.Value);
+			}
 		}
 	}
 
