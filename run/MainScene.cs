@@ -89,6 +89,12 @@ public static class MainScene
 		camera.m_FadeSprite = Obj("FadeSprite", camera.m_MainCamera.transform);
 		Add<MeshRenderer>(camera.m_FadeSprite).sharedMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
 
+		// the in-game cursor: the pointer, or the classic cursor and the cell under it
+		InGameCursor cursor = Add<InGameCursor>(Obj("InGameCursor", camera.m_HudCamera.transform));
+		cursor.mouseCursor = Obj("MouseCursor", cursor.transform).transform;
+		cursor.classicCursor = Obj("ClassicCursor", cursor.transform).transform;
+		cursor.classicCell = Obj("ClassicCell", cursor.transform).transform;
+
 		BtmRewind rewind = Add<BtmRewind>(Obj("Rewind", root));
 
 		RejectArrows arrows = Add<RejectArrows>(Obj("RejectArrows", root));

@@ -102,10 +102,7 @@ public class InputTests
 	public void InGameCursorShowsTheCursorOfTheControlScheme()
 	{
 		SaveTests.PlayChapterLevel(0);
-		InGameCursor cursor = new GameObject("InGameCursor").AddComponent<InGameCursor>();
-		cursor.mouseCursor = new GameObject("mouse").transform;
-		cursor.classicCursor = new GameObject("classic").transform;
-		cursor.classicCell = new GameObject("cell").transform;
+		InGameCursor cursor = BtmMain.Instance.MainCamera.m_HudCamera.GetComponentInChildren<InGameCursor>();
 		Host.mousePosition = new Vector3(640f, 360f, 0f);
 		GameRun.Frames(2);
 		Assert.True(cursor.mouseCursor.gameObject.activeSelf);
