@@ -18,12 +18,10 @@ namespace Boomlagoon.Json
             set { if (!m_values.ContainsKey(_key)) m_keys.Add(_key); m_values[_key] = value; }
         }
 
-        public int Count { get { return m_keys.Count; } }
 
         public void Add(string _key, JsonValue _value) { this[_key] = _value; }
         public bool ContainsKey(string _key) { return m_values.ContainsKey(_key); }
         public bool TryGetValue(string _key, out JsonValue _value) { return m_values.TryGetValue(_key, out _value); }
-        public void Remove(string _key) { if (m_values.Remove(_key)) m_keys.Remove(_key); }
 
         public JsonValue GetValue(string _key) { JsonValue v; return m_values.TryGetValue(_key, out v) ? v : null; }
         public int GetInt(string _key) { return (int)GetValue(_key); }

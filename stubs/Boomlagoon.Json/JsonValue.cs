@@ -44,7 +44,6 @@ namespace Boomlagoon.Json
         public static explicit operator string(JsonValue _v) { return _v.Str; }
         public static explicit operator int(JsonValue _v) { return (int)_v.Number; }
         public static explicit operator float(JsonValue _v) { return (float)_v.Number; }
-        public static explicit operator double(JsonValue _v) { return _v.Number; }
         public static explicit operator bool(JsonValue _v) { return _v.Boolean; }
         public static explicit operator UnityEngine.Color(JsonValue _v)
         {

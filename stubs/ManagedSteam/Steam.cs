@@ -10,13 +10,11 @@ namespace ManagedSteam
     public struct SteamID
     {
         public ulong AsUInt64;
-        public SteamID(ulong _id) { AsUInt64 = _id; }
     }
 
     public interface IStats
     {
         bool SetAchievement(string _name);
-        bool GetAchievement(string _name, out bool _achieved);
         bool StoreStats();
     }
 
@@ -42,7 +40,6 @@ namespace ManagedSteam
         {
             readonly HashSet<string> m_achieved = new HashSet<string>();
             public bool SetAchievement(string _name) { m_achieved.Add(_name); return true; }
-            public bool GetAchievement(string _name, out bool _achieved) { _achieved = m_achieved.Contains(_name); return true; }
             public bool StoreStats() { return Instance != null; }
         }
 

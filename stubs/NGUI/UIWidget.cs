@@ -3,7 +3,6 @@ using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
 {
-	public abstract float alpha { get; set; }
 }
 
 public class UIWidget : UIRect
@@ -11,7 +10,6 @@ public class UIWidget : UIRect
 	public Color color = Color.white;
 	public int depth;
 
-	public override float alpha { get { return color.a; } set { color.a = value; } }
 }
 
 public class UILabel : UIWidget

@@ -34,7 +34,6 @@ namespace UnityEngine
 			set { m_keys.Clear(); foreach (Keyframe k in value) AddKey(k); }
 		}
 		public int length { get { return m_keys.Count; } }
-		public Keyframe this[int _index] { get { return m_keys[_index]; } }
 
 		// returns the key's index, or -1 when a key is already at that time
 		public int AddKey(Keyframe _key)
@@ -45,7 +44,6 @@ namespace UnityEngine
 			m_keys.Insert(i, _key);
 			return i;
 		}
-		public int AddKey(float _time, float _value) { return AddKey(new Keyframe(_time, _value)); }
 		public void RemoveKey(int _index) { m_keys.RemoveAt(_index); }
 
 		// a straight line from (_t0, _v0) to (_t1, _v1)

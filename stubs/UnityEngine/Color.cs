@@ -31,8 +31,6 @@ namespace UnityEngine
 		public static Color operator -(Color _a, Color _b) { return new Color(_a.r - _b.r, _a.g - _b.g, _a.b - _b.b, _a.a - _b.a); }
 		public static Color operator *(Color _a, Color _b) { return new Color(_a.r * _b.r, _a.g * _b.g, _a.b * _b.b, _a.a * _b.a); }
 		public static Color operator *(Color _a, float _d) { return new Color(_a.r * _d, _a.g * _d, _a.b * _d, _a.a * _d); }
-		public static Color operator *(float _d, Color _a) { return _a * _d; }
-		public static Color operator /(Color _a, float _d) { return new Color(_a.r / _d, _a.g / _d, _a.b / _d, _a.a / _d); }
 		// equal when closer than 1e-5 as a 4D vector, as in Unity
 		public static bool operator ==(Color _a, Color _b) { return (Vector4)_a == (Vector4)_b; }
 		public static bool operator !=(Color _a, Color _b) { return !(_a == _b); }

@@ -176,7 +176,6 @@ namespace UnityEngine
 		public Component GetComponent(Type _type) { return m_gameObject.GetComponent(_type); }
 		public T GetComponent<T>() where T : Component { return m_gameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return m_gameObject.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>() where T : Component { return m_gameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool _includeInactive) where T : Component { return m_gameObject.GetComponentsInChildren<T>(_includeInactive); }
 
 		// OnDisable and OnDestroy (for a woken component), then off its object
@@ -217,17 +216,6 @@ namespace UnityEngine
 			Host.s_coroutines.Add(co);
 			co.Step();
 			return co;
-		}
-
-		public Coroutine StartCoroutine(string _methodName)
-		{
-			return StartCoroutine((IEnumerator)Host.Send(this, _methodName));
-		}
-
-		public void StopCoroutine(string _methodName)
-		{
-			foreach (Coroutine co in Host.s_coroutines)
-				if (co.m_owner == this && co.m_method == _methodName) co.m_done = true;
 		}
 
 		public void StopAllCoroutines()

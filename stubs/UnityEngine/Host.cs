@@ -307,7 +307,6 @@ namespace UnityEngine
 	{
 		internal int m_doneAfterFrame;
 		public bool isDone { get { return Host.s_framesDone >= m_doneAfterFrame; } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	// ---- time, screen, application ---------------------------------------------------------------------------------

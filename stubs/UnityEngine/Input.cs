@@ -62,13 +62,9 @@ namespace UnityEngine
 
 		public static bool GetMouseButton(int _button) { return Host.s_mouse[_button]; }
 		public static bool GetMouseButtonDown(int _button) { return Host.s_mouseDown[_button]; }
-		public static bool GetMouseButtonUp(int _button) { return Host.s_mouseUp[_button]; }
 		public static Vector3 mousePosition { get { return Host.mousePosition; } }
 
 		public static float GetAxis(string _axis) { return Host.s_axes.TryGetValue(_axis, out float v) ? v : 0f; }
-		public static bool GetButton(string _button) { return Host.s_buttons.Contains(_button); }
-		public static bool GetButtonDown(string _button) { return Host.s_buttonsDown.Contains(_button); }
-		public static bool GetButtonUp(string _button) { return Host.s_buttonsUp.Contains(_button); }
 
 		public static bool anyKey { get { return Host.s_keys.Count > 0 || Host.s_buttons.Count > 0 || Host.s_mouse[0] || Host.s_mouse[1] || Host.s_mouse[2]; } }
 	}

@@ -17,7 +17,6 @@ namespace UnityEngine
 			set { m_cells[_row * 4 + _column] = value; }
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 		public static Matrix4x4 identity { get { return Scale(Vector3.one); } }
 
 		public static Matrix4x4 Scale(Vector3 _s)
@@ -66,8 +65,6 @@ namespace UnityEngine
 			return new Vector4(r[0], r[1], r[2], r[3]);
 		}
 
-		public Vector3 MultiplyPoint3x4(Vector3 _p) { Vector4 v = this * new Vector4(_p.x, _p.y, _p.z, 1); return new Vector3(v.x, v.y, v.z); }
-		public Vector3 MultiplyVector(Vector3 _v) { Vector4 v = this * new Vector4(_v.x, _v.y, _v.z, 0); return new Vector3(v.x, v.y, v.z); }
 
 		public override string ToString()
 		{

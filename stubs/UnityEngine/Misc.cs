@@ -12,15 +12,12 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string _menuName) { } }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type _type) { m_Type0 = _type; }
-		public RequireComponent(Type _type, Type _type2) { m_Type0 = _type; m_Type1 = _type2; }
-		public RequireComponent(Type _type, Type _type2, Type _type3) { m_Type0 = _type; m_Type1 = _type2; m_Type2 = _type3; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
@@ -29,7 +26,6 @@ namespace UnityEngine
 	{
 		public readonly int lines;
 		public MultilineAttribute() { lines = 3; }
-		public MultilineAttribute(int _lines) { lines = _lines; }
 	}
 
 	// ---- audio -----------------------------------------------------------------------------------------------------
@@ -86,7 +82,6 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
-		public bool enabled = true;
 	}
 
 	public class CharacterController : Collider

@@ -12,11 +12,8 @@ namespace UnityEngine
 	{
 		None = 0,
 		HideInHierarchy = 1,
-		HideInInspector = 2,
 		DontSaveInEditor = 4,
 		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
 		DontSave = 52,
 		HideAndDontSave = 61,
 	}
@@ -206,6 +203,5 @@ namespace UnityEngine
 			Host.Enable(so);
 			return so;
 		}
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 	}
 }

@@ -4,9 +4,7 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random s_random = new System.Random();
-		static int s_seed;
 
-		public static int seed { get { return s_seed; } set { s_seed = value; s_random = new System.Random(value); } }
 
 		// in [0, 1]
 		public static float value { get { return (float)(s_random.Next(0, 16777217) / 16777216.0); } }

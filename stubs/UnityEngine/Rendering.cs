@@ -151,10 +151,6 @@ namespace UnityEngine
 		{
 			DrawMesh(_mesh, Matrix4x4.TRS(_position, _rotation, Vector3.one), _material, _layer);
 		}
-		public static void DrawMesh(Mesh _mesh, Vector3 _position, Quaternion _rotation, Material _material, int _layer, Camera _camera, int _submeshIndex, MaterialPropertyBlock _properties)
-		{
-			DrawMesh(_mesh, Matrix4x4.TRS(_position, _rotation, Vector3.one), _material, _layer, _camera, _submeshIndex, _properties);
-		}
 		public static void DrawMesh(Mesh _mesh, Matrix4x4 _matrix, Material _material, int _layer)
 		{
 			DrawMesh(_mesh, _matrix, _material, _layer, null, 0, null);

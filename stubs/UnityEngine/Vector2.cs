@@ -20,10 +20,7 @@ namespace UnityEngine
 
 		public static Vector2 operator +(Vector2 _a, Vector2 _b) { return new Vector2(_a.x + _b.x, _a.y + _b.y); }
 		public static Vector2 operator -(Vector2 _a, Vector2 _b) { return new Vector2(_a.x - _b.x, _a.y - _b.y); }
-		public static Vector2 operator -(Vector2 _a) { return new Vector2(-_a.x, -_a.y); }
 		public static Vector2 operator *(Vector2 _a, float _d) { return new Vector2(_a.x * _d, _a.y * _d); }
-		public static Vector2 operator *(float _d, Vector2 _a) { return _a * _d; }
-		public static Vector2 operator /(Vector2 _a, float _d) { return new Vector2(_a.x / _d, _a.y / _d); }
 		// equal when closer than 1e-5, as in Unity
 		public static bool operator ==(Vector2 _a, Vector2 _b) { return (_a - _b).sqrMagnitude < 1e-10f; }
 		public static bool operator !=(Vector2 _a, Vector2 _b) { return !(_a == _b); }

@@ -17,15 +17,11 @@ namespace UnityEngine
 
 		public float sqrMagnitude { get { return x * x + y * y + z * z + w * w; } }
 
-		public static Vector4 operator +(Vector4 _a, Vector4 _b) { return new Vector4(_a.x + _b.x, _a.y + _b.y, _a.z + _b.z, _a.w + _b.w); }
 		public static Vector4 operator -(Vector4 _a, Vector4 _b) { return new Vector4(_a.x - _b.x, _a.y - _b.y, _a.z - _b.z, _a.w - _b.w); }
-		public static Vector4 operator *(Vector4 _a, float _d) { return new Vector4(_a.x * _d, _a.y * _d, _a.z * _d, _a.w * _d); }
 		// equal when closer than 1e-5, as in Unity
 		public static bool operator ==(Vector4 _a, Vector4 _b) { return (_a - _b).sqrMagnitude < 1e-10f; }
 		public static bool operator !=(Vector4 _a, Vector4 _b) { return !(_a == _b); }
 
-		public static implicit operator Vector4(Vector3 _v) { return new Vector4(_v.x, _v.y, _v.z, 0); }
-		public static implicit operator Vector3(Vector4 _v) { return new Vector3(_v.x, _v.y, _v.z); }
 
 		public override bool Equals(object _o) { return _o is Vector4 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z) && w.Equals(v.w); }
 		public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }
