@@ -13,7 +13,6 @@ namespace UnityEngine
 		public float inTangent;
 		public float outTangent;
 
-		public Keyframe(float _time, float _value) : this(_time, _value, 0, 0) { }
 		public Keyframe(float _time, float _value, float _inTangent, float _outTangent) { time = _time; value = _value; inTangent = _inTangent; outTangent = _outTangent; }
 	}
 

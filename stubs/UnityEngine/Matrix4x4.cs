@@ -57,14 +57,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public static Vector4 operator *(Matrix4x4 _m, Vector4 _v)
-		{
-			float[] r = new float[4];
-			for (int i = 0; i < 4; i++)
-				r[i] = _m[i, 0] * _v.x + _m[i, 1] * _v.y + _m[i, 2] * _v.z + _m[i, 3] * _v.w;
-			return new Vector4(r[0], r[1], r[2], r[3]);
-		}
-
 
 		public override string ToString()
 		{

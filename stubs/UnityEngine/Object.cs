@@ -196,12 +196,5 @@ namespace UnityEngine
 	// Stand-in for UnityEngine.ScriptableObject: a data object outside the scene.
 	public class ScriptableObject : Object
 	{
-		public static ScriptableObject CreateInstance(Type _type)
-		{
-			var so = (ScriptableObject)Activator.CreateInstance(_type, true);
-			Host.FillSerialized(so);
-			Host.Enable(so);
-			return so;
-		}
 	}
 }

@@ -4,8 +4,6 @@ using UnityEngine;
 // It walks along the ground, turns back at walls, shakes then falls where the ground ends; a canon shot kills it.
 public class Slime : Character, IArchivable
 {
-	private const int SlimeID = 17;
-
 	[SerializeField]
 	[HideInInspector]
 	private eElement m_slimeElement = eElement.Neutral;
