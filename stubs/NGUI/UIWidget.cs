@@ -8,7 +8,6 @@ public abstract class UIRect : MonoBehaviour
 public class UIWidget : UIRect
 {
 	public Color color = Color.white;
-	public int depth;
 
 }
 

@@ -10,7 +10,6 @@ namespace UnityEngine
 	[Flags]
 	public enum HideFlags
 	{
-		None = 0,
 		HideInHierarchy = 1,
 		DontSaveInEditor = 4,
 		NotEditable = 8,

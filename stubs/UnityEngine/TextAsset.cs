@@ -9,7 +9,6 @@ namespace UnityEngine
 
 		internal TextAsset(string _name, byte[] _bytes) { name = _name; m_bytes = _bytes; }
 
-		public byte[] bytes { get { return m_bytes; } }
 		// without a UTF-8 byte order mark
 		public string text { get { return new UTF8Encoding(false).GetString(m_bytes).TrimStart('\uFEFF'); } }
 		public override string ToString() { return text; }
