@@ -11,7 +11,6 @@
 //   click [B]         press mouse button B (default 0) for one frame
 //   gui LABEL         press the IMGUI button that shows LABEL
 //   axis NAME V       set the axis NAME to V
-//   button NAME down|up  hold / release the Input button NAME
 //   quit              Application.Quit
 using System;
 using System.IO;
@@ -66,7 +65,6 @@ public static class Program
 					break;
 				case "gui": Host.PressGuiButton(line.Substring(line.IndexOf("gui") + 3).Trim()); break;
 				case "axis": Host.SetAxis(words[1], float.Parse(words[2])); break;
-				case "button": Host.SetButton(words[1], words[2] == "down"); break;
 				case "quit": Application.Quit(); break;
 				default: Debug.LogWarning("input script: unknown command '" + words[0] + "'"); break;
 			}

@@ -14,9 +14,8 @@ namespace UnityEngine
 		internal static readonly List<KeyValuePair<Object, float>> s_toDestroy = new List<KeyValuePair<Object, float>>();
 		internal static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
 		internal static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_keysDown = new HashSet<KeyCode>(), s_keysUp = new HashSet<KeyCode>();
-		internal static readonly HashSet<string> s_buttons = new HashSet<string>(), s_buttonsDown = new HashSet<string>(), s_buttonsUp = new HashSet<string>();
 		internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
-		internal static readonly bool[] s_mouse = new bool[3], s_mouseDown = new bool[3], s_mouseUp = new bool[3];
+		internal static readonly bool[] s_mouse = new bool[3], s_mouseDown = new bool[3];
 		internal static int s_prefabBuilding;	// > 0 while Resources builds a prefab: its objects are templates
 		internal static bool s_inFrame;
 		internal static int s_framesDone;
@@ -60,8 +59,7 @@ namespace UnityEngine
 					Object.DestroyImmediate(pair.Key);
 				}
 			s_keysDown.Clear(); s_keysUp.Clear();
-			s_buttonsDown.Clear(); s_buttonsUp.Clear();
-			Array.Clear(s_mouseDown, 0, 3); Array.Clear(s_mouseUp, 0, 3);
+			Array.Clear(s_mouseDown, 0, 3);
 			s_inFrame = false;
 			s_framesDone = Time.s_frameCount;
 		}
@@ -196,17 +194,10 @@ namespace UnityEngine
 		{
 			if (_down == s_mouse[_button]) return;
 			s_mouse[_button] = _down;
-			if (_down) s_mouseDown[_button] = true; else s_mouseUp[_button] = true;
+			if (_down) s_mouseDown[_button] = true;
 		}
 
 		public static void SetAxis(string _axis, float _value) { s_axes[_axis] = _value; }
-
-		public static void SetButton(string _button, bool _down)
-		{
-			if (_down == s_buttons.Contains(_button)) return;
-			if (_down) { s_buttons.Add(_button); s_buttonsDown.Add(_button); }
-			else { s_buttons.Remove(_button); s_buttonsUp.Add(_button); }
-		}
 
 		public static void PressGuiButton(string _label) { GuiInput.Press(_label); }
 
@@ -221,10 +212,9 @@ namespace UnityEngine
 			s_toDestroy.Clear();
 			s_scenes.Clear();
 			s_keys.Clear(); s_keysDown.Clear(); s_keysUp.Clear();
-			s_buttons.Clear(); s_buttonsDown.Clear(); s_buttonsUp.Clear();
 			s_axes.Clear();
 			GuiInput.Clear();
-			Array.Clear(s_mouse, 0, 3); Array.Clear(s_mouseDown, 0, 3); Array.Clear(s_mouseUp, 0, 3);
+			Array.Clear(s_mouse, 0, 3); Array.Clear(s_mouseDown, 0, 3);
 			mousePosition = Vector3.zero;
 			quitRequested = false;
 			Time.s_time = 0; Time.s_frameCount = 0; Time.s_deltaTime = 1f / 60f; Time.timeScale = 1;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input and KeyCode (Unity is not on this machine): the state fed through Host.SetKey,
-// SetMouseButton, SetAxis, SetButton and Host.mousePosition. "Down"/"Up" hold for the frame after the change.
+// SetMouseButton, SetAxis and Host.mousePosition. "Down"/"Up" hold for the frame after the change.
 namespace UnityEngine
 {
 	// the keys the game names, with Unity's numbers
@@ -29,9 +29,6 @@ namespace UnityEngine
 		LeftShift = 304,
 		RightControl = 305,
 		LeftControl = 306,
-		Mouse0 = 323,
-		Mouse1 = 324,
-		Mouse2 = 325,
 		JoystickButton0 = 330,
 		JoystickButton1 = 331,
 		JoystickButton2 = 332,
@@ -66,6 +63,6 @@ namespace UnityEngine
 
 		public static float GetAxis(string _axis) { return Host.s_axes.TryGetValue(_axis, out float v) ? v : 0f; }
 
-		public static bool anyKey { get { return Host.s_keys.Count > 0 || Host.s_buttons.Count > 0 || Host.s_mouse[0] || Host.s_mouse[1] || Host.s_mouse[2]; } }
+		public static bool anyKey { get { return Host.s_keys.Count > 0 || Host.s_mouse[0] || Host.s_mouse[1] || Host.s_mouse[2]; } }
 	}
 }
