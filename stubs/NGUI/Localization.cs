@@ -1,4 +1,4 @@
-// Stand-in for NGUI's Localization: looks keys up in the language file Resources/<currentLanguage> ("key = value"
+// Stand-in for NGUI's Localization: looks keys up in the language file Resources/<language> ("key = value"
 // lines); a key with no entry (or no file) comes back as itself.
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,13 +8,10 @@ public class Localization
 	static Localization s_instance;
 	readonly Dictionary<string, string> m_table = new Dictionary<string, string>();
 
-	public string currentLanguage { get; private set; }
-
 	public static Localization instance { get { return s_instance ?? (s_instance = new Localization("English")); } }
 
 	Localization(string _language)
 	{
-		currentLanguage = _language;
 		TextAsset asset = Resources.Load(_language, typeof(TextAsset)) as TextAsset;
 		if (asset == null)
 			return;

@@ -101,11 +101,8 @@ namespace UnityEngine
 		static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task<string> m_task;
 
-		public string url { get; private set; }
-
 		public WWW(string _url)
 		{
-			url = _url;
 			m_task = s_client.GetStringAsync(_url);
 		}
 

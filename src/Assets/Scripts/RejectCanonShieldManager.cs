@@ -10,7 +10,6 @@ public class RejectCanonShieldManager
     protected class Shield
     {
         public ActorBase actor;
-        public ActorBase attractor;
         public float startTime;
         public float fadeTime;
         public FeedbackManager.LoopInstance loop;
@@ -33,7 +32,6 @@ public class RejectCanonShieldManager
 
         Shield shield = new Shield();
         shield.actor = _actor;
-        shield.attractor = _attractor;
         shield.startTime = Time.time;
         shield.fadeTime = _fadeTime;
         shield.loop = Manager.feedback.play(FeedbackBank.block.blockMagnetAttracted, _actor.getScreen(), _actor.position, _actor);
