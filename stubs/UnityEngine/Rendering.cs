@@ -1,6 +1,6 @@
 // Stand-in for Unity's drawing types (Unity is not on this machine): Renderer, MeshRenderer, MeshFilter, Mesh,
 // Material, MaterialPropertyBlock, Shader, Texture, Texture2D, TextMesh, Graphics, Gizmos. Nothing is drawn: they
-// hold their values (Graphics keeps the meshes asked to be drawn in the current frame).
+// hold their values.
 using System;
 using System.Collections.Generic;
 
@@ -143,10 +143,6 @@ namespace UnityEngine
 
 	public static class Graphics
 	{
-		internal struct Draw { public Mesh mesh; public Matrix4x4 matrix; public Material material; public int layer; public MaterialPropertyBlock properties; }
-		internal static readonly List<Draw> s_draws = new List<Draw>();
-		static int s_frame;
-
 		public static void DrawMesh(Mesh _mesh, Vector3 _position, Quaternion _rotation, Material _material, int _layer)
 		{
 			DrawMesh(_mesh, Matrix4x4.TRS(_position, _rotation, Vector3.one), _material, _layer);
@@ -155,11 +151,8 @@ namespace UnityEngine
 		{
 			DrawMesh(_mesh, _matrix, _material, _layer, null, 0, null);
 		}
-		public static void DrawMesh(Mesh _mesh, Matrix4x4 _matrix, Material _material, int _layer, Camera _camera, int _submeshIndex, MaterialPropertyBlock _properties)
-		{
-			if (s_frame != Time.frameCount) { s_draws.Clear(); s_frame = Time.frameCount; }
-			s_draws.Add(new Draw { mesh = _mesh, matrix = _matrix, material = _material, layer = _layer, properties = _properties });
-		}
+		// nothing is drawn
+		public static void DrawMesh(Mesh _mesh, Matrix4x4 _matrix, Material _material, int _layer, Camera _camera, int _submeshIndex, MaterialPropertyBlock _properties) { }
 	}
 
 	// gizmos are drawn in the editor only
