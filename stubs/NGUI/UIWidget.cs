@@ -3,15 +3,12 @@ using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
 {
-	public abstract float alpha { get; set; }
 }
 
 public class UIWidget : UIRect
 {
 	public Color color = Color.white;
-	public int depth;
 
-	public override float alpha { get { return color.a; } set { color.a = value; } }
 }
 
 public class UILabel : UIWidget

@@ -10,13 +10,9 @@ namespace UnityEngine
 	[Flags]
 	public enum HideFlags
 	{
-		None = 0,
 		HideInHierarchy = 1,
-		HideInInspector = 2,
 		DontSaveInEditor = 4,
 		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
 		DontSave = 52,
 		HideAndDontSave = 61,
 	}
@@ -199,13 +195,5 @@ namespace UnityEngine
 	// Stand-in for UnityEngine.ScriptableObject: a data object outside the scene.
 	public class ScriptableObject : Object
 	{
-		public static ScriptableObject CreateInstance(Type _type)
-		{
-			var so = (ScriptableObject)Activator.CreateInstance(_type, true);
-			Host.FillSerialized(so);
-			Host.Enable(so);
-			return so;
-		}
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 	}
 }
