@@ -341,8 +341,6 @@ public class MenuTests
 	/// <summary>A level file of the game package (res/Resources/levels).</summary>
 	public static string GameLevelFile(string _name)
 	{
-		DirectoryInfo dir = new DirectoryInfo(System.AppContext.BaseDirectory);
-		while (!Directory.Exists(Path.Combine(dir.FullName, "res", "Resources"))) dir = dir.Parent;
-		return Path.Combine(dir.FullName, "res", "Resources", "levels", _name + ".txt");
+		return Path.Combine(TestLevels.Data, "..", "..", "res", "Resources", "levels", _name + ".txt");
 	}
 }

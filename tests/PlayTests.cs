@@ -20,12 +20,7 @@ public class PlayTests
 
 	static string DataFile(string _name)
 	{
-		string dir = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(dir, "tests", "data")))
-		{
-			dir = Path.GetDirectoryName(dir);
-		}
-		return Path.Combine(dir, "tests", "data", _name + ".txt");
+		return Path.Combine(TestLevels.Data, _name + ".txt");
 	}
 
 	/// <summary>Puts a test level in the community levels folder and plays it as the Community screen's Play does.</summary>
@@ -140,9 +135,7 @@ public class PlayTests
 	[Fact]
 	public void ALevelOfTheCommunityFolderIsPlayedFromTheCommunityScreen()
 	{
-		if (Directory.Exists(BtmLevelFactory.CommunityLevelsPath)) Directory.Delete(BtmLevelFactory.CommunityLevelsPath, true);
-		Directory.CreateDirectory(BtmLevelFactory.CommunityLevelsPath);
-		File.Copy(DataFile("play_small"), BtmLevelFactory.GetLevelPath("mine", BtmLevel.LevelType.Community));
+		TestLevels.Put("play_small", "mine");
 		GameRun.ToMainMenu();
 		Click(640, 400);	// the title
 		GameRun.Frames(60);

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -138,11 +137,6 @@ public class SwitchTests
 /// <summary>Loads the test levels (tests/data) as community levels and plays them.</summary>
 public static class Levels
 {
-	static string DataFolder([CallerFilePath] string _path = "")
-	{
-		return Path.Combine(Path.GetDirectoryName(_path), "data");
-	}
-
 	/// <summary>Starts the game, loads the level tests/data/NAME.txt from the community folder and waits until it plays.</summary>
 	/// <summary>
 	/// Starts the game, puts tests/data/NAME.txt alone in the community levels folder and plays it from the community
@@ -156,7 +150,7 @@ public static class Levels
 		{
 			File.Delete(file);
 		}
-		string text = File.ReadAllText(Path.Combine(DataFolder(), _name + ".txt"));
+		string text = File.ReadAllText(Path.Combine(TestLevels.Data, _name + ".txt"));
 		for (int i = 0; i + 1 < _edits.Length; i += 2)
 		{
 			Assert.Contains(_edits[i], text);
