@@ -58,6 +58,17 @@ public class SaveTests
 	}
 
 	[Fact]
+	public void CorruptProfileStartsANewOne()
+	{
+		GameRun.Fresh();
+		Directory.CreateDirectory(GameRun.SaveFolder);
+		File.WriteAllText(Path.Combine(GameRun.SaveFolder, BtmGameSave.fileName), "{\"profile\": ");
+
+		Restart();
+		Assert.Equal(ChapterState.Unlocked, BtmGameProfile.current.getChapter("chapter1").state);
+	}
+
+	[Fact]
 	public void ProfileWrittenByBtmGameSaveReadsBackTheSameProgress()
 	{
 		GameRun.Start();

@@ -12,7 +12,7 @@ public static class BtmGameSave
 	public static AchievementProfile achievements { get; private set; }
 
 	/// <summary>
-	/// Reads the save file, or starts a new profile when there is none.
+	/// Reads the save file, or starts a new profile when there is none or it can't be read.
 	/// </summary>
 	public static void load(BtmLevelChapters _chapters, AchievementTable _achievements)
 	{
@@ -21,9 +21,9 @@ public static class BtmGameSave
 		achievements = new AchievementProfile(_achievements);
 
 		string text = GameSaveUtility.readFile(fileName);
-		if (!text.isNullOrEmpty())
+		JsonObject json = text.isNullOrEmpty() ? null : JsonObject.Parse(text);
+		if (json != null)
 		{
-			JsonObject json = JsonObject.Parse(text);
 			BtmGameProfile.current.load(json.GetObject("profile"));
 			achievements.load(json.GetArray("achievements"));
 		}
