@@ -5,12 +5,14 @@
 //
 // Input script, one command a line ('#' starts a comment):
 //   wait N            run N frames
-//   key K             press key K (a KeyCode name) for one frame
+//   key K             press key K (a KeyCode name: Z, Alpha1, RightArrow...) for one frame
 //   down K / up K     hold / release key K
 //   mouse X Y         move the mouse to the screen point X Y (pixels, origin bottom left)
 //   click [B]         press mouse button B (default 0) for one frame
+//   mousedown [B] / mouseup [B]   hold / release mouse button B (default 0)
 //   gui LABEL         press the IMGUI button that shows LABEL
-//   axis NAME V       set the axis NAME to V
+//   type TEXT         type TEXT into the next IMGUI text field drawn
+//   axis NAME V       set the axis NAME (words before the last) to V
 //   quit              Application.Quit
 using System;
 using System.IO;
@@ -46,7 +48,8 @@ public static class Program
 		string line;
 		while (!Host.quitRequested && Time.frameCount < _maxFrames && (line = _input.ReadLine()) != null)
 		{
-			string[] words = line.Split('#')[0].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			string code = line.Split('#')[0];
+			string[] words = code.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0)
 			{
 				continue;
@@ -59,12 +62,12 @@ public static class Program
 				case "down": Host.SetKey(Key(words[1]), true); break;
 				case "up": Host.SetKey(Key(words[1]), false); break;
 				case "mouse": Host.mousePosition = new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0f); break;
-				case "click":
-					int b = words.Length > 1 ? int.Parse(words[1]) : 0;
-					Host.SetMouseButton(b, true); Run(1, _maxFrames); Host.SetMouseButton(b, false);
-					break;
-				case "gui": Host.PressGuiButton(line.Substring(line.IndexOf("gui") + 3).Trim()); break;
-				case "axis": Host.SetAxis(words[1], float.Parse(words[2])); break;
+				case "click": Host.SetMouseButton(Button(words), true); Run(1, _maxFrames); Host.SetMouseButton(Button(words), false); break;
+				case "mousedown": Host.SetMouseButton(Button(words), true); break;
+				case "mouseup": Host.SetMouseButton(Button(words), false); break;
+				case "gui": Host.PressGuiButton(Rest(code, words[0])); break;
+				case "type": Host.TypeText(Rest(code, words[0])); break;
+				case "axis": Host.SetAxis(string.Join(" ", words, 1, words.Length - 2), float.Parse(words[words.Length - 1])); break;
 				case "quit": Application.Quit(); break;
 				default: Debug.LogWarning("input script: unknown command '" + words[0] + "'"); break;
 			}
@@ -77,6 +80,17 @@ public static class Program
 		{
 			Host.Frame();
 		}
+	}
+
+	static int Button(string[] _words)
+	{
+		return _words.Length > 1 ? int.Parse(_words[1]) : 0;
+	}
+
+	// the line's text after its command word
+	static string Rest(string _code, string _command)
+	{
+		return _code.Substring(_code.IndexOf(_command) + _command.Length).Trim();
 	}
 
 	static KeyCode Key(string _name)

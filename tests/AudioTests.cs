@@ -72,7 +72,7 @@ public class AudioTests
 		Host.SetKey(KeyCode.RightArrow, true);
 		Assert.True(GameRun.Until(() => bot.GlobalCoID == 5 && bot.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting));
 		Host.SetKey(KeyCode.RightArrow, false);
-		GameRun.Key((KeyCode)122);
+		GameRun.Key(KeyCode.Z);
 		Assert.True(GameRun.Until(() => bot.Inventory.InventoryActorsNum == 1), "glass collected");
 		GameRun.Frames(30);
 		Assert.Equal(0, listener.heard);

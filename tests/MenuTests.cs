@@ -243,7 +243,7 @@ public class MenuTests
 	public const KeyCode c_start = KeyCode.JoystickButton7;
 
 	// the gamepad profile's shoulder buttons (Q and E, as the profile maps them; the stand-in's KeyCode has no names for them)
-	const KeyCode c_keyQ = (KeyCode)113, c_keyE = (KeyCode)101;
+	const KeyCode c_keyQ = KeyCode.Q, c_keyE = KeyCode.E;
 
 	// the gallery: a tab button focuses its tab, the page buttons turn its pages round; the shoulder keys change tabs
 	[Fact]

@@ -52,11 +52,11 @@ public class RewindTests
 	public void UndoButtonTakesBackAShotAndACollect()
 	{
 		Play();
-		Press((KeyCode)122);	// Z: collect the glass block in front
+		Press(KeyCode.Z);	// collect the glass block in front
 		GameRun.Frames(60);
 		Assert.Null(Glass(1, 8));
 		Assert.Equal(1, Robot.Inventory.InventoryActorsNum);
-		Press((KeyCode)120);	// X: shoot it back
+		Press(KeyCode.X);	// shoot it back
 		GameRun.Frames(60);
 		Assert.Equal(0, Robot.Inventory.InventoryActorsNum);
 		Assert.NotNull(Glass(1, 10));	// it flies to the end of the line

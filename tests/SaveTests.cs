@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public class SaveTests
 {
-	const KeyCode Collect = (KeyCode)122; // Z
+	const KeyCode Collect = KeyCode.Z;
 
 	/// <summary>Starts a chapter 1 level from the main menu as the play screen does.</summary>
 	internal static void PlayChapterLevel(int _level)

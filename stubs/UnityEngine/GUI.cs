@@ -1,6 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUILayoutOption, GUIStyle, GUISkin; Unity is not on this machine).
 // Nothing is drawn: controls hand back their values, and a button (or toggle) reports a click when the start pressed its
-// label through Host.PressGuiButton (kept in GuiInput until a control with that label takes it).
+// label through Host.PressGuiButton (kept in GuiInput until a control with that label takes it); the next text field
+// drawn hands back the text typed through Host.TypeText.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,11 +10,21 @@ namespace UnityEngine
 	internal static class GuiInput
 	{
 		static readonly List<string> s_pressed = new List<string>();
+		static string s_typed;
 
 		internal static void Press(string _label) { s_pressed.Add(_label); }
 		// true once per press of that label
 		internal static bool Take(string _label) { return s_pressed.Remove(_label); }
-		internal static void Clear() { s_pressed.Clear(); }
+		internal static void Clear() { s_pressed.Clear(); s_typed = null; }
+
+		internal static void Type(string _text) { s_typed = _text; }
+		// the typed text, once, else the field's own
+		internal static string TakeText(string _text)
+		{
+			string text = s_typed ?? _text;
+			s_typed = null;
+			return text;
+		}
 	}
 
 	public class GUIStyle
@@ -53,8 +64,8 @@ namespace UnityEngine
 		public static bool Button(string _text, params GUILayoutOption[] _options) { return GuiInput.Take(_text); }
 		// a click on the toggle's label flips it
 		public static bool Toggle(bool _value, string _text, params GUILayoutOption[] _options) { return GuiInput.Take(_text) ? !_value : _value; }
-		public static string TextField(string _text, params GUILayoutOption[] _options) { return _text; }
-		public static string TextField(string _text, int _maxLength, params GUILayoutOption[] _options) { return _text; }
+		public static string TextField(string _text, params GUILayoutOption[] _options) { return GuiInput.TakeText(_text); }
+		public static string TextField(string _text, int _maxLength, params GUILayoutOption[] _options) { string text = GuiInput.TakeText(_text); return text.Length > _maxLength ? text.Substring(0, _maxLength) : text; }
 		public static float HorizontalSlider(float _value, float _left, float _right, params GUILayoutOption[] _options) { return Mathf.Clamp(_value, Mathf.Min(_left, _right), Mathf.Max(_left, _right)); }
 		public static void Space(float _pixels) { }
 		public static void FlexibleSpace() { }

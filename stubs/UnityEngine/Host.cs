@@ -200,6 +200,7 @@ namespace UnityEngine
 		public static void SetAxis(string _axis, float _value) { s_axes[_axis] = _value; }
 
 		public static void PressGuiButton(string _label) { GuiInput.Press(_label); }
+		public static void TypeText(string _text) { GuiInput.Type(_text); }
 
 		// ---- reset ---------------------------------------------------------------------------------------------------
 

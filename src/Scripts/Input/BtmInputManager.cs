@@ -366,7 +366,7 @@ public class BtmInputManager : MonoBehaviour, IMouseOrGamepad
             ? m_inputPosition + (Vector3)(thumb * classicSpeed * Time.deltaTime * Screen.height)
             : m_inputPosition;
 
-        if (isInMenu) {
+        if (isInMenu || BtmMain.Instance.Level == null) {
             classicCenterOnCellTimer = 0f;
             return clampToScreenBounds(screenPosition);
         }
