@@ -10,15 +10,16 @@ public static class MainScene
 {
 	public const string GameScene = "Game";
 
+	// the level server's address (the start's --level-server, e.g. the stand-in's http://127.0.0.1:8080/); null: the
+	// code's own addresses stay
+	public static string levelServer;
+
 	/// <summary>
-	/// Points Resources at the repo's res/Resources and the save folder at _saveFolder (or this machine's
-	/// ~/.local/share/Tetrobot), registers the scenes and builds the first one.
+	/// Registers the scenes and builds the first one (after Setup).
 	/// </summary>
 	public static void Build(string _saveFolder)
 	{
-		Host.resourcesPath = FindResources();
-		Host.persistentDataPath = _saveFolder ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Tetrobot");
-		Directory.CreateDirectory(Host.persistentDataPath);
+		Setup(_saveFolder);
 		Scenes.Register();
 		Host.RegisterScene(GameScene, BuildGame);
 
@@ -27,6 +28,7 @@ public static class MainScene
 
 		// managers, before what uses them: the settings before the input profiles read them
 		Add<UserSettingsManager>(Obj("UserSettingsManager", root));
+		Add<WwwRequest>(Obj("WwwRequest", root));
 		Add<Steamworks>(Obj("Steamworks", root));
 		// audio, particle, camera effect, feedback (and its banks), custom and quality managers
 		((GameObject)Object.Instantiate(Resources.Load("managers/FeedbackAndSound"))).transform.parent = root;
@@ -123,6 +125,23 @@ public static class MainScene
 	}
 
 	// ---- building blocks of the scenes ----
+
+	// points Resources at the repo's res/Resources, the save folder at _saveFolder (or this machine's
+	// ~/.local/share/Tetrobot) and WwwRequest's requests at the level server
+	internal static void Setup(string _saveFolder)
+	{
+		Host.resourcesPath = FindResources();
+		Host.persistentDataPath = _saveFolder ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Tetrobot");
+		Directory.CreateDirectory(Host.persistentDataPath);
+		WwwRequest.m_ListFileRequest = AtLevelServer(WwwRequest.m_ListFileRequest);
+		WwwRequest.m_DownloadLevelRequest = AtLevelServer(WwwRequest.m_DownloadLevelRequest);
+	}
+
+	// the same path on the level server, if one is set
+	internal static string AtLevelServer(string _url)
+	{
+		return levelServer == null ? _url : levelServer.TrimEnd('/') + new Uri(_url).AbsolutePath;
+	}
 
 	// the repo's res/Resources, above the executable or the current folder
 	static string FindResources()

@@ -1,7 +1,10 @@
 // The start: does Unity's part and no more. Builds the main scene, registers the scenes that the game loads by
 // name, runs frames at 1/60 s, feeds Input from an input script (or stdin) and stops at Application.Quit.
 //
-//   dotnet run --project run -- [--input FILE] [--frames N] [--save DIR]
+//   dotnet run --project run -- [--input FILE] [--frames N] [--save DIR] [--level-server URL] [--test-scene NAME]
+//
+// --level-server: the level server's address (WwwRequest's, TestWWW's); --test-scene: the test scene of that test
+// script (TestScenes.cs) in place of the main scene.
 //
 // Input script, one command a line ('#' starts a comment):
 //   wait N            run N frames
@@ -18,6 +21,9 @@ using UnityEngine;
 
 public static class Program
 {
+	// the test script whose test scene Play builds (--test-scene), or null: the main scene
+	public static string testScene;
+
 	public static int Main(string[] _args)
 	{
 		TextReader input = Console.In;
@@ -30,6 +36,8 @@ public static class Program
 				case "--input": input = new StreamReader(_args[i + 1]); break;
 				case "--frames": maxFrames = int.Parse(_args[i + 1]); break;
 				case "--save": save = _args[i + 1]; break;
+				case "--level-server": MainScene.levelServer = _args[i + 1]; break;
+				case "--test-scene": testScene = _args[i + 1]; break;
 				default: Console.Error.WriteLine("unknown option " + _args[i]); return 2;
 			}
 		}
@@ -38,11 +46,18 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Builds the main scene and plays the input script until it ends, the game quits or maxFrames have run.
+	/// Builds the main scene (or the test scene) and plays the input script until it ends, the game quits or maxFrames have run.
 	/// </summary>
 	public static void Play(TextReader _input, int _maxFrames, string _saveFolder)
 	{
-		MainScene.Build(_saveFolder);
+		if (testScene != null)
+		{
+			TestScenes.Build(testScene, _saveFolder);
+		}
+		else
+		{
+			MainScene.Build(_saveFolder);
+		}
 		string line;
 		while (!Host.quitRequested && Time.frameCount < _maxFrames && (line = _input.ReadLine()) != null)
 		{

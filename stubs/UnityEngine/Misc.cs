@@ -95,7 +95,8 @@ namespace UnityEngine
 
 	// ---- web -------------------------------------------------------------------------------------------------------
 
-	// a GET of the URL, started at once; a coroutine may wait for it (yield return www)
+	// a GET of the URL, started at once; a coroutine may wait for it (yield return www). The host's frames take no
+	// real time: asked whether it is done, it waits for the answer (or the timeout), which comes within the frame
 	public class WWW : IDisposable
 	{
 		static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
@@ -106,7 +107,7 @@ namespace UnityEngine
 			m_task = s_client.GetStringAsync(_url);
 		}
 
-		public bool isDone { get { return m_task.IsCompleted; } }
+		public bool isDone { get { return ((IAsyncResult)m_task).AsyncWaitHandle.WaitOne(); } }
 		public string text { get { return m_task.IsCompletedSuccessfully ? m_task.Result : ""; } }
 		public string error
 		{
