@@ -65,12 +65,13 @@ public static class MainScene
 		camera2d.orthographicSize = Screen.height / 2;
 		Add<MenuManager>(menuCamera).camera = camera2d;
 
-		// the corner buttons of a level: pause, undo, back to the robot, edit
+		// the corner buttons of a level: pause, undo, back to the robot (these two with a grab hint), edit
 		IngameButtonManager buttons = Add<IngameButtonManager>(Obj("IngameButtons", root));
-		buttons.buttonPause = IngameButton<IngameButtonPause>(buttons.transform, 1230, 670);
-		buttons.buttonUndo = IngameButton<IngameButtonUndo>(buttons.transform, 1150, 670);
-		buttons.buttonReturnToPsychobot = IngameButton<IngameButtonReturnToPsychobot>(buttons.transform, 1070, 670);
-		buttons.buttonEdit = IngameButton<IngameButtonEdit>(buttons.transform, 50, 670);
+		GrabHint hint = Resources.Load<GrabHint>("hud/GrabHint");
+		buttons.buttonPause = IngameButton<IngameButtonPause>(buttons.transform, 1230, 670, null);
+		buttons.buttonUndo = IngameButton<IngameButtonUndo>(buttons.transform, 1150, 670, hint);
+		buttons.buttonReturnToPsychobot = IngameButton<IngameButtonReturnToPsychobot>(buttons.transform, 1070, 670, hint);
+		buttons.buttonEdit = IngameButton<IngameButtonEdit>(buttons.transform, 50, 670, null);
 
 		// the faceblock pop-up: a block type met for the first time
 		FaceblockPopup faceblockPopup = Popup<FaceblockPopup>(root, "FaceblockPopup");
@@ -188,13 +189,14 @@ public static class MainScene
 		return button;
 	}
 
-	// a corner button of a level, 60 pixels wide around the screen point (_x, _y)
-	static T IngameButton<T>(Transform _parent, float _x, float _y) where T : IngameButton
+	// a corner button of a level, 60 pixels wide around the screen point (_x, _y); _hint: its grab hint model, or null
+	static T IngameButton<T>(Transform _parent, float _x, float _y, GrabHint _hint) where T : IngameButton
 	{
 		ScreenButton button = Button<ScreenButton>(_parent, typeof(T).Name, _x, _y, 60f, 60f);
 		T ingameButton = Add<T>(button.gameObject);
 		ingameButton.button = button;
 		ingameButton.alphaController = Add<MasterColor>(button.gameObject);
+		ingameButton.HintPrefabOrNil = _hint;
 		return ingameButton;
 	}
 

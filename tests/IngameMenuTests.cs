@@ -35,11 +35,11 @@ public class IngameMenuTests
 	}
 
 	/// <summary>The robot moves one way until it stops (a keyframe for the undo).</summary>
-	static void MoveRobot()
+	static void MoveRobot(KeyCode _key = KeyCode.RightArrow)
 	{
-		Host.SetKey(KeyCode.RightArrow, true);
+		Host.SetKey(_key, true);
 		Host.Frame();
-		Host.SetKey(KeyCode.RightArrow, false);
+		Host.SetKey(_key, false);
 		Assert.True(GameRun.Until(() => Main.MainPlayer.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting), "robot moved");
 	}
 
@@ -124,6 +124,25 @@ public class IngameMenuTests
 		else Menus.Click(Buttons.buttonUndo.button);
 		Assert.True(GameRun.Until(() => !BtmRewind.instance.hasKeyframe && !BtmRewind.instance.isUndoingUntilLastKeyframe), "undone");
 		Assert.True(GameRun.Until(() => !Buttons.buttonUndo.visible));
+	}
+
+	// the robot walks into a pocket that a sand block closes behind it, its one slot full: the undo button's grab hint
+	// shows while it is stuck, and hides once an undo frees it
+	[Fact]
+	public void UndoHintShowsWhileTheRobotIsStuck()
+	{
+		TestLevels.Put("stuck_pocket", "stuck_pocket");
+		TestLevels.OpenFromCommunityScreen("Play");
+		GrabHint hint = Buttons.buttonUndo.GetComponentsInChildren<GrabHint>(true)[0];
+		MoveRobot();	// faces the glass block on its right
+		GameRun.Key(c_collect);
+		Assert.True(GameRun.Until(() => Main.MainPlayer.Inventory.IsFull() && Main.MainPlayer.MovesHandlerState == BtmMovesHandler.MovesHandlerState.eMHS_Waiting), "glass collected");
+		MoveRobot(KeyCode.LeftArrow);
+		Assert.True(GameRun.Until(() => hint.gameObject.activeInHierarchy && hint.Visible), "hint shown");
+		Assert.True(Main.PlayerManager.AnyPlayerStuck);
+		GameRun.Key(KeyCode.U);
+		Assert.True(GameRun.Until(() => !hint.gameObject.activeSelf), "hint hidden");
+		Assert.False(Main.PlayerManager.AnyPlayerStuck);
 	}
 
 	// a community level played from the Community screen: the edit corner button switches to the editor
