@@ -68,10 +68,10 @@ public static class MainScene
 		// the corner buttons of a level: pause, undo, back to the robot (these two with a grab hint), edit
 		IngameButtonManager buttons = Add<IngameButtonManager>(Obj("IngameButtons", root));
 		GrabHint hint = Resources.Load<GrabHint>("hud/GrabHint");
-		buttons.buttonPause = IngameButton<IngameButtonPause>(buttons.transform, 1230, 670, null);
-		buttons.buttonUndo = IngameButton<IngameButtonUndo>(buttons.transform, 1150, 670, hint);
-		buttons.buttonReturnToPsychobot = IngameButton<IngameButtonReturnToPsychobot>(buttons.transform, 1070, 670, hint);
-		buttons.buttonEdit = IngameButton<IngameButtonEdit>(buttons.transform, 50, 670, null);
+		buttons.buttonPause = IngameButton<IngameButtonPause>(buttons.transform, 1230, 670, TextAnchor.UpperRight, null);
+		buttons.buttonUndo = IngameButton<IngameButtonUndo>(buttons.transform, 1150, 670, TextAnchor.UpperRight, hint);
+		buttons.buttonReturnToPsychobot = IngameButton<IngameButtonReturnToPsychobot>(buttons.transform, 1070, 670, TextAnchor.UpperRight, hint);
+		buttons.buttonEdit = IngameButton<IngameButtonEdit>(buttons.transform, 50, 670, TextAnchor.UpperLeft, null);
 
 		// the faceblock pop-up: a block type met for the first time
 		FaceblockPopup faceblockPopup = Popup<FaceblockPopup>(root, "FaceblockPopup");
@@ -189,10 +189,13 @@ public static class MainScene
 		return button;
 	}
 
-	// a corner button of a level, 60 pixels wide around the screen point (_x, _y); _hint: its grab hint model, or null
-	static T IngameButton<T>(Transform _parent, float _x, float _y, GrabHint _hint) where T : IngameButton
+	// a corner button of a level, 60 pixels wide around the screen point (_x, _y), where its ScreenAnchor takes it from its
+	// place in the 1024 x 768 layout, against the screen's side _anchor; _hint: its grab hint model, or null
+	static T IngameButton<T>(Transform _parent, float _x, float _y, TextAnchor _anchor, GrabHint _hint) where T : IngameButton
 	{
-		ScreenButton button = Button<ScreenButton>(_parent, typeof(T).Name, _x, _y, 60f, 60f);
+		float toSide = (768f * Screen.width / Screen.height - 1024f) * 0.5f;
+		ScreenButton button = Button<ScreenButton>(_parent, typeof(T).Name, _anchor == TextAnchor.UpperLeft ? _x + toSide : _x - toSide, _y, 60f, 60f);
+		Add<ScreenAnchor>(button.gameObject).anchor = _anchor;
 		T ingameButton = Add<T>(button.gameObject);
 		ingameButton.button = button;
 		ingameButton.alphaController = Add<MasterColor>(button.gameObject);

@@ -126,6 +126,24 @@ public class IngameMenuTests
 		Assert.True(GameRun.Until(() => !Buttons.buttonUndo.visible));
 	}
 
+	// the corner buttons keep to the screen's sides, where their ScreenAnchor puts them from their 1024 x 768 layout
+	// places: moved off, each is back on the next frame
+	[Fact]
+	public void CornerButtonsKeepToTheScreenSides()
+	{
+		Menus.ToLevel();
+		Assert.True(GameRun.Until(() => Buttons.buttonEdit.gameObject.activeInHierarchy), "corner buttons shown");
+		Assert.Equal(590f, Buttons.buttonPause.transform.position.x, 3);
+		Assert.Equal(-590f, Buttons.buttonEdit.transform.position.x, 3);
+		foreach (IngameButton button in new[] { Buttons.buttonPause, Buttons.buttonUndo, Buttons.buttonReturnToPsychobot, Buttons.buttonEdit })
+		{
+			Vector3 place = button.transform.position;
+			button.transform.position = Vector3.zero;
+			Host.Frame();
+			Assert.Equal(place.x, button.transform.position.x, 3);
+		}
+	}
+
 	// the robot walks into a pocket that a sand block closes behind it, its one slot full: the undo button's grab hint
 	// shows while it is stuck, and hides once an undo frees it
 	[Fact]

@@ -57,6 +57,29 @@ public class VisualTests
 		Assert.Equal(1f, shadow.leftPart.color.a, 3);
 	}
 
+	// the ambient particles of a level's screen: its background's emitter has built its mesh, whose particles move each
+	// frame and stay inside the screen
+	[Fact]
+	public void BackgroundParticlesMoveInsideTheScreen()
+	{
+		TestLevelPlay.Play("stuck_pocket");
+		BtmLevelScreen screen = BtmMain.Instance.Level.CurrentScreen;
+		Transform background = screen.GetBackgroundSpawner().ScreenBackground.transform;
+		Mesh mesh = background.GetComponent<MeshFilter>().sharedMesh;
+		Assert.Equal(40, mesh.vertices.Length);
+		for (int frame = 0; frame < 600; ++frame)
+		{
+			Vector3[] before = (Vector3[])mesh.vertices.Clone();
+			Host.Frame();
+			Assert.NotEqual(before, mesh.vertices);
+			foreach (Vector3 vertex in mesh.vertices)
+			{
+				Vector3 p = background.TransformPoint(vertex);
+				Assert.True(p.x >= screen.GetMinBounds().x && p.x <= screen.GetMaxBounds().x && p.y >= screen.GetMinBounds().y && p.y <= screen.GetMaxBounds().y, p + " outside the screen");
+			}
+		}
+	}
+
 	// each developer test script on its own object in the started game: its keys do what it sets out to do, and
 	// no behaviour fails or logs an error meanwhile
 	[Theory]
