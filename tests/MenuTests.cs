@@ -242,7 +242,7 @@ public class MenuTests
 	// the gamepad's Start button
 	public const KeyCode c_start = KeyCode.JoystickButton7;
 
-	// the gamepad profile's shoulder buttons (Q and E, as the profile maps them; the stand-in's KeyCode has no names for them)
+	// the gamepad profile's shoulder buttons (Q and E, as the profile maps them)
 	const KeyCode c_keyQ = KeyCode.Q, c_keyE = KeyCode.E;
 
 	// the gallery: a tab button focuses its tab, the page buttons turn its pages round; the shoulder keys change tabs
