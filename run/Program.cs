@@ -39,7 +39,14 @@ public static class Program
 				case "--frames": maxFrames = int.Parse(_args[i + 1]); break;
 				case "--save": save = _args[i + 1]; break;
 				case "--level-server": MainScene.levelServer = _args[i + 1]; break;
-				case "--test-scene": testScene = _args[i + 1]; break;
+				case "--test-scene":
+					if (!TestScenes.s_scenes.ContainsKey(_args[i + 1]))
+					{
+						Console.Error.WriteLine("unknown test scene '" + _args[i + 1] + "' (the scenes: " + string.Join(", ", TestScenes.s_scenes.Keys) + ")");
+						return 2;
+					}
+					testScene = _args[i + 1];
+					break;
 				default: Console.Error.WriteLine("unknown option " + _args[i]); return 2;
 			}
 		}

@@ -9,14 +9,14 @@ using static MainScene;
 public static class TestScenes
 {
 	// what each test script's object (_go, under the scene's root) holds
-	static readonly Dictionary<string, Action<GameObject>> s_scenes = new Dictionary<string, Action<GameObject>>
+	internal static readonly Dictionary<string, Action<GameObject>> s_scenes = new Dictionary<string, Action<GameObject>>
 	{
 		{ "TestFixedArraySizeSerialization", go => Fixed(go) },
 		{ "TestFixedArraySizeSerialization_Creator", go => Add<TestFixedArraySizeSerialization_Creator>(go).Template = Fixed(Obj("Template", go.transform)) },
 		{ "TestInstancing", go => Add<TestInstancing>(go).TestPrefab = Obj("TestPrefab", go.transform).transform },
 		{ "TestCrouchCharCtrl", go => { Add<CharacterController>(go); Add<TestCrouchCharCtrl>(go); } },
 		{ "TestLinks", go => { TestLinks links = Add<TestLinks>(go); links.m_links1 = Obj("Link1", go.transform); links.m_links2 = Obj("Link2", go.transform).transform; } },
-		{ "TestSpriteOrientate", go => { Main(go.transform.parent); Add<TestSpriteOrientate>(go); } },
+		{ "TestSpriteOrientate", go => { GameMain(go.transform.parent); Add<TestSpriteOrientate>(go); } },
 		{ "TestTk2dSpriteChangeCollection", go => { Add<BtmBlockBase>(go).VisualBase = Add<tk2dSprite>(Obj("Visual", go.transform)).transform; Add<TestTk2dSpriteChangeCollection>(go); } },
 		{ "TestUnityTexture2D", go => Add<TestUnityTexture2D>(go).TestTexture = new Texture2D { width = 64, height = 32 } },
 		{ "TransparencySortMode", go => { Add<Camera>(go); Add<TransparencySortMode>(go); } },
@@ -49,7 +49,7 @@ public static class TestScenes
 
 	// the game's main object, not started: its Awake makes it BtmMain.Instance, whose gameplay table the game's
 	// sprites (BtmSprite) take their material from
-	static void Main(Transform _parent)
+	static void GameMain(Transform _parent)
 	{
 		BtmMain main = Add<BtmMain>(Obj("Main", _parent));
 		main.enabled = false;

@@ -28,4 +28,23 @@ public class StartTests
 		Assert.Equal((int)BtmBlockPalette.PaletteSlot.Fence, BtmMain.Instance.Level.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, 5, 5).ID);
 		Assert.True(File.Exists(TestLevels.PathOf("my level")));
 	}
+
+	// a name that is no test scene ends the start as an unknown option does: one line naming the scenes, exit code 2
+	[Fact]
+	public void UnknownTestSceneEndsTheStartNamingTheScenes()
+	{
+		TextWriter oldError = System.Console.Error;
+		StringWriter error = new StringWriter();
+		System.Console.SetError(error);
+		try
+		{
+			Assert.Equal(2, Program.Main(new[] { "--test-scene", "testlinks" }));
+		}
+		finally
+		{
+			System.Console.SetError(oldError);
+		}
+		Assert.Contains("TestLinks, TestSpriteOrientate", error.ToString());
+		Assert.Null(Program.testScene);
+	}
 }

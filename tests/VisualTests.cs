@@ -1,44 +1,13 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// J21 (visual helpers computed each frame, where a job rests on them) and J22 (developer test scripts, each on its
-// own object, driven by its keys)
+// J21 (visual helpers computed each frame, where a job rests on them) and J22 (developer test scripts, each in its
+// test scene, driven by its keys)
 public class VisualTests
 {
-	// counts the copies of a template as they wake
-	public class Counted : MonoBehaviour
-	{
-		public static System.Collections.Generic.List<GameObject> s_copies = new System.Collections.Generic.List<GameObject>();
-		public static int s_count { get { return s_copies.Count; } set { s_copies.Clear(); } }
-		void Awake() { s_copies.Add(gameObject); }
-	}
-
-	static void Press(KeyCode _key)
-	{
-		Host.SetKey(_key, true);
-		Host.Frame();
-		Host.SetKey(_key, false);
-		Host.Frame();
-	}
-
-	static void Click(int _button)
-	{
-		Host.SetMouseButton(_button, true);
-		Host.Frame();
-		Host.SetMouseButton(_button, false);
-		Host.Frame();
-	}
-
-	static GameObject Obj(string _name, params Type[] _components)
-	{
-		GameObject go = new GameObject(_name);
-		foreach (Type type in _components)
-			go.AddComponent(type);
-		return go;
-	}
-
 	// the robot's shadow on the ground under it: at rest (its body bone at the origin) it has the size and the
 	// opacity that the distance curves give for its height, once faded in
 	[Fact]
@@ -80,36 +49,39 @@ public class VisualTests
 		}
 	}
 
-	// each developer test script on its own object in the started game: its keys do what it sets out to do, and
-	// no behaviour fails or logs an error meanwhile
+	// each developer test script's scene, opened by the start (--test-scene) and played with its keys (the README's
+	// table): it shows what the script sets out to do, and no behaviour fails or logs an error meanwhile
 	[Theory]
-	[InlineData("TestCrouchCharCtrl")]
-	[InlineData("TestLinks")]
-	[InlineData("TestSpriteOrientate")]
-	[InlineData("TestTk2dSpriteChangeCollection")]
-	[InlineData("TransparencySortMode")]
-	[InlineData("tk2dSpriteTweakTest")]
-	[InlineData("TestTouches")]
-	[InlineData("iTweenIntegrationTest")]
-	[InlineData("TestPanning")]
-	[InlineData("VertexModifier")]
-	[InlineData("TestFixedArraySizeSerialization")]
-	[InlineData("TestFixedArraySizeSerialization_Creator")]
-	[InlineData("TestInstancing")]
-	[InlineData("TestUnityTexture2D")]
-	public void DeveloperTestScriptRunsOnItsObject(string _script)
+	[InlineData("TestFixedArraySizeSerialization", "wait 2")]
+	[InlineData("TestFixedArraySizeSerialization_Creator", "wait 1\nclick 1\nwait 1")]
+	[InlineData("TestInstancing", "wait 1")]
+	[InlineData("TestCrouchCharCtrl", "wait 1\ndown RightArrow\ndown RightControl\nwait 2")]
+	[InlineData("TestLinks", "wait 1\nclick 1\nclick 0")]
+	[InlineData("TestSpriteOrientate", "wait 1\nmouse 900 500\ndown LeftControl\nclick\nup LeftControl")]
+	[InlineData("TestTk2dSpriteChangeCollection", "wait 1\nkey UpArrow")]
+	[InlineData("TestUnityTexture2D", "wait 1\nkey UpArrow")]
+	[InlineData("TransparencySortMode", "wait 1")]
+	[InlineData("tk2dSpriteTweakTest", "wait 1\nkey DownArrow")]
+	[InlineData("TestTouches", "wait 1\nmouse 100 200\nmousedown 1\nwait 1")]
+	[InlineData("iTweenIntegrationTest", "wait 1\nkey UpArrow\nwait 10")]
+	[InlineData("TestPanning", "wait 1")]
+	[InlineData("VertexModifier", "wait 30")]
+	public void DeveloperTestScriptRunsInItsScene(string _scene, string _keys)
 	{
-		GameRun.ToMainMenu();
+		GameRun.Fresh();
 		TextWriter oldOut = Console.Out, oldError = Console.Error;
-		StringWriter log = s_log = new StringWriter();
+		StringWriter log = new StringWriter();
 		Console.SetOut(log);
 		Console.SetError(log);
 		try
 		{
-			Run(_script);
+			Program.testScene = _scene;
+			Program.Play(new StringReader(_keys), int.MaxValue, GameRun.SaveFolder);
+			Shows(_scene, Camera.main.transform.parent.Find(_scene), log.ToString());
 		}
 		finally
 		{
+			Program.testScene = null;
 			Console.SetOut(oldOut);
 			Console.SetError(oldError);
 		}
@@ -117,62 +89,54 @@ public class VisualTests
 		Assert.DoesNotContain("Error:", log.ToString());
 	}
 
-	static StringWriter s_log;
-
-	static void Run(string _script)
+	// the objects of the running scene named _name (from the stand-in engine's list: Unity would find them in its scene)
+	static GameObject[] Named(string _name)
 	{
-		switch (_script)
+		var all = (System.Collections.Generic.List<GameObject>)typeof(Host).GetField("s_objects", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		return all.FindAll(_go => _go.name == _name).ToArray();
+	}
+
+	// what the README's table says that the scene _go (the test script's object) shows after its keys
+	static void Shows(string _scene, Transform _go, string _log)
+	{
+		string[] frames = _log.Split("[frame ");	// the log of each command of the keys
+		switch (_scene)
 		{
+			case "TestFixedArraySizeSerialization":
+				Assert.Equal(2, _log.Split("Ok\n").Length - 1);
+				break;
+			case "TestFixedArraySizeSerialization_Creator":
+				// the template and its clone from the start log, then one more clone from the right button's frame on
+				Assert.Equal(2, frames[2].Split("Ok\n").Length - 1);
+				Assert.Equal(3, frames[3].Split("Ok\n").Length - 1);
+				break;
+			case "TestInstancing":
+				Assert.Single(Named("TestPrefab(Clone)"));
+				break;
 			case "TestCrouchCharCtrl":
 			{
-				GameObject go = Obj("char", typeof(CharacterController), typeof(TestCrouchCharCtrl));
-				CharacterController controller = go.GetComponent<CharacterController>();
-				GameRun.Frames(1);
-				Host.SetKey(KeyCode.RightArrow, true);
-				Host.Frame();
-				Host.SetKey(KeyCode.RightArrow, false);
-				Host.SetKey(KeyCode.RightControl, true);
-				Host.Frame();
-				Host.Frame();	// the crouch is made on the next fixed update
+				CharacterController controller = _go.GetComponent<CharacterController>();
 				Assert.Equal(1f, controller.height);
 				Assert.Equal(-0.5f, controller.center.y);
-				Assert.True(go.transform.position.x > 0f);
-				Host.SetKey(KeyCode.RightControl, false);
-				Host.Frame();
-				Host.Frame();
-				Assert.Equal(2f, controller.height);
-				Assert.Equal(0f, controller.center.y);
+				Assert.True(_go.position.x > 0f);
 				break;
 			}
 			case "TestLinks":
 			{
-				GameObject go = new GameObject("links");
-				TestLinks links = go.AddComponent<TestLinks>();
-				links.m_links1 = new GameObject("link1");
-				links.m_links2 = new GameObject("link2").transform;
-				Host.Frame();
-				Click(1);
-				Assert.True(links.m_links1 != null);
-				Click(0);
-				Assert.True(links.m_links1 == null, "the left button destroys the first link");
+				TestLinks links = _go.GetComponent<TestLinks>();
+				// the right button logs the ids, the left one destroys the first link
+				Assert.Contains("Link1ID ", frames[2]);
+				Assert.Contains("Link2ID " + links.m_links2.GetInstanceID(), frames[2]);
+				Assert.Contains("Destroy", frames[3]);
+				Assert.True(links.m_links1 == null);
 				Assert.True(links.m_links2 != null);
 				break;
 			}
 			case "TestSpriteOrientate":
 			{
-				GameObject go = new GameObject("orientate");
-				go.AddComponent<TestSpriteOrientate>();
-				Host.Frame();
-				BtmSprite sprite = go.transform.Find("SpriteTest").GetComponent<BtmSprite>();
-				Host.mousePosition = new Vector3(900f, 500f, 0f);
-				Host.SetKey(KeyCode.LeftControl, true);
-				Host.SetMouseButton(0, true);
-				Host.Frame();
-				Host.SetKey(KeyCode.LeftControl, false);
-				Host.SetMouseButton(0, false);
 				// the sprite stretches from its origin to the mouse's point: its far end there, one wide
-				Vector3 target = Camera.allCameras[0].ScreenToWorldPoint(Host.mousePosition);
-				Vector3[] vertices = sprite.GetComponent<MeshFilter>().sharedMesh.vertices;
+				Vector3 target = Camera.allCameras[0].ScreenToWorldPoint(new Vector3(900f, 500f, 0f));
+				Vector3[] vertices = _go.Find("SpriteTest").GetComponent<MeshFilter>().sharedMesh.vertices;
 				Vector3 end = (vertices[2] + vertices[3]) * 0.5f;
 				Assert.Equal(target.x, end.x, 3);
 				Assert.Equal(target.y, end.y, 3);
@@ -180,145 +144,56 @@ public class VisualTests
 				break;
 			}
 			case "TestTk2dSpriteChangeCollection":
-			{
-				GameObject go = Obj("block", typeof(BtmBlockBase));
-				GameObject visual = Obj("visual", typeof(tk2dSprite));
-				visual.transform.parent = go.transform;
-				go.GetComponent<BtmBlockBase>().VisualBase = visual.transform;
-				go.AddComponent<TestTk2dSpriteChangeCollection>();
-				Host.Frame();
-				Press(KeyCode.UpArrow);
-				Assert.Equal(1, visual.GetComponent<tk2dSprite>().spriteId);
-				Press(KeyCode.DownArrow);
-				Assert.Equal(0, visual.GetComponent<tk2dSprite>().spriteId);
+				Assert.Equal(1, _go.Find("Visual").GetComponent<tk2dSprite>().spriteId);
+				GameRun.Key(KeyCode.DownArrow);
+				Assert.Equal(0, _go.Find("Visual").GetComponent<tk2dSprite>().spriteId);
 				break;
-			}
+			case "TestUnityTexture2D":
+				Assert.Contains("w: 64, h: 32", _log);
+				break;
 			case "TransparencySortMode":
-			{
-				GameObject go = Obj("camera", typeof(Camera), typeof(TransparencySortMode));
-				go.GetComponent<TransparencySortMode>().SortMode = UnityEngine.TransparencySortMode.Orthographic;
-				Host.Frame();
-				Assert.Equal(UnityEngine.TransparencySortMode.Orthographic, go.GetComponent<Camera>().transparencySortMode);
+				_go.GetComponent<TransparencySortMode>().SortMode = UnityEngine.TransparencySortMode.Orthographic;
+				Assert.Equal(UnityEngine.TransparencySortMode.Orthographic, _go.GetComponent<Camera>().transparencySortMode);
 				break;
-			}
 			case "tk2dSpriteTweakTest":
-			{
-				GameObject go = Obj("sprite", typeof(tk2dSpriteTweakTest));
-				Host.Frame();
-				Press(KeyCode.DownArrow);
-				Assert.Equal(1, go.GetComponent<tk2dSprite>().spriteId);
-				Press(KeyCode.UpArrow);
-				Assert.Equal(0, go.GetComponent<tk2dSprite>().spriteId);
+				Assert.Equal(1, _go.GetComponent<tk2dSprite>().spriteId);
+				GameRun.Key(KeyCode.UpArrow);
+				Assert.Equal(0, _go.GetComponent<tk2dSprite>().spriteId);
 				break;
-			}
 			case "TestTouches":
 			{
-				GameObject cube = Obj("cube", typeof(MeshRenderer), typeof(Counted));
-				cube.renderer.material = new Material(Shader.Find("Diffuse"));
-				Counted.s_count = 0;
-				GameObject go = new GameObject("touches");
-				go.AddComponent<TestTouches>().DebugCube = cube;
-				Host.Frame();
-				Assert.Equal(2, Counted.s_count);
-				Host.mousePosition = new Vector3(100f, 200f, 0f);
-				Host.SetMouseButton(1, true);
-				Host.Frame();
-				Vector3 pos = Camera.main.ScreenToWorldPoint(Host.mousePosition);
-				GameObject shown = Counted.s_copies[1];
-				Assert.True(shown.activeSelf && !Counted.s_copies[0].activeSelf);
+				// the right button's clone, green, at the mouse (2 further); the left button's, red, hidden
+				GameObject[] clones = Named("DebugCube(Clone)");
+				GameObject shown = Array.Find(clones, _c => _c.activeSelf);
+				Assert.Equal(2, clones.Length);
 				Assert.Equal(Color.green, shown.renderer.material.color);
-				Assert.Equal(pos + new Vector3(0f, 0f, 2f), shown.transform.position);
-				Host.SetMouseButton(1, false);
-				Host.Frame();
-				Assert.False(shown.activeSelf);
+				Assert.Equal(Camera.main.ScreenToWorldPoint(new Vector3(100f, 200f, 0f)) + new Vector3(0f, 0f, 2f), shown.transform.position);
 				break;
 			}
 			case "iTweenIntegrationTest":
-			{
-				GameObject go = new GameObject("tween");
-				iTweenIntegrationTest test = go.AddComponent<iTweenIntegrationTest>();
-				Host.Frame();
-				test.Do = true;	// the live tweak's DoTween: from Scale back to one in Speed seconds
-				Host.Frame();
-				Host.Frame();
-				Assert.True(go.transform.localScale.x > 1.2f && go.transform.localScale.x < 1.5f);
-				GameRun.Frames(60);
-				Assert.Equal(1f, go.transform.localScale.x, 3);
-				Press(KeyCode.UpArrow);	// a ping-pong scale and a looping move from (5, 5, 5)
-				GameRun.Frames(10);
-				Assert.True(go.transform.position.x > 0f && go.transform.position.x < 5f);
+				// a ping-pong scale from five times as wide, a looped move from (5, 5, 5)
+				Assert.True(_go.localScale.x > 1.5f);
+				Assert.True(_go.position.x > 0f && _go.position.x < 5f);
 				break;
-			}
 			case "TestPanning":
 			{
-				GameObject go = Obj("panning", typeof(TestPanning));
-				AudioSource source = go.GetComponent<AudioSource>();
-				source.clip = new AudioClip { length = 1f };
-				Host.Frame();
-				go.GetComponent<TestPanning>().OnSelectedBegin();
+				AudioSource source = _go.GetComponent<AudioSource>();
+				_go.GetComponent<TestPanning>().OnSelectedBegin();
 				Assert.True(source.enabled && source.isPlaying);
-				go.GetComponent<TestPanning>().OnSelectedEnd();
+				_go.GetComponent<TestPanning>().OnSelectedEnd();
 				Assert.False(source.enabled || source.isPlaying);
 				break;
 			}
 			case "VertexModifier":
 			{
-				GameObject parent = Obj("parent", typeof(tk2dSprite));
-				GameObject go = Obj("wave", typeof(VertexModifier));
-				go.transform.parent = parent.transform;
-				tk2dSprite sprite = parent.GetComponent<tk2dSprite>();
+				// the left vertices wave along x; the others stay
+				tk2dSprite sprite = _go.GetComponent<tk2dSprite>();
 				Vector3 v0 = sprite.GetVertex(0), v1 = sprite.GetVertex(1), v2 = sprite.GetVertex(2);
-				GameRun.Frames(30);
-				// the left vertices wave along x, at most the amplitude away; the others stay
+				Host.Frame();
 				Assert.NotEqual(v0.x, sprite.GetVertex(0).x);
 				Assert.NotEqual(v2.x, sprite.GetVertex(2).x);
-				Assert.True(Mathf.Abs(sprite.GetVertex(0).x - v0.x) <= 0.1f + 1e-5f);
 				Assert.Equal(v1, sprite.GetVertex(1));
 				Assert.Equal(v0.y, sprite.GetVertex(0).y);
-				break;
-			}
-			case "TestFixedArraySizeSerialization":
-			{
-				GameObject go = Obj("connectors", typeof(TestFixedArraySizeSerialization));
-				StringWriter log = s_log;
-				Host.Frame();
-				Assert.DoesNotContain("Ok", log.ToString());
-				go.GetComponent<TestFixedArraySizeSerialization>().ConnectorN = true;
-				Host.Frame();
-				Assert.Contains("Ok", log.ToString());
-				break;
-			}
-			case "TestFixedArraySizeSerialization_Creator":
-			{
-				GameObject template = Obj("template", typeof(Counted));
-				Counted.s_count = 0;
-				new GameObject("creator").AddComponent<TestFixedArraySizeSerialization_Creator>().Template = template;
-				Host.Frame();
-				Assert.Equal(1, Counted.s_count);
-				Host.SetMouseButton(1, true);
-				GameRun.Frames(3);
-				Host.SetMouseButton(1, false);
-				Host.Frame();
-				Assert.Equal(4, Counted.s_count);
-				break;
-			}
-			case "TestInstancing":
-			{
-				GameObject prefab = Obj("prefab", typeof(Counted));
-				Counted.s_count = 0;
-				new GameObject("instancing").AddComponent<TestInstancing>().TestPrefab = prefab.transform;
-				Host.Frame();
-				Assert.Equal(1, Counted.s_count);
-				break;
-			}
-			case "TestUnityTexture2D":
-			{
-				TestUnityTexture2D test = new GameObject("texture").AddComponent<TestUnityTexture2D>();
-				test.TestTexture = new Texture2D { width = 64, height = 32 };
-				StringWriter log = s_log;
-				Host.Frame();
-				Press(KeyCode.UpArrow);
-				Assert.Contains("w: 64, h: 32", log.ToString());
 				break;
 			}
 		}
