@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -33,16 +34,16 @@ public class StartTests
 	[Fact]
 	public void UnknownTestSceneEndsTheStartNamingTheScenes()
 	{
-		TextWriter oldError = System.Console.Error;
+		TextWriter oldError = Console.Error;
 		StringWriter error = new StringWriter();
-		System.Console.SetError(error);
+		Console.SetError(error);
 		try
 		{
 			Assert.Equal(2, Program.Main(new[] { "--test-scene", "testlinks" }));
 		}
 		finally
 		{
-			System.Console.SetError(oldError);
+			Console.SetError(oldError);
 		}
 		Assert.Contains("TestLinks, TestSpriteOrientate", error.ToString());
 		Assert.Null(Program.testScene);
