@@ -293,4 +293,32 @@ public class EditorScreenTests
 		}
 		Assert.Equal("", errors.ToString());
 	}
+
+	// the minimap left shown when the level is left for the main menu: with no level it shows nothing and throws nothing
+	[Fact]
+	public void MinimapLeftShownWithNoLevelThrowsNothing()
+	{
+		TestLevels.Put("floor", "t-floor");
+		TestLevels.OpenFromCommunityScreen("Edit");
+		GameRun.Key(KeyCode.RightControl);
+		GameRun.Key(KeyCode.F6);
+		GameRun.Frames(60);
+		System.IO.StringWriter errors = new System.IO.StringWriter();
+		System.IO.TextWriter stderr = System.Console.Error;
+		System.Console.SetError(errors);
+		try
+		{
+			GameRun.Key(KeyCode.Escape);
+			GameRun.Frames(30);
+			TestLevels.Click(new Vector3(640, 80, 0));	// the ingame menu's Main menu
+			Assert.True(GameRun.Until(() => Level == null), "level unloaded");
+			GameRun.Frames(5);
+		}
+		finally
+		{
+			System.Console.SetError(stderr);
+		}
+		Assert.True(BtmMain.Instance.MainCamera.m_editorMinimap.visible);
+		Assert.Equal("", errors.ToString());
+	}
 }

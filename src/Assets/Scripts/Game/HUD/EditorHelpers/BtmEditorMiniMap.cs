@@ -147,7 +147,7 @@ public class BtmEditorMiniMap : BaseMonoBehaviour
 	// Update is called once per frame
 	public void Update()
 	{
-		if (!visible)
+		if (!visible || BtmMain.Instance.Level == null)
 		{
 			return;
 		}
