@@ -225,6 +225,23 @@ public class EditorTests
 		Assert.Contains("{\"id\":39,\"li\":1,\"co\":13,\"actor\":{}}", saved);
 	}
 
+	// a layer selected (as the layer button does) selects a block of that layer; the physics layer again the
+	// block edited there before
+	[Fact]
+	public void SelectedLayerSelectsABlockOfThatLayer()
+	{
+		TestLevels.Put(null, null);
+		TestLevels.OpenFromCommunityScreen("New level");
+		int block = Level.editor.BlockID;
+		BtmEditorController controller = (BtmEditorController)typeof(BtmEditor).GetField("m_editorController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Level.editor);
+		Assert.True(controller.SelectLayer(BtmLayer.eBtmLayerType.BLT_Player, null));
+		Assert.Equal(BtmLayer.eBtmLayerType.BLT_Player, Level.editor.EditingLayer);
+		Assert.True(BtmFactory.IsVisibleID(Level, BtmLayer.eBtmLayerType.BLT_Player, Level.editor.BlockID));
+		Assert.True(controller.SelectLayer(BtmLayer.eBtmLayerType.BLT_Physics, null));
+		Assert.Equal(BtmLayer.eBtmLayerType.BLT_Physics, Level.editor.EditingLayer);
+		Assert.Equal(block, Level.editor.BlockID);
+	}
+
 	// the save menu's skin buttons set the level's ground skin, save the level and open it again: the void border
 	// round its screens takes the skin
 	[Fact]

@@ -322,14 +322,16 @@ public class BtmEditorController
 
 		 // New layer doesn't have same actor and not eligible to be selected
 		 bool isVisibleActorInLayer;
-		 isVisibleActorInLayer = BtmFactory.IsVisibleID(m_editorModel.EditingLevel, m_editorModel.EditingLayer, newActor);
+		 isVisibleActorInLayer = BtmFactory.IsVisibleID(m_editorModel.EditingLevel, _layer, newActor);
 		 if (!isVisibleActorInLayer)
 		 {
-			 newActor = BtmFactory.GetNextVisibleID(m_editorModel.EditingLevel, m_editorModel.EditingLayer, m_editorModel.BlockID, 1);
+			 newActor = BtmFactory.GetNextVisibleID(m_editorModel.EditingLevel, _layer, m_editorModel.BlockID, 1);
 		 }
 
 		 if (m_editorModel.BlockID != newActor)
 		 {
+			 // the editing layer and block follow the inventory's selected actor
+			 m_cursor.SelectActorID(newActor);
 			 m_cursor.OnBlockIDChanged();
 		 }
 

@@ -504,6 +504,18 @@ public class BtmEditorCursor : BtmInputListener
 		return true;
 	}
 	
+	public void SelectActorID(int _id)
+	{
+		foreach(ActorBase actor in m_actorDatabase)
+		{
+			if (actor.ID == _id)
+			{
+				_selectInventoryPageIncludingActor(actor);
+				return;
+			}
+		}
+	}
+
 	protected int _getActorDatabaseIndex(ActorBase _actor)
 	{
 		for (int i = 0; i < m_actorDatabase.Count; ++i)
