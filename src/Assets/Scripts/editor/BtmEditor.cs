@@ -101,8 +101,11 @@ public class BtmEditor
 	public ActorBase InstanciateAt(BtmLevelScreen _screen, ActorBase _model, BtmLevel _level, BtmLayer _layer, float _x, float _y, int _globalLi, int _globalCo)
 	{
 		ActorBase actor = _createActor(_screen,  _model.ID, _level, _layer, _x, _y, _globalLi, _globalCo);
-		ActorBase.CopyParams(_model, actor);
-		actor.OnEditiorInstanciated();
+		if (actor != null)
+		{
+			ActorBase.CopyParams(_model, actor);
+			actor.OnEditiorInstanciated();
+		}
 		return actor;
 	}
 
