@@ -133,7 +133,7 @@ public class BtmEditorDataAttributeTemplateHelper<T> where T : class {
 
 				object val = info.GetValue(m_target, null);
 
-				System.Type t = val.GetType();
+				System.Type t = val != null ? val.GetType() : info.PropertyType;
 
 				GUILayout.BeginHorizontal();
 
@@ -144,6 +144,7 @@ public class BtmEditorDataAttributeTemplateHelper<T> where T : class {
 					System.Enum newenum  = _enumGUILayout(text, current, _bEditor);
 					if (!current.Equals(newenum))
 					{
+						dirty = true;
 						info.SetValue(m_target, newenum, null);
 					}
 				}
