@@ -259,7 +259,7 @@ public class BtmMenuSaveLoad : BtmMenu
 		}
 		GUILayout.EndHorizontal();
 
-		if (m_bSave == true)
+		if (m_bSave == true && m_manager.Main.Level != null)
 		{
 			GUILayout.BeginHorizontal();
 			int sHeigth;
