@@ -394,6 +394,7 @@ public class BtmEditorCursor : BtmInputListener
 	
 	protected void _computeIDs()
 	{	
+		bool bWasInScreen = m_bInScreen;
 		m_lastPosition = m_position;
 		m_position = m_editor.EditingLevel.Main.MainCamera.ScreenToWorldPoint( Input.mousePosition );
 		m_bInScreen = m_editor.EditingLevel.Main.MainCamera.Contains( m_position.x, m_position.y );
@@ -401,6 +402,11 @@ public class BtmEditorCursor : BtmInputListener
 		{
 			m_lastCellID = m_cellID;
 			BtmGridUtil.GetCellID( m_position.x, m_position.y, out m_cellID );
+			if (!bWasInScreen)
+			{
+				// back in the screen: no move from the cell it left by
+				m_lastCellID = m_cellID;
+			}
 		}
 	}
 	
