@@ -404,8 +404,10 @@ public class BtmEditorCursor : BtmInputListener
 			BtmGridUtil.GetCellID( m_position.x, m_position.y, out m_cellID );
 			if (!bWasInScreen)
 			{
-				// back in the screen: no move from the cell it left by
+				// back in the screen: the drag goes on from the cell it comes in by (one short of it, so that it is
+				// drawn), not from the cell it left by
 				m_lastCellID = m_cellID;
+				--m_lastCellID.x;
 			}
 		}
 	}
