@@ -1,3 +1,5 @@
+using System;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -74,6 +76,24 @@ public class InputTests
 		Assert.Equal(_direction == XboxInput.LeftThumbLeft, profile.isMoveLeft);
 		Assert.Equal(_direction == XboxInput.LeftThumbDown, profile.isMoveDown);
 		Assert.Equal(_direction == XboxInput.None ? ControlScheme.Touch : ControlScheme.Classic, Manager.input.controlScheme);
+	}
+
+	// an input listener that the game drops is let go: the input manager keeps no hold on it
+	[Fact]
+	public void DroppedInputListenerIsCollected()
+	{
+		GameRun.Start();
+		GameRun.Frames(1);
+		WeakReference listener = NewListener();
+		GC.Collect();
+		GC.WaitForPendingFinalizers();
+		Assert.False(listener.IsAlive);
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	static WeakReference NewListener()
+	{
+		return new WeakReference(new BtmMenuListener(null));
 	}
 
 	// a trigger (axis 2 pushed) mapped to the interact button: pressed past half way, in its own direction

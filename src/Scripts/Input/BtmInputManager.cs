@@ -24,7 +24,8 @@ public class BtmInputManager : MonoBehaviour, IMouseOrGamepad
     private float m_delayTouch = 0f;
 
     #region listeners
-    private List<BtmInputListener> m_listeners = new List<BtmInputListener>(10);
+    // weak: a listener that the game drops is collected, its finalizer removes it
+    private List<WeakReference> m_listeners = new List<WeakReference>(10);
     private BtmInputListener m_maxPrioListener = null;
     #endregion
 
@@ -201,12 +202,12 @@ public class BtmInputManager : MonoBehaviour, IMouseOrGamepad
   
     public void Add(BtmInputListener _listener)
     {
-        m_listeners.Add(_listener);
+        lock (m_listeners) m_listeners.Add(new WeakReference(_listener));
     }
   
     public void Remove(BtmInputListener _listener)
     {
-        m_listeners.Remove(_listener);
+        lock (m_listeners) m_listeners.RemoveAll(_ref => !_ref.IsAlive || _ref.Target == _listener);
     }
   
     public bool CanListen(BtmInputListener _listener)
