@@ -78,6 +78,30 @@ public class InputTests
 		Assert.Equal(_direction == XboxInput.None ? ControlScheme.Touch : ControlScheme.Classic, Manager.input.controlScheme);
 	}
 
+	// the analog mapping reset to the defaults: the stick's axis no longer moves, the arrow keys do
+	[Fact]
+	public void ResetToDefaultsDropsTheAnalogMove()
+	{
+		GameRun.ToMainMenu();
+		var mappings = new GamepadMappings();
+		mappings.leftThumbLeft.input = (KeyCode)InputAxisAsButton.Axis0Negative;
+		mappings.leftThumbRight.input = (KeyCode)InputAxisAsButton.Axis0Positive;
+		mappings.leftThumbDown.input = (KeyCode)InputAxisAsButton.Axis1Negative;
+		mappings.leftThumbUp.input = (KeyCode)InputAxisAsButton.Axis1Positive;
+		BtmInputProfile profile = Manager.input.gamepadProfile;
+		profile.apply(mappings);
+		profile.resetToDefaults();
+
+		Host.SetAxis("Axis0", 0.8f);
+		GameRun.Frames(2);
+		Assert.False(profile.isMove);
+		Host.SetAxis("Axis0", 0f);
+		Host.SetKey(KeyCode.RightArrow, true);
+		GameRun.Frames(2);
+		Assert.True(profile.isMoveRight);
+		Host.SetKey(KeyCode.RightArrow, false);
+	}
+
 	// an input listener that the game drops is let go: the input manager keeps no hold on it
 	[Fact]
 	public void DroppedInputListenerIsCollected()

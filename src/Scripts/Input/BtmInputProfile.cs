@@ -150,6 +150,8 @@ public class BtmInputProfile : BaseScriptableObject
     public void resetToDefaults()
     {
         mappings = defaultMappings;
+        mappings.init();
+        setupMoveAxes();
     }
 
     public void apply(GamepadMappings _mappings)
