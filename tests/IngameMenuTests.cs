@@ -163,6 +163,20 @@ public class IngameMenuTests
 		Assert.False(Main.PlayerManager.AnyPlayerStuck);
 	}
 
+	// the grab hint shown with its forbidden sign, hidden, then shown without it: its circles again, no forbidden sign
+	[Fact]
+	public void GrabHintShownAgainWithoutTheForbiddenSign()
+	{
+		Menus.ToLevel();
+		GrabHint hint = Buttons.buttonUndo.GetComponentsInChildren<GrabHint>(true)[0];
+		hint.Show(true);
+		Assert.True(hint.ForbiddenVisible);
+		hint.Hide();
+		hint.Show();
+		Assert.False(hint.ForbiddenVisible);
+		Assert.True(hint.Ring.gameObject.activeSelf && hint.RingScale.gameObject.activeSelf && hint.CircleFill.gameObject.activeSelf);
+	}
+
 	// a community level played from the Community screen: the edit corner button switches to the editor
 	[Fact]
 	public void EditButtonEditsACommunityLevel()

@@ -199,7 +199,9 @@ public class GrabHint : MonoBehaviour
 		if (_bForce || Visible)
 		{
 			Visible = false;
+			bForbiddenVisible = false;
 			if(ForbiddenSprite != null) ForbiddenSprite.gameObject.SetActive(false);
+			_setCirclesActive(true);
 			gameObject.SetActive(false);
 			
 			m_bFeedbackPlayedOnce = false;
