@@ -281,7 +281,7 @@ public class BtmHudAlimentaryStack : BtmHudItem
 
 	private void _checkUpdateBlinks()
 	{
-		if( BtmMain.Instance.Level.IsInEditMode() )
+		if( BtmMain.Instance.Level == null || BtmMain.Instance.Level.IsInEditMode() )
 			return;
 
 		if( Controller.IsFull() )
@@ -303,7 +303,7 @@ public class BtmHudAlimentaryStack : BtmHudItem
 		{
 			m_backgroundBar.Width = width;
 			m_backgroundBar.AdditionnalOffset = additionnalWidth;
-			m_backgroundBar.Full = BtmMain.Instance.Level.IsInEditMode() ? false : m_dockBar.Full;
+			m_backgroundBar.Full = BtmMain.Instance.Level == null || BtmMain.Instance.Level.IsInEditMode() ? false : m_dockBar.Full;
 		}
 	}
 
