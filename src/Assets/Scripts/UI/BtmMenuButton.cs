@@ -34,7 +34,7 @@ public class BtmMenuButton : BtmHudItem
         m_textMesh.text = string.Empty;
 
         if (m_textMesh.renderer == null)
-            m_root.AddComponent<MeshRenderer>();
+            m_textMesh.gameObject.AddComponent<MeshRenderer>();
 
         InputListener = true;
 

@@ -47,6 +47,10 @@ public static class Manager
                     _menu = menuStack.Peek();
                     _menu.enabled = MenuManager.allowInput;
                 }
+                else
+                {
+                    _menu = null;
+                }
             }
         }
     }
