@@ -42,6 +42,9 @@ public class UserSettingsManager : MonoBehaviour
         }
 
         JsonObject json = JsonObject.Parse(text);
+        if (json == null) {
+            return;
+        }
         JsonValue gamepad = json.GetValue("gamepad");
         if (gamepad != null && gamepad.Type == JsonValueType.Object) {
             data.gamepad = readMappings(gamepad.Obj);

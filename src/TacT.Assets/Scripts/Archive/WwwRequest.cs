@@ -54,5 +54,6 @@ public class WwwRequest : MonoBehaviour
 			if(_callback != null)
 				_callback(false, www.error, _callbackParams);
 		}
+		www.Dispose();
 	}
 }
