@@ -31,8 +31,13 @@ public static class Program
 		TextReader input = Console.In;
 		int maxFrames = int.MaxValue;
 		string save = null;
-		for (int i = 0; i < _args.Length - 1; i += 2)
+		for (int i = 0; i < _args.Length; i += 2)
 		{
+			if (i + 1 == _args.Length)
+			{
+				Console.Error.WriteLine("no value after " + _args[i]);
+				return 2;
+			}
 			switch (_args[i])
 			{
 				case "--input": input = new StreamReader(_args[i + 1]); break;
