@@ -49,6 +49,22 @@ public class VisualTests
 		}
 	}
 
+	// depth sorting: the depth falls from the sorter's max toward its min (at the screen's far corner) both up the
+	// screen and to the right, so no ground block of a row is behind the one on its left
+	[Fact]
+	public void GroundBlocksOfARowComeForwardToTheRight()
+	{
+		TestLevelPlay.Play("floor");
+		float previous = DepthSorter.GetMaxZ();
+		for (int co = 0; co < 11; ++co)
+		{
+			float z = Levels.Block<ActorBase>(0, co).VisualBase.localPosition.z;
+			Assert.True(z <= previous && z >= DepthSorter.GetMinZ(), "column " + co + " at depth " + z);
+			previous = z;
+		}
+		Assert.True(previous < DepthSorter.GetMaxZ());
+	}
+
 	// each developer test script's scene, opened by the start (--test-scene) and played with its keys (the README's
 	// table): it shows what the script sets out to do, and no behaviour fails or logs an error meanwhile
 	[Theory]

@@ -180,7 +180,7 @@ public class DepthSorter
 		p1 = new Vector3(0f, _shapeHeight * 0.5f, 0f);
 		p2 = new Vector3((float)m_screenw, _shapeHeight * 0.5f, 0f); // The z of this point is set below
 
-		p2.z = _getZ( ref m_planEquation1, ref p2 );
+		p2.z = -1f * _getZ( ref m_planEquation1, ref p2 );
         m_planEquation2 = _getPlaneEquation(p0, p1, p2);
 	}
 }
