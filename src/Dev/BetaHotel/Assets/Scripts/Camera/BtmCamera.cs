@@ -1154,7 +1154,7 @@ public class BtmCamera : MonoBehaviour , IInputBlocker, IArchivable
     {
         return new FrameArchive()
         {
-            position = m_MainCamera.transform.position,
+            position = m_mainPosition,
             m_state = m_state,
             m_helperTimeLeft = m_helperTimeLeft,
             m_helperTimeStart = m_helperTimeStart,
@@ -1173,7 +1173,7 @@ public class BtmCamera : MonoBehaviour , IInputBlocker, IArchivable
     public void Load(object _frame)
     {
         FrameArchive framePlayer = (FrameArchive)_frame;
-        m_MainCamera.transform.position = framePlayer.position;
+        _setMainPosition(framePlayer.position);
         m_state = framePlayer.m_state;
         _onEnterState(m_state);
 
