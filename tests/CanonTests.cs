@@ -108,4 +108,23 @@ public class CanonTests
 		Assert.Equal(1, Levels.Robot.GlobalLiID);
 		Assert.True(Levels.Robot.Visible);
 	}
+
+	// the canon's reject arrows (their bases around it, their trails where it aims): hiding the bases alone keeps the
+	// trails, hiding the trails alone keeps the bases
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void RejectArrowsHideTheBasesOrTheTrailsAlone(bool _bases)
+	{
+		Levels.Play("canon_robot");
+		RejectArrows arrows = BtmMain.Instance.TempRejectArrows;
+		arrows.ShowBaseArrows(Levels.Block<BtmBlockCanon>(1, 4));
+		arrows.ShowTrails(0xF);
+		arrows.Hide(_bases, !_bases);
+		for (int dir = 0; dir < 4; ++dir)
+		{
+			Assert.Equal(!_bases, arrows.IsBaseArrowVisible(dir));
+			Assert.Equal(_bases, arrows.IsTrailVisible(dir));
+		}
+	}
 }
