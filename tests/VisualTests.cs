@@ -65,6 +65,17 @@ public class VisualTests
 		Assert.True(previous < DepthSorter.GetMaxZ());
 	}
 
+	// a trail made with a material of its own (on the robot) keeps it once its sprite's graphics are loaded
+	[Fact]
+	public void TrailKeepsItsOwnMaterial()
+	{
+		TestLevelPlay.Play("floor");
+		Material material = new Material(Shader.Find("Unlit/Transparent Colored"));
+		new WindTrail(BtmMain.Instance.MainPlayer, 1f, Color.white, material);
+		Transform trail = BtmMain.Instance.MainPlayer.transform.Find("WindTrail");
+		Assert.Same(material, trail.GetComponent<MeshRenderer>().sharedMaterial);
+	}
+
 	// each developer test script's scene, opened by the start (--test-scene) and played with its keys (the README's
 	// table): it shows what the script sets out to do, and no behaviour fails or logs an error meanwhile
 	[Theory]

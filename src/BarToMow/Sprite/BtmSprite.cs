@@ -189,6 +189,7 @@ public class BtmSprite : MonoBehaviour
 
 	public void SetMaterial(Material _material)
 	{
+		m_material = _material;
 		if (_material != null)
 		{
 			m_meshRenderer.material = _material;
@@ -223,6 +224,11 @@ public class BtmSprite : MonoBehaviour
 		{
 			GameObject.Destroy(m_owner);
 			m_owner = null;
+		}
+		if (m_mesh != null)
+		{
+			// the mesh made at runtime (not saved with the scene) goes with the sprite
+			Mesh.Destroy(m_mesh);
 		}
 	}
 
@@ -387,7 +393,7 @@ public class BtmSprite : MonoBehaviour
 
 		m_mesh.RecalculateBounds();
 		m_meshFilter.mesh = m_mesh;
-		m_meshRenderer.material = m_SharedMaterial;
+		m_meshRenderer.material = m_material != null ? m_material : m_SharedMaterial;
 	}
 
 	protected virtual void _setColor(Color _color)
