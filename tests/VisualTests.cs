@@ -116,6 +116,33 @@ public class VisualTests
 		Assert.DoesNotContain("Error:", log.ToString());
 	}
 
+	// a second vertex modifier, with an amplitude of its own, beside the test scene's one set to none: that one stays still
+	[Fact]
+	public void VertexModifiersKeepTheirOwnAmplitude()
+	{
+		GameRun.Fresh();
+		Program.testScene = "VertexModifier";
+		try
+		{
+			Program.Play(new StringReader("wait 1"), int.MaxValue, GameRun.SaveFolder);
+		}
+		finally
+		{
+			Program.testScene = null;
+		}
+		Transform still = Camera.main.transform.parent.Find("VertexModifier");
+		still.GetComponent<VertexModifier>().Amplitude = 0f;
+		GameObject other = new GameObject("Other");
+		other.transform.parent = new GameObject("OtherParent").transform;
+		other.AddComponent<tk2dSprite>();
+		other.AddComponent<VertexModifier>().Amplitude = 0.5f;
+		GameRun.Frames(1);
+		Vector3 v0 = still.GetComponent<tk2dSprite>().GetVertex(0), other0 = other.GetComponent<tk2dSprite>().GetVertex(0);
+		GameRun.Frames(30);
+		Assert.Equal(v0, still.GetComponent<tk2dSprite>().GetVertex(0));
+		Assert.NotEqual(other0, other.GetComponent<tk2dSprite>().GetVertex(0));
+	}
+
 	// the objects of the running scene named _name (from the stand-in engine's list: Unity would find them in its scene)
 	static GameObject[] Named(string _name)
 	{

@@ -49,12 +49,12 @@ public class VertexModifier : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-		m_vertex[0].x = (m_vertexBase[0].x + Mathf.Sin(m_time + ((m_pos.y + m_vertexBase[0].y) * VertexModifier._Wave)) * VertexModifier._Amplitude);
-		m_vertex[2].x = (m_vertexBase[2].x + Mathf.Sin(m_time + ((m_pos.y + m_vertexBase[2].y) * VertexModifier._Wave)) * VertexModifier._Amplitude);
+		m_vertex[0].x = (m_vertexBase[0].x + Mathf.Sin(m_time + ((m_pos.y + m_vertexBase[0].y) * m_wave)) * m_amplitude);
+		m_vertex[2].x = (m_vertexBase[2].x + Mathf.Sin(m_time + ((m_pos.y + m_vertexBase[2].y) * m_wave)) * m_amplitude);
 
 		Sprite.SetVertex(0, m_vertex[0]);
 		Sprite.SetVertex(2, m_vertex[2]);
 
-		m_time += (Time.deltaTime * VertexModifier._Speed);
+		m_time += (Time.deltaTime * m_speed);
 	}
 }
