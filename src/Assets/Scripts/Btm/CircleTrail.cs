@@ -150,7 +150,7 @@ public class CircleTrail
 		_drawItems(start, dir, length, spacing, count, m_shift, targetScale, layer);
 		if (m_drawTwiceOffset >= 0.0f)
 		{
-			_drawItems(start, dir, length, spacing, count, m_shift + m_drawTwiceOffset, targetScale, layer);
+			_drawItems(start, dir, length, spacing, count, m_shift + m_drawTwiceOffset * spacing / cell, targetScale, layer);
 		}
 	}
 
