@@ -68,7 +68,7 @@ public abstract class NodeAnimationPlayer : BaseAnimationPlayer
 		}
 		else if (m_lastNode.clipLoop != null)
 		{
-			animation.Stop(m_lastNode.clipLoop.name);
+			animation.Stop();	// every state, so the loop's queued clone too (stopping it by the clip's name leaves that)
 		}
 
 		m_lastNode = null;
