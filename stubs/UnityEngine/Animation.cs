@@ -31,6 +31,7 @@ namespace UnityEngine
 		public bool enabled;
 		public float speed = 1f;
 		public float time;
+		public float weight;
 		public WrapMode wrapMode;
 		public AnimationBlendMode blendMode;
 
@@ -126,6 +127,9 @@ namespace UnityEngine
 			AnimationState state = this[_name];
 			if (state != null && !state.enabled) state.Start();
 		}
+
+		// poses the object as its enabled states give at their times (nothing here: it animates nothing)
+		public void Sample() { }
 
 		public void Stop() { foreach (AnimationState s in States) s.Stop(); }
 		public void Stop(string _name) { AnimationState s = this[_name]; if (s != null) s.Stop(); }

@@ -37,6 +37,10 @@ public class AnimationNode : BaseMonoBehaviour
 
 		var animState = state;
 		animState.speed = _reverse ? -Mathf.Abs(animState.speed) : Mathf.Abs(animState.speed);
+		if (_reverse && !animState.enabled && animState.time <= 0f)
+		{
+			animState.time = length;	// stopped at its start: back from the end, not over at once
+		}
 		animation.Play(animState.name);
 	}
 
@@ -55,5 +59,10 @@ public class AnimationNode : BaseMonoBehaviour
 		animation.Stop();
 		var animState = state;
 		animState.time = _time;
+		// sampled there once, so the object takes that pose, then stopped again
+		animState.enabled = true;
+		animState.weight = 1f;
+		animation.Sample();
+		animState.enabled = false;
 	}
 }
