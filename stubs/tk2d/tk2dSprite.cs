@@ -1,6 +1,7 @@
 // Stand-in for 2D Toolkit's sprites (tk2dBaseSprite, tk2dSprite), as extended for this game (Visible, sizew,
-// HasMesh, vertex access, DrawAt). There is no art: a sprite holds its id, colour and scale, and its mesh is a
-// unit quad (vertices 0..3: bottom-left, bottom-right, top-left, top-right) scaled by scale. Nothing is drawn.
+// HasMesh, vertex and texture coordinate access, DrawAt). There is no art: a sprite holds its id, colour and scale,
+// and its mesh is a unit quad (vertices 0..3: bottom-left, bottom-right, top-left, top-right) scaled by scale, its
+// texture coordinates the unit square's corners. Nothing is drawn.
 using UnityEngine;
 
 public class tk2dBaseSprite : MonoBehaviour
@@ -10,6 +11,7 @@ public class tk2dBaseSprite : MonoBehaviour
 	[SerializeField] int m_spriteId;
 	[SerializeField] bool m_visible = true;
 	Vector3[] m_vertices;
+	Vector2[] m_uvs;
 
 	public Color color { get { return m_color; } set { m_color = value; } }
 	public Vector3 scale { get { return m_scale; } set { m_scale = value; Build(); } }
@@ -34,11 +36,14 @@ public class tk2dBaseSprite : MonoBehaviour
 	{
 		float hw = 0.5f * m_scale.x, hh = 0.5f * m_scale.y;
 		m_vertices = new Vector3[] { new Vector3(-hw, -hh, 0f), new Vector3(hw, -hh, 0f), new Vector3(-hw, hh, 0f), new Vector3(hw, hh, 0f) };
+		m_uvs = new Vector2[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
 	}
 
 	public int GetVertexNum() { return m_vertices.Length; }
 	public Vector3 GetVertex(int _index) { return m_vertices[_index]; }
 	public void SetVertex(int _index, Vector3 _vertex) { m_vertices[_index] = _vertex; }
+	public Vector2 GetUV(int _index) { return m_uvs[_index]; }
+	public void SetUV(int _index, Vector2 _uv) { m_uvs[_index] = _uv; }
 
 	// Draws the sprite's mesh once more with this matrix, on _layer, this frame.
 	public void DrawAt(Matrix4x4 _matrix, MaterialPropertyBlock _properties, Camera _camera, int _layer)
