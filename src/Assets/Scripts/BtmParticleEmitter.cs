@@ -41,6 +41,7 @@ public class BtmParticleEmitter : MonoBehaviour {
             m_particleBounds.y = -m_screenSize.y * 0.5f;
             m_particleBounds.z = m_screenSize.x * 0.5f;
             m_particleBounds.w = m_screenSize.y * 0.5f;
+            ParticleBounds = m_particleBounds;	// the particles wrap there too
         }
     }
 
@@ -114,6 +115,14 @@ public class BtmParticleEmitter : MonoBehaviour {
         buildMesh();
     }
 
+    void OnDestroy()
+    {
+        if (mesh)
+        {
+            DestroyImmediate(mesh);	// made at runtime, not saved with the scene
+        }
+    }
+
     void buildMesh()
     {
         for (int i = 0; i < randomizerTime.Length; i++)
@@ -150,6 +159,7 @@ public class BtmParticleEmitter : MonoBehaviour {
             particles[i].init(i, this);
         }
 
+        mesh.Clear();	// the old triangles may index past a smaller particle count
         mesh.vertices = vertices;
         mesh.uv = uvs;
         mesh.triangles = triangles;
