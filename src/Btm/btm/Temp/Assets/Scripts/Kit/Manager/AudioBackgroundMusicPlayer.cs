@@ -44,7 +44,7 @@ public class AudioBackgroundMusicPlayer : MonoBehaviour
         
         // Special override for bonus worlds
         LevelInfo info = BtmMain.Instance.getLevelInfo();
-        if ((chapter != null) && (info != null) && info.isBonusLevel)
+        if ((chapter != null) && (info != null) && info.isBonusLevel && chapterTable.LevelKeyTracklist != null)
         {
             trackList = chapterTable.LevelKeyTracklist;
         }
