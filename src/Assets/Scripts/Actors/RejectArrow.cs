@@ -41,7 +41,7 @@ public class RejectArrow : ActorBase
 		m_arrowBasis.SetMaterial(ArrowMaterial);
 		m_trail = new WindTrail(this, 1.0f, Color.white, null, false);
 		m_trail.SetMaterial(ArrowMaterial);
-		m_trail.SetUVscale(0.7f);
+		m_trail.SetUVscale(m_trailUvScale);
 
 		m_arrowBasis.Visible = false;
 		m_trail.Hide();
@@ -169,7 +169,12 @@ public class RejectArrow : ActorBase
 
 	public Color color {
 		get{
-			return m_arrowBasis.GetColor();
+			Color c = m_arrowBasis.GetColor();
+            if (!m_bActive)
+            {
+                c.a /= kInactiveAlpha;	// as it was set, before the inactive dimming
+            }
+			return c;
 		}
 		set {
 			m_trail.SetColor(value);
