@@ -49,6 +49,33 @@ public class VisualTests
 		}
 	}
 
+	// depth sorting: the depth falls from the sorter's max toward its min (at the screen's far corner) both up the
+	// screen and to the right, so no ground block of a row is behind the one on its left
+	[Fact]
+	public void GroundBlocksOfARowComeForwardToTheRight()
+	{
+		TestLevelPlay.Play("floor");
+		float previous = DepthSorter.GetMaxZ();
+		for (int co = 0; co < 11; ++co)
+		{
+			float z = Levels.Block<ActorBase>(0, co).VisualBase.localPosition.z;
+			Assert.True(z <= previous && z >= DepthSorter.GetMinZ(), "column " + co + " at depth " + z);
+			previous = z;
+		}
+		Assert.True(previous < DepthSorter.GetMaxZ());
+	}
+
+	// a trail made with a material of its own (on the robot) keeps it once its sprite's graphics are loaded
+	[Fact]
+	public void TrailKeepsItsOwnMaterial()
+	{
+		TestLevelPlay.Play("floor");
+		Material material = new Material(Shader.Find("Unlit/Transparent Colored"));
+		new WindTrail(BtmMain.Instance.MainPlayer, 1f, Color.white, material);
+		Transform trail = BtmMain.Instance.MainPlayer.transform.Find("WindTrail");
+		Assert.Same(material, trail.GetComponent<MeshRenderer>().sharedMaterial);
+	}
+
 	// each developer test script's scene, opened by the start (--test-scene) and played with its keys (the README's
 	// table): it shows what the script sets out to do, and no behaviour fails or logs an error meanwhile
 	[Theory]
@@ -87,6 +114,33 @@ public class VisualTests
 		}
 		Assert.True(!log.ToString().Contains("Exception"), log.ToString());
 		Assert.DoesNotContain("Error:", log.ToString());
+	}
+
+	// a second vertex modifier, with an amplitude of its own, beside the test scene's one set to none: that one stays still
+	[Fact]
+	public void VertexModifiersKeepTheirOwnAmplitude()
+	{
+		GameRun.Fresh();
+		Program.testScene = "VertexModifier";
+		try
+		{
+			Program.Play(new StringReader("wait 1"), int.MaxValue, GameRun.SaveFolder);
+		}
+		finally
+		{
+			Program.testScene = null;
+		}
+		Transform still = Camera.main.transform.parent.Find("VertexModifier");
+		still.GetComponent<VertexModifier>().Amplitude = 0f;
+		GameObject other = new GameObject("Other");
+		other.transform.parent = new GameObject("OtherParent").transform;
+		other.AddComponent<tk2dSprite>();
+		other.AddComponent<VertexModifier>().Amplitude = 0.5f;
+		GameRun.Frames(1);
+		Vector3 v0 = still.GetComponent<tk2dSprite>().GetVertex(0), other0 = other.GetComponent<tk2dSprite>().GetVertex(0);
+		GameRun.Frames(30);
+		Assert.Equal(v0, still.GetComponent<tk2dSprite>().GetVertex(0));
+		Assert.NotEqual(other0, other.GetComponent<tk2dSprite>().GetVertex(0));
 	}
 
 	// the objects of the running scene named _name (from the stand-in engine's list: Unity would find them in its scene)
