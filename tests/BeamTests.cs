@@ -85,4 +85,18 @@ public class BeamTests
 		GameRun.Frames(180);
 		Assert.Equal(_material, Levels.Block<BtmBlockBase>(1, _co).Material);
 	}
+
+	// a magnet facing up into nothing: the robot draws the iron block in and shoots it east, where it stops against
+	// the magnet
+	[Fact]
+	public void IronShotPastAMagnetWhoseBeamReachesNothing()
+	{
+		Levels.Play("magnet_iron", "\"Direction\": 2", "\"Direction\": 0");
+		GameRun.Key((KeyCode)'z');
+		Assert.True(GameRun.Until(() => Levels.Robot.Inventory.InventoryActorsNum == 1, 120), "iron collected");
+		GameRun.Frames(30);
+		GameRun.Key((KeyCode)'x');
+		GameRun.Frames(120);
+		Assert.Equal(eMaterial.Iron, Levels.Block<BtmBlockBase>(1, 7).Material);
+	}
 }

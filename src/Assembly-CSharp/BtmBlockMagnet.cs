@@ -56,7 +56,7 @@ public class BtmBlockMagnet : BtmBlockBase, IBlockMoveHandler
             {
                 handle = true;
             }
-            else
+            else if (m_areaTargetActor != null)
             {
                 int xd = (m_areaTargetActor.GlobalCoID - GlobalCoID);
                 int yd = (m_areaTargetActor.GlobalLiID - GlobalLiID);
