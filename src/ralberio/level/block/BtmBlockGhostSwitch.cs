@@ -272,7 +272,7 @@ public class BtmBlockGhostSwitch : BtmBlockSwitch
                 }
 
                 ActorBase checkNeighbor = m_level.GetActorAt(m_layer, GlobalLiID + i, GlobalCoID + j);
-                if (checkNeighbor != null)
+                if (checkNeighbor is BtmBlockGhostSwitch)
                 {
                     if (checkNeighbor.ID == this.ID || checkNeighbor.Material == this.Material)
                     {
