@@ -55,7 +55,7 @@ public class WoodMaterialBehavior : MaterialBehavior
 		
 		if( m_bFire==false && _element==eElement.Fire )
 		{
-			if( _sourceOrNil.ID == m_owner.ID )
+			if( _sourceOrNil != null && _sourceOrNil.ID == m_owner.ID )
 			{
 				_startFire();
 			}
@@ -75,11 +75,13 @@ public class WoodMaterialBehavior : MaterialBehavior
 		if( m_bFire )
 		{
 			m_fireDurationElapsed += BtmTime.frozenDeltaTime;
-            m_fireDecorator.UpdateCursor(Mathf.Clamp(m_fireDurationElapsed / BurnDuration, 0f, 1f));
+            if (m_fireDecorator != null)
+                m_fireDecorator.UpdateCursor(Mathf.Clamp(m_fireDurationElapsed / BurnDuration, 0f, 1f));
 
 			if( m_propagateOnNextUpdate==true )
 			{
 				_propagate(false, true,false);
+				m_propagateOnNextUpdate = false;
 			}
 			
             if( m_fireDurationElapsed > BurnDuration )
@@ -180,7 +182,8 @@ public class WoodMaterialBehavior : MaterialBehavior
 		{
 			_startFire();
 			m_propagateOnNextUpdate = true;
-            m_fireDecorator.UpdateCursor(Mathf.Clamp(m_fireDurationElapsed / BurnDuration, 0f, 1f));
+            if (m_fireDecorator != null)
+                m_fireDecorator.UpdateCursor(Mathf.Clamp(m_fireDurationElapsed / BurnDuration, 0f, 1f));
 		}
 		else
 		{
