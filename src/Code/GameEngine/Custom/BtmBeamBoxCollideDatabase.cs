@@ -34,6 +34,13 @@ public class BtmBeamBoxCollideDatabase : BaseScriptableObject {
 		if (items == null || items.Length != MaskEntryID.Count)
 		{
 			System.Array.Resize(ref items, MaskEntryID.Count);
+			for (int i = 0; i < items.Length; ++i)
+			{
+				if (items[i] == null)
+				{
+					items[i] = new BtmBeamBoxCollideDatabaseItem();
+				}
+			}
 		}
 	}
 
