@@ -95,6 +95,23 @@ public class SwitchTests
 		Assert.Equal(_second, Levels.Block<BtmBlockElectric>(1, 6).IsCharged());
 	}
 
+	// two batteries share a network of links, each by facing connectors; the robot draws in the first (at 1,5, of glass):
+	// the link above it, joined to that battery alone (the second battery's connector facing it meets none), is
+	// uncharged, the links joined to the second battery stay charged
+	[Fact]
+	public void LinkJoinedToACollectedBatteryAloneIsUncharged()
+	{
+		Levels.Play("electric_net");
+		GameRun.Frames(10);
+		Assert.True(Levels.Block<BtmBlockElectric>(2, 5).IsCharged());
+		GameRun.Key((KeyCode)'z');
+		Assert.True(GameRun.Until(() => Levels.Robot.Inventory.InventoryActorsNum == 1, 120), "battery collected");
+		GameRun.Frames(10);
+		Assert.False(Levels.Block<BtmBlockElectric>(2, 5).IsCharged());
+		Assert.True(Levels.Block<BtmBlockElectric>(1, 6).IsCharged());
+		Assert.True(Levels.Block<BtmBlockElectric>(3, 6).IsCharged());
+	}
+
 	// the fan blows a cloud into the ghost switch's cell, against the wall behind it: resting there, it turns the
 	// switch on (a fan that doesn't blow leaves the switch off)
 	[Theory]

@@ -95,7 +95,7 @@ public class BtmBlockElectric : BtmBlockBase
             if (_item._canConnect(i))
             {
                 BtmBlockElectric o = _item.Level.GetActorAt(_item.m_layer, _item.GlobalCellIDy + ActorBase.Neighbour[i, 1], _item.GlobalCellIDx + ActorBase.Neighbour[i, 0]) as BtmBlockElectric;
-                if (o != null && o.IsCharged() && !o.IsGenerator() && !_linksAttachedToGenerator.Contains(o))
+                if (o != null && o.IsCharged() && o._canConnect(ActorBase.m_OppositeNSWE[i]) && !o.IsGenerator() && !_linksAttachedToGenerator.Contains(o))
                 {
                     _linksAttachedToGenerator.Add(o);
                     _generateLinksAttachedToGeneratorList(o, ref _linksAttachedToGenerator);
@@ -117,7 +117,7 @@ public class BtmBlockElectric : BtmBlockBase
             if (_item._canConnect(i))
             {
                 BtmBlockElectric o = _item.Level.GetActorAt(_item.m_layer, _item.GlobalCellIDy + ActorBase.Neighbour[i, 1], _item.GlobalCellIDx + ActorBase.Neighbour[i, 0]) as BtmBlockElectric;
-                if (o != null && o.IsCharged())
+                if (o != null && o.IsCharged() && o._canConnect(ActorBase.m_OppositeNSWE[i]))
                 {
                     if (o.IsGenerator())
                     {
