@@ -86,6 +86,20 @@ public class BeamTests
 		Assert.Equal(_material, Levels.Block<BtmBlockBase>(1, _co).Material);
 	}
 
+	// a pipe running north-south between two voids is held there: the magnet doesn't draw it (it draws one with a
+	// void above only)
+	[Theory]
+	[InlineData(3, 4, 1, 4, 4)]
+	[InlineData(3, 4, 1, 3, 7)]
+	public void PipeBetweenVoidsAboveAndBelowStays(int _li1, int _co1, int _li2, int _co2, int _co)
+	{
+		Levels.Play("magnet_iron", "{\"id\": 10, \"li\": 1", "{\"id\": 10, \"li\": 2",
+			"{\"id\": 1, \"li\": 1, \"co\": 4, \"actor\": {}}", "{\"id\": 32, \"li\": 2, \"co\": 4, \"actor\": {\"PipeN\": true, \"PipeS\": true, \"PipeW\": false, \"PipeE\": false}}, "
+			+ "{\"id\": 42, \"li\": " + _li1 + ", \"co\": " + _co1 + ", \"actor\": {}}, {\"id\": 42, \"li\": " + _li2 + ", \"co\": " + _co2 + ", \"actor\": {}}");
+		GameRun.Frames(180);
+		Assert.Equal(eMaterial.Pipe, Levels.Block<BtmBlockBase>(2, _co).Material);
+	}
+
 	// a magnet facing up into nothing: the robot draws the iron block in and shoots it east, where it stops against
 	// the magnet
 	[Fact]

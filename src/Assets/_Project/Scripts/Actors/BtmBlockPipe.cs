@@ -322,10 +322,10 @@ public class BtmBlockPipe : BtmBlockBase
                 }
                 else
                 {
-                    BtmBlockVoid voidup = m_level.GetActorAt(m_layer, GlobalLiID, GlobalCoID - 1) as BtmBlockVoid;
+                    BtmBlockVoid voidup = m_level.GetActorAt(m_layer, GlobalLiID + 1, GlobalCoID) as BtmBlockVoid;
                     if (voidup != null)
                     {
-                        BtmBlockVoid voidDown = m_level.GetActorAt(m_layer, GlobalLiID, GlobalCoID + 1) as BtmBlockVoid;
+                        BtmBlockVoid voidDown = m_level.GetActorAt(m_layer, GlobalLiID - 1, GlobalCoID) as BtmBlockVoid;
                         if(voidDown != null)
                         {
                             m_bCanFall = false;
