@@ -139,6 +139,26 @@ public class SwitchTests
 		Assert.True(GameRun.Until(() => !door.Activated, 120), "door closed");
 	}
 
+	// the robot steps while the door still blinks to open (a key frame), then U undoes the step: the door blinks on
+	// and opens
+	[Fact]
+	public void DoorBlinkingToOpenOpensAfterAnUndo()
+	{
+		Levels.Play("manual_switch_door");
+		BtmBlockDoorBase door = Levels.Block<BtmBlockDoorBase>(1, 8);
+		GameRun.Key(KeyCode.RightArrow);
+		GameRun.Frames(60);	// the undo button shows
+		Levels.Mouse(1, 4);
+		GameRun.Frames(2);
+		Levels.Click();
+		GameRun.Key(KeyCode.RightArrow);
+		GameRun.Frames(10);
+		GameRun.Key(KeyCode.U);
+		Assert.True(GameRun.Until(() => Levels.Robot.GlobalCoID == 2, 30), "the step undone");
+		Assert.False(door.Activated);
+		Assert.True(GameRun.Until(() => door.Activated, 120), "door opened");
+	}
+
 	// a door triggered by a shock of the robot opens when the laser hits the robot (not when it shoots the other way)
 	[Theory]
 	[InlineData(2, true)]

@@ -622,6 +622,9 @@ public class BtmBlockDoorBase : OrientedBlockWithSwitchElectricBase, IPsychobotS
     {
         FrameArchiveDoorBase frame = new FrameArchiveDoorBase()
         { 
+            m_bActivationBlink = m_bActivationBlink,
+            m_bActivatedDeferred = m_bActivatedDeferred,
+            m_blinkTimeLeft = m_blinkTimeLeft,
             m_spawnedItemsCount = m_spawnedItems.Count, 
             m_timeCounter = m_timeCounter, 
             m_bShockTriggered = m_bShockTriggered
