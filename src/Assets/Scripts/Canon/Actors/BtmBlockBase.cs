@@ -1185,6 +1185,9 @@ public class BtmBlockBase : ActorBase, IArchivable
         StickW = frame.m_bStickW;
 
         m_state = frame.m_state;
+        // the frame holds neither the mouth nor the magnet's way that drew the shaking block: it stands (a magnet draws it again)
+        if (m_state == eBlockState.BS_ShakeAttracting)
+            m_state = eBlockState.BS_Standing;
         m_stateOld = frame.m_stateOld;
         m_stateTime = 0.0f;
         m_dirx = frame.m_dirx;
