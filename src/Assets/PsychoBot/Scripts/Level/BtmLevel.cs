@@ -1154,7 +1154,7 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
                     if (act != null)
                     {
                         // find sub actor
-                        act = act.GetSubActorAt(globalCellIDli + x, globalCellIDco + x);
+                        act = act.GetSubActorAt(globalCellIDli + y, globalCellIDco + x);
                     }
 
                     if (act != null)
@@ -1357,7 +1357,7 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
 
         if (liMin != int.MaxValue)
         {
-            float y = liMin * 1.0f;
+            float y = liMin * 1.0f * this.FullScreenH;
             if (y > _minBounds.y)
             {
                 _minBounds.y        = y;
@@ -1375,7 +1375,7 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
 
         if (coMin != int.MaxValue)
         {
-            float x = coMin * 1.0f;
+            float x = coMin * 1.0f * this.FullScreenW;
             if (x > _minBounds.x)
             {
                 _minBounds.x        = x;
