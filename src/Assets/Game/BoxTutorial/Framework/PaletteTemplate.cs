@@ -92,7 +92,7 @@ public class PaletteTemplate<Type,Enum> : ScriptableObject where Type : new() wh
 		}
 		else if( nextID >= m_palette.Length )
 		{
-			nextID %= (m_palette.Length-1);
+			nextID %= m_palette.Length;
 		}
 		
 		return nextID;
