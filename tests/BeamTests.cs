@@ -84,6 +84,7 @@ public class BeamTests
 		Levels.Play("magnet_iron", "{\"id\": 1, \"li\": 1, \"co\": 4", "{\"id\": " + _blockID + ", \"li\": 1, \"co\": 4");
 		GameRun.Frames(180);
 		Assert.Equal(_material, Levels.Block<BtmBlockBase>(1, _co).Material);
+		Assert.False(Levels.Block<BtmBlockBase>(1, _co).IsMoving());	// it stands there
 	}
 
 	// a pipe running north-south between two voids is held there: the magnet doesn't draw it (it draws one with a

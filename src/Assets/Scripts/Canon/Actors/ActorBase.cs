@@ -79,6 +79,7 @@ public abstract class ActorBase : MonoBehaviour, IAudioAttenuationSource, IActor
 	protected bool m_bDirtySc = false;
 	protected float m_moveDx = 0.0f;
 	protected float m_moveDy = 0.0f;
+	protected int m_moveFrame = 0;
 	protected BtmLayer.eBtmLayerType m_layer;
 	protected BtmCellID m_globalCellID;
 	protected bool m_bAllowRegister = false;
@@ -1048,6 +1049,7 @@ public abstract class ActorBase : MonoBehaviour, IAudioAttenuationSource, IActor
 			m_bDirtyTr = false;
 			m_moveDx = m_position.x - m_transform.localPosition.x;
 			m_moveDy = m_position.y - m_transform.localPosition.y;
+			m_moveFrame = Time.frameCount;
 			m_transform.localPosition = m_position;
 
             if(_bHandleRegistering) {
@@ -1066,6 +1068,10 @@ public abstract class ActorBase : MonoBehaviour, IAudioAttenuationSource, IActor
             }
 
             _recomputeDepthPositionning();
+		} else if (Time.frameCount - m_moveFrame > 1) {
+			// not moved since the last frame
+			m_moveDx = 0.0f;
+			m_moveDy = 0.0f;
 		}
 
 		if (m_bDirtySc) {
