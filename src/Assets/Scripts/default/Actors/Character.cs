@@ -254,7 +254,7 @@ public abstract class Character : ActorBase
 		if (_dir != 0)
 		{
 			m_factorMoves = Vector2.one;
-			m_factorMoves.x = _dir > 0 ? 1.0f : -1.0f;
+			m_factorDirectionMoves.x = _dir > 0 ? 1.0f : -1.0f;
 			
 			_checkOrientationScale();
 		}
