@@ -112,7 +112,7 @@ public class BtmBoxCollider : MonoBehaviour {
 		
 		if (!horizontal)
 		{
-			if ((minA.x <= maxB.x) && (maxB.x <= maxA.x))
+			if ((minA.x <= maxB.x) && (maxB.x <= maxA.x) || (minB.x <= minA.x) && (maxA.x <= maxB.x))
 			{
 				return true;
 			}
@@ -123,7 +123,7 @@ public class BtmBoxCollider : MonoBehaviour {
 		}
 		else
 		{
-			if ((minA.y <= maxB.y) && (maxB.y <= maxA.y))
+			if ((minA.y <= maxB.y) && (maxB.y <= maxA.y) || (minB.y <= minA.y) && (maxA.y <= maxB.y))
 			{
 				return true;
 			}
