@@ -205,7 +205,7 @@ public class BtmBlockCanon : BtmBlockBase, IAttractor, IBlockMoveHandler {
 			}
 			if ( valueFinal != m_canonType )
 			{
-				m_canonType = value;
+				m_canonType = valueFinal;
 				_onCanonTypeChanged();
 			}
 		} }
