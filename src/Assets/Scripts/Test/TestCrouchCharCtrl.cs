@@ -25,7 +25,7 @@ public class TestCrouchCharCtrl : MonoBehaviour
 		m_offset = m_controller.center.y;
 
 		m_heightCrouch = CrouchHeightFactor * m_height;
-		m_offsetCrouch = m_offset - CrouchHeightFactor;
+		m_offsetCrouch = m_offset - (m_height - m_heightCrouch) * 0.5f;
 	}
 
 	// Update is called once per frame
