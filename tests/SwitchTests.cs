@@ -95,6 +95,23 @@ public class SwitchTests
 		Assert.Equal(_second, Levels.Block<BtmBlockElectric>(1, 6).IsCharged());
 	}
 
+	// two batteries share a network of links, each by facing connectors; the robot draws in the first (at 1,5, of glass):
+	// the link above it, joined to that battery alone (the second battery's connector facing it meets none), is
+	// uncharged, the links joined to the second battery stay charged
+	[Fact]
+	public void LinkJoinedToACollectedBatteryAloneIsUncharged()
+	{
+		Levels.Play("electric_net");
+		GameRun.Frames(10);
+		Assert.True(Levels.Block<BtmBlockElectric>(2, 5).IsCharged());
+		GameRun.Key((KeyCode)'z');
+		Assert.True(GameRun.Until(() => Levels.Robot.Inventory.InventoryActorsNum == 1, 120), "battery collected");
+		GameRun.Frames(10);
+		Assert.False(Levels.Block<BtmBlockElectric>(2, 5).IsCharged());
+		Assert.True(Levels.Block<BtmBlockElectric>(1, 6).IsCharged());
+		Assert.True(Levels.Block<BtmBlockElectric>(3, 6).IsCharged());
+	}
+
 	// the fan blows a cloud into the ghost switch's cell, against the wall behind it: resting there, it turns the
 	// switch on (a fan that doesn't blow leaves the switch off)
 	[Theory]
@@ -120,6 +137,26 @@ public class SwitchTests
 		Assert.True(GameRun.Until(() => door.Activated, 120), "door opened");
 		Levels.Click();
 		Assert.True(GameRun.Until(() => !door.Activated, 120), "door closed");
+	}
+
+	// the robot steps while the door still blinks to open (a key frame), then U undoes the step: the door blinks on
+	// and opens
+	[Fact]
+	public void DoorBlinkingToOpenOpensAfterAnUndo()
+	{
+		Levels.Play("manual_switch_door");
+		BtmBlockDoorBase door = Levels.Block<BtmBlockDoorBase>(1, 8);
+		GameRun.Key(KeyCode.RightArrow);
+		GameRun.Frames(60);	// the undo button shows
+		Levels.Mouse(1, 4);
+		GameRun.Frames(2);
+		Levels.Click();
+		GameRun.Key(KeyCode.RightArrow);
+		GameRun.Frames(10);
+		GameRun.Key(KeyCode.U);
+		Assert.True(GameRun.Until(() => Levels.Robot.GlobalCoID == 2, 30), "the step undone");
+		Assert.False(door.Activated);
+		Assert.True(GameRun.Until(() => door.Activated, 120), "door opened");
 	}
 
 	// a door triggered by a shock of the robot opens when the laser hits the robot (not when it shoots the other way)
