@@ -24,6 +24,19 @@ public class BeamTests
 		Assert.False(BtmMain.Instance.Level.BlockManager.PipeMoveHandlingOccuring);
 	}
 
+	// a pipe in the screen's border void shows only what stands in the screen: its left part, image and quad, is cut
+	// off
+	[Fact]
+	public void PipeInTheBorderVoidIsCutOff()
+	{
+		Levels.Play("pipe_robot", "\"voidw\": 0", "\"voidw\": 1", "{\"id\": 33, \"li\": 1, \"co\": 4,",
+			"{\"id\": 32, \"li\": 3, \"co\": 0, \"actor\": {\"PipeN\": true, \"PipeS\": true, \"PipeW\": false, \"PipeE\": false}}, {\"id\": 33, \"li\": 1, \"co\": 4,");
+		tk2dBaseSprite sprite = Levels.Block<BtmBlockPipe>(3, 0).AnimSprite;
+		Assert.Equal(-0.27f, sprite.GetVertex(0).x, 3);
+		Assert.Equal(0.23f, sprite.GetUV(0).x, 3);
+		Assert.Equal(0.5f, sprite.GetVertex(1).x, 3);
+	}
+
 	// the laser shoots east into a mirror under the receiver: LeftTop turns the beam north, RightTop doesn't take it
 	[Theory]
 	[InlineData("LeftTop", true)]
