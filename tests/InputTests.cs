@@ -57,14 +57,7 @@ public class InputTests
 	[InlineData(0.05f, 0.05f, XboxInput.None)]
 	public void AnalogStickMovesInItsMainDirection(float _x, float _y, XboxInput _direction)
 	{
-		GameRun.ToMainMenu();
-		var mappings = new GamepadMappings();
-		mappings.leftThumbLeft.input = (KeyCode)InputAxisAsButton.Axis0Negative;
-		mappings.leftThumbRight.input = (KeyCode)InputAxisAsButton.Axis0Positive;
-		mappings.leftThumbDown.input = (KeyCode)InputAxisAsButton.Axis1Negative;
-		mappings.leftThumbUp.input = (KeyCode)InputAxisAsButton.Axis1Positive;
-		BtmInputProfile profile = Manager.input.gamepadProfile;
-		profile.apply(mappings);
+		BtmInputProfile profile = LeftStickOnAxes01();
 
 		Host.SetAxis("Axis0", _x);
 		Host.SetAxis("Axis1", _y);
@@ -78,9 +71,8 @@ public class InputTests
 		Assert.Equal(_direction == XboxInput.None ? ControlScheme.Touch : ControlScheme.Classic, Manager.input.controlScheme);
 	}
 
-	// the analog mapping reset to the defaults: the stick's axis no longer moves, the arrow keys do
-	[Fact]
-	public void ResetToDefaultsDropsTheAnalogMove()
+	/// <summary>At the main menu, the gamepad's left stick mapped to the axes 0 (x) and 1 (y).</summary>
+	static BtmInputProfile LeftStickOnAxes01()
 	{
 		GameRun.ToMainMenu();
 		var mappings = new GamepadMappings();
@@ -90,6 +82,14 @@ public class InputTests
 		mappings.leftThumbUp.input = (KeyCode)InputAxisAsButton.Axis1Positive;
 		BtmInputProfile profile = Manager.input.gamepadProfile;
 		profile.apply(mappings);
+		return profile;
+	}
+
+	// the analog mapping reset to the defaults: the stick's axis no longer moves, the arrow keys do
+	[Fact]
+	public void ResetToDefaultsDropsTheAnalogMove()
+	{
+		BtmInputProfile profile = LeftStickOnAxes01();
 		profile.resetToDefaults();
 
 		Host.SetAxis("Axis0", 0.8f);
