@@ -11,7 +11,7 @@ public class BtmBlockPipe : BtmBlockBase
     }
 
     const float tLeft = 0.23f;
-    const int PipeBridgeID = 31;
+    const int GroundID = 31;
     const int PipeID = 32;
     const int PipeEntranceID = 33;
 
@@ -457,7 +457,7 @@ public class BtmBlockPipe : BtmBlockBase
 
                 DestroyEditor();
 
-                BtmFactory.CreateActor(PipeBridgeID, xx, yy, m_level, m_layer);
+                BtmFactory.CreateActor(GroundID, xx, yy, m_level, m_layer);
             }
         }
     }
@@ -756,7 +756,7 @@ public class BtmBlockPipe : BtmBlockBase
 
                             destroyed.DestroyEditor();
 
-                            BtmFactory.CreateActor(PipeBridgeID, pointToChangex, pointToChangey, m_level, m_layer);
+                            BtmFactory.CreateActor(GroundID, pointToChangex, pointToChangey, m_level, m_layer);
                         }
                     }
 
