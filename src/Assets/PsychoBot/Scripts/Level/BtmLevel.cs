@@ -1583,10 +1583,10 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
             actorMaxBounds.y    += _dy;
         }
 
-        BtmCellID maxCellBounds;
-        BtmGridUtil.GetCellID(actorMinBounds.x, actorMinBounds.y, out maxCellBounds);
         BtmCellID minCellBounds;
-        BtmGridUtil.GetCellID(actorMaxBounds.x, actorMaxBounds.y, out minCellBounds);
+        BtmGridUtil.GetCellID(actorMinBounds.x, actorMinBounds.y, out minCellBounds);
+        BtmCellID maxCellBounds;
+        BtmGridUtil.GetCellID(actorMaxBounds.x, actorMaxBounds.y, out maxCellBounds);
 
         Vector2 actorToCollideBoundsMin = _actor.m_collider.minBounds;
         Vector2 actorToCollideBoundsMax = _actor.m_collider.maxBounds;
@@ -1596,9 +1596,9 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
         Vector2 actorToCollideAgainstBoundsMin;
         Vector2 actorToCollideAgainstBoundsMax;
 
-        for (int i = minCellBounds.y; i >= maxCellBounds.y; i--)
+        for (int i = maxCellBounds.y; i >= minCellBounds.y; i--)
         {
-            for (int j = maxCellBounds.x; j <= minCellBounds.x; j++)
+            for (int j = minCellBounds.x; j <= maxCellBounds.x; j++)
             {
                 currentActor = GetActorAt(_layer, i, j);
 
@@ -2081,7 +2081,7 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
     public ActorBase GetFirstActorInDirection(int _globalLiID, int _globalCoID, int _dirx, int _diry, ActorBase _exclude, int _maxRangeOrZero, IsActorFilteredDelegate _isFilterActorOrNil, bool _bExcludeStartPoint = true, bool _bExludePlayerLayer = false, ActorBase _originActorOrNil = null)
     //=========================================================================
     {
-        ActorBase dummy     = null;
+        ActorBase found     = null;
         if (_bExcludeStartPoint)
         {
             _globalLiID     += _diry;
@@ -2092,65 +2092,65 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
         BtmCellID currRayCastPos;
         BtmGridUtil.GlobalCellIDtoLocalCellID(this, _globalCoID, _globalLiID, out currRayCastPos);
         bool bNewScreen                 = false;
-        while (currentScreen != null && dummy == null)
+        while (currentScreen != null && found == null)
         {
             if (_originActorOrNil != null)
             {
-                dummy = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y, currRayCastPos.x) as ActorBase;
-                if (dummy != null && !dummy.OverlapRay(_originActorOrNil, _dirx, _diry, 0.05f))
+                found = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y, currRayCastPos.x) as ActorBase;
+                if (found != null && !found.OverlapRay(_originActorOrNil, _dirx, _diry, 0.05f))
                 {
-                    dummy = null;
+                    found = null;
                 }
                 
-                if (dummy == null)
+                if (found == null)
                 {
-                    dummy = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y + _dirx, currRayCastPos.x + _diry) as ActorBase;
-                    if (dummy != null && !dummy.OverlapRay(_originActorOrNil, _dirx, _diry, 0.05f))
+                    found = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y + _dirx, currRayCastPos.x + _diry) as ActorBase;
+                    if (found != null && !found.OverlapRay(_originActorOrNil, _dirx, _diry, 0.05f))
                     {
-                        dummy = null;
+                        found = null;
                     }
                 }
 
-                if (dummy == null)
+                if (found == null)
                 {
-                    dummy = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y - _dirx, currRayCastPos.x - _diry) as ActorBase;
-                    if (dummy != null && !dummy.OverlapRay(_originActorOrNil, _dirx, _diry, 0.05f))
+                    found = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y - _dirx, currRayCastPos.x - _diry) as ActorBase;
+                    if (found != null && !found.OverlapRay(_originActorOrNil, _dirx, _diry, 0.05f))
                     {
-                        dummy = null;
+                        found = null;
                     }
                 }
             }
             else
             {
-                dummy = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y, currRayCastPos.x);
+                found = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y, currRayCastPos.x);
             }
 
 
-            if (dummy == null && _bExludePlayerLayer == false)
+            if (found == null && _bExludePlayerLayer == false)
             {
-                dummy = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Player, currRayCastPos.y, currRayCastPos.x);
+                found = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Player, currRayCastPos.y, currRayCastPos.x);
             }
 
-            if (dummy != null)
+            if (found != null)
             {
-                if (dummy == _exclude)
+                if (found == _exclude)
                 {
-                    dummy = null;
+                    found = null;
                 }
-                if (dummy != null && _maxRangeOrZero > 0)
+                if (found != null && _maxRangeOrZero > 0)
                 {
-                    if (Mathf.Abs((_globalLiID - dummy.GlobalLiID) * _diry) + Mathf.Abs((_globalCoID - dummy.GlobalCoID) * _dirx) > _maxRangeOrZero)
+                    if (Mathf.Abs((_globalLiID - found.GlobalLiID) * _diry) + Mathf.Abs((_globalCoID - found.GlobalCoID) * _dirx) > _maxRangeOrZero)
                     {
-                        dummy = null;
+                        found = null;
                     }
                 }
-                if (dummy != null && _isFilterActorOrNil != null && _isFilterActorOrNil(dummy))
+                if (found != null && _isFilterActorOrNil != null && _isFilterActorOrNil(found))
                 {
-                    dummy = null;
+                    found = null;
                 }
             }
 
-            if (dummy == null)
+            if (found == null)
             {
                 currRayCastPos.x    += _dirx;
                 currRayCastPos.y    += _diry;
@@ -2185,7 +2185,7 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
             }
         }
 
-        return dummy;
+        return found;
     }
     //=========================================================================
     public BtmLevelScreen GetNeighbourScreen(BtmLevelScreen _screen, int _dirx, int _diry)
