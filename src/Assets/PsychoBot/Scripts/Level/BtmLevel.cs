@@ -2096,7 +2096,7 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
         {
             if (_originActorOrNil != null)
             {
-                found = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y, currRayCastPos.x) as ActorBase;
+                found = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y, currRayCastPos.x);
                 if (found != null && !found.OverlapRay(_originActorOrNil, _dirx, _diry, 0.05f))
                 {
                     found = null;
@@ -2104,7 +2104,7 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
                 
                 if (found == null)
                 {
-                    found = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y + _dirx, currRayCastPos.x + _diry) as ActorBase;
+                    found = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y + _dirx, currRayCastPos.x + _diry);
                     if (found != null && !found.OverlapRay(_originActorOrNil, _dirx, _diry, 0.05f))
                     {
                         found = null;
@@ -2113,7 +2113,7 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
 
                 if (found == null)
                 {
-                    found = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y - _dirx, currRayCastPos.x - _diry) as ActorBase;
+                    found = currentScreen.GetActorAt(BtmLayer.eBtmLayerType.BLT_Physics, currRayCastPos.y - _dirx, currRayCastPos.x - _diry);
                     if (found != null && !found.OverlapRay(_originActorOrNil, _dirx, _diry, 0.05f))
                     {
                         found = null;

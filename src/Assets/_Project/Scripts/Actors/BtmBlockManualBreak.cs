@@ -40,7 +40,7 @@ public class BtmBlockManualBreak : BtmBlockBase
     public override void Start()
     {
         base.Start();
-        m_startAngleZ = Mathf.Lerp(-MaxAngle, MaxAngle, Perlin.SimplexNoise.Generate((float)x, (float)y)); 
+        m_startAngleZ = Mathf.Lerp(-MaxAngle, MaxAngle, Perlin.SimplexNoise.Generate(x, y)); 
        
         _updateAngle();
     }
