@@ -180,7 +180,7 @@ public class BtmLayer
         float xx = minBounds.x + _x * 1f + 0.5f;
         float yy = minBounds.y + _y * 1f + 0.5f;
 
-        ActorBase res = BtmFactory.CreateActor(31, xx, yy, m_screen.Level, this, true);
+        ActorBase res = BtmFactory.CreateActor((int)BtmBlockPalette.PaletteSlot.Ground, xx, yy, m_screen.Level, this, true);
         return res;
     }
 

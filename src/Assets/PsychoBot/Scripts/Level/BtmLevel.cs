@@ -76,7 +76,7 @@ public class BtmLevel : System.IDisposable, Subject<BtmBlockSwitch>
 
     protected BtmBlockPalette   m_actorPalette                                      = null;
     protected BtmBlockPalette.PaletteSlot m_groundSkin              = BtmBlockPalette.PaletteSlot.VoidWater;
-    protected int               m_groundSkinID                      = 43;
+    protected int               m_groundSkinID                      = (int)BtmBlockPalette.PaletteSlot.VoidWater;
     protected int               m_subSkinID                         = 0;
 
     public  static int          ResizeMask;
