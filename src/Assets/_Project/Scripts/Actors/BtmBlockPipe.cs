@@ -313,7 +313,7 @@ public class BtmBlockPipe : BtmBlockBase
 
         if (m_bCanFall && m_level != null)
         {
-            if (CanConnectFromDir(0) && CanConnectFromDir(1) == true)
+            if (CanConnectFromDir(N) && CanConnectFromDir(S) == true)
             {
                 if (BtmGridUtil.IsBorderVoidAt(m_level, GlobalLiID, GlobalCoID))
                 {
@@ -334,7 +334,7 @@ public class BtmBlockPipe : BtmBlockBase
                 }
 
             }
-            else if (CanConnectFromDir(3) && CanConnectFromDir(2) == true)
+            else if (CanConnectFromDir(E) && CanConnectFromDir(W) == true)
             {
                 if (BtmGridUtil.IsBorderVoidAt(m_level, GlobalLiID, GlobalCoID))
                 {
