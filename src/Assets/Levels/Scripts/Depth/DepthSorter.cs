@@ -19,8 +19,8 @@ public class DepthSorter
 		m_planEquation2 = Vector4.zero;
 
 	protected int
-		m_screenw = 17,
-		m_screenh = 11;
+		m_screenw = BtmLevel.DefaultScreenBlockWidth,
+		m_screenh = BtmLevel.DefaultScreenBlockHeight;
 
 	public static void ComputeDepth( int _layerID, ref Vector3 _inOutPosition, float _offsetx, float _offsety )
 	{
