@@ -180,8 +180,7 @@ public class BtmLayer
         float xx = minBounds.x + _x * 1f + 0.5f;
         float yy = minBounds.y + _y * 1f + 0.5f;
 
-        ActorBase res = BtmFactory.CreateActor((int)BtmBlockPalette.PaletteSlot.Ground, xx, yy, m_screen.Level, this, true);
-        return res;
+        return BtmFactory.CreateActor((int)BtmBlockPalette.PaletteSlot.Ground, xx, yy, m_screen.Level, this, true);
     }
 
     public void AttachActorToRoot(ActorBase _actor)
