@@ -121,7 +121,7 @@ public class BtmBlockMagnet : BtmBlockBase, IBlockMoveHandler
     
     protected override void Update()
     {
-        float sinVal = Mathf.Sin(Time.time * 5.0f * SinSpeedFactor);
+        float sinVal = Mathf.Sin(Time.time * SinSpeed * SinSpeedFactor);
         float cosVal = 1.0f - sinVal;
         sinVal *= SinAmplitude;
         cosVal *= CosAmplitude;
