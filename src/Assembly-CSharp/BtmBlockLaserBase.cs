@@ -136,10 +136,10 @@ public class BtmBlockLaserBase : OrientedBlockWithSwitchElectricBase
     protected void _attachBase()
     {
         int dirId = (int)m_direction;
-        int leftDirId = Neighbour[dirId, 0];
-        int rightDirId = Neighbour[dirId, 1];
+        int dirx = Neighbour[dirId, 0];
+        int diry = Neighbour[dirId, 1];
         
-        m_baseTrail.Attach(this, leftDirId, rightDirId);
+        m_baseTrail.Attach(this, dirx, diry);
         
         _updateOffset();
     }
