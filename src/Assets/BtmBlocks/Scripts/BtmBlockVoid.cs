@@ -96,19 +96,19 @@ public class BtmBlockVoid : BtmBlockBase
         int globalLiID = GlobalLiID;
         int neighbors = 0;
 
-        for (int coY = -1; coY <= 1; coY++)
+        for (int x = -1; x <= 1; x++)
         {
-            int neighborY = globalCoID + coY;
-            for (int liX = -1; liX <= 1; liX++)
+            int neighborX = globalCoID + x;
+            for (int y = -1; y <= 1; y++)
             {
-                int neighborX = globalLiID + liX;
-                if (neighborY < 0 || neighborX < 0)
+                int neighborY = globalLiID + y;
+                if (neighborX < 0 || neighborY < 0)
                     continue;
 
-                var actor = m_level.GetActorAt(m_layer, neighborX, neighborY);
+                var actor = m_level.GetActorAt(m_layer, neighborY, neighborX);
                 if (actor == null || actor.ID != ID)
                     continue;
-                neighbors += meshMask[coY + 1, liX + 1];
+                neighbors += meshMask[x + 1, y + 1];
             }
         }
         return neighbors;
@@ -145,12 +145,12 @@ public class BtmBlockVoid : BtmBlockBase
             return;
         }
 
-        int liX = GlobalCoID;
-        int coY = GlobalLiID;
+        int coID = GlobalCoID;
+        int liID = GlobalLiID;
 
         int neighbors = getNeighborsMask();
 		_searchForFixedDepth(neighbors);
-        palette.computeOffsettedMesh(liX, coY, neighbors, meshFilter);
+        palette.computeOffsettedMesh(coID, liID, neighbors, meshFilter);
         if( !isMerged )
             meshFilterFront.gameObject.SetActive(false);
     }
