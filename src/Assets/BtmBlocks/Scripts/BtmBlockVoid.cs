@@ -322,13 +322,13 @@ public class BtmBlockVoid : BtmBlockBase
 		MergedMesh mergedMesh;
 		switch( neighbors )
 		{
-		case 255:	// all neighbors
-		case 214:
-		case 31:
+		case allNeighbors:
+		case allNeighborsButTop:
+		case allNeighborsButLeft:
 			mergedMesh = mergedMeshBack;
 			break;
-		case 107:
-		case 248:
+		case allNeighborsButBottom:
+		case allNeighborsButRight:
 			mergedMesh = mergedMeshFront;
 			break;
 		 default:
