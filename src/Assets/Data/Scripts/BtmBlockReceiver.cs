@@ -7,7 +7,7 @@ public class BtmBlockReceiver : BtmBlockSwitch
 	{
 		public ActorBase m_activator;
 
-		public static int sizeOfFrameArchiveReceiver => 0 + global::System.IntPtr.Size;
+		public static int sizeOfFrameArchiveReceiver => global::System.IntPtr.Size;
 	}
 
 	public Transform CentralIconPivot;
@@ -220,7 +220,7 @@ public class BtmBlockReceiver : BtmBlockSwitch
 	{
 		if (Activated && Decoration)
 		{
-			Decoration.color = Decoration.color.a(Mathf.Lerp(0.8f, 1f, Mathf.Sin(Time.time * 10f) * 0.5f + 0.5f));
+			Decoration.color = Decoration.color.a(Mathf.Lerp(0.8f, 1f, Mathf.Sin(Time.time * GlowSpeed) * 0.5f + 0.5f));
 		}
 	}
 
