@@ -276,15 +276,12 @@ public class BtmBlockReceiver : BtmBlockSwitch
 				{
 					MainColor = ElementColor[m_actorElementDeffered];
 				}
-				int num = (int)Direction;
-				num = ActorBase.m_OppositeNSWE[num];
-				int num2 = ActorBase.Neighbour[num, 0];
-				int num3 = ActorBase.Neighbour[num, 1];
-				int activatorDeferredDirx = m_activatorDeferredDirx;
-				int activatorDeferredDiry = m_activatorDeferredDiry;
-				if (num2 == activatorDeferredDirx || num3 == activatorDeferredDiry)
+				int oppositeDirId = ActorBase.m_OppositeNSWE[(int)Direction];
+				int dirx = ActorBase.Neighbour[oppositeDirId, 0];
+				int diry = ActorBase.Neighbour[oppositeDirId, 1];
+				if (dirx == m_activatorDeferredDirx || diry == m_activatorDeferredDiry)
 				{
-					if (num2 * activatorDeferredDirx >= 0 && num3 * activatorDeferredDiry >= 0)
+					if (dirx * m_activatorDeferredDirx >= 0 && diry * m_activatorDeferredDiry >= 0)
 					{
 						Activated = true;
 					}
