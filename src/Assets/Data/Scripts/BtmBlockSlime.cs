@@ -202,7 +202,7 @@ public class BtmBlockSlime : BtmBlockBase
 		{
 			return;
 		}
-		m_associatedSlime = BtmFactory.CreateActor(17, x, y, m_level) as Slime;
+		m_associatedSlime = BtmFactory.CreateActor(SlimeID, x, y, m_level) as Slime;
 		m_associatedSlime.SetAssociatedSlimeBlock(this);
 		m_associatedSlime.isAlive = false;
 		BtmRewind.instance.ManuallyAddArchive(m_associatedSlime);
@@ -215,27 +215,27 @@ public class BtmBlockSlime : BtmBlockBase
 		{
 		case eElement.Neutral:
 			Material = eMaterial.Slime;
-			EyeLeft.spriteId = 3;
-			EyeRight.spriteId = 13;
+			EyeLeft.spriteId = EyeLeft_Neural;
+			EyeRight.spriteId = EyeRight_Neural;
 			break;
 		case eElement.HighVoltageBeam:
 			feedbackLoop = FeedbackBank.block.blockElectrifying;
 			Material = eMaterial.SlimeElec;
-			EyeLeft.spriteId = 5;
-			EyeRight.spriteId = 1;
+			EyeLeft.spriteId = EyeLeft_Elec;
+			EyeRight.spriteId = EyeRight_Elec;
 			_propagateElem(eElement.HighVoltageBeam);
 			break;
 		case eElement.Fire:
 			feedbackLoop = FeedbackBank.block.blockFiring;
 			Material = eMaterial.SlimeFire;
-			EyeLeft.spriteId = 16;
-			EyeRight.spriteId = 17;
+			EyeLeft.spriteId = EyeLeft_Fire;
+			EyeRight.spriteId = EyeRight_Fire;
 			_propagateElem(eElement.Fire);
 			break;
 		default:
 			SlimeElem = eElement.Neutral;
-			EyeLeft.spriteId = 3;
-			EyeRight.spriteId = 13;
+			EyeLeft.spriteId = EyeLeft_Neural;
+			EyeRight.spriteId = EyeRight_Neural;
 			break;
 		}
 		checkElementalFeedbackDestruction(_bForceDestruction: true);
