@@ -90,9 +90,9 @@ public class BtmBlockSlime : BtmBlockBase
 		{
 			if (value != m_slimeElem)
 			{
-				eElement slimeElem = m_slimeElem;
+				eElement oldElem = m_slimeElem;
 				m_slimeElem = value;
-				_onSlimeElemChanged(slimeElem, m_slimeElem);
+				_onSlimeElemChanged(oldElem, m_slimeElem);
 			}
 		}
 	}
@@ -129,11 +129,11 @@ public class BtmBlockSlime : BtmBlockBase
 			_updateMove(m_eyeRight);
 			_updateMove(m_eyeLeft);
 			m_timer += Time.deltaTime;
-			float num = Mathf.Sin(m_timer * ScaleSpeed * m_scaleSpeedFactor);
-			float num2 = 1f - num;
+			float waveX = Mathf.Sin(m_timer * ScaleSpeed * m_scaleSpeedFactor);
+			float waveY = 1f - waveX;
 			Vector3 scale = VisualSprite.scale;
-			scale.x = Mathf.Lerp(MinScale.x, m_scaleFactor * MaxScale.x, num * 0.5f + 0.5f);
-			scale.y = Mathf.Lerp(MinScale.y, m_scaleFactor * MaxScale.y, num2 * 0.5f + 0.5f);
+			scale.x = Mathf.Lerp(MinScale.x, m_scaleFactor * MaxScale.x, waveX * 0.5f + 0.5f);
+			scale.y = Mathf.Lerp(MinScale.y, m_scaleFactor * MaxScale.y, waveY * 0.5f + 0.5f);
 			VisualSprite.scale = scale;
 		}
 	}
@@ -143,10 +143,10 @@ public class BtmBlockSlime : BtmBlockBase
 		if (_from.IsInCanonState())
 		{
 			Manager.feedback.play(FeedbackBank.block.slimeDeath, getScreen(), base.position + new Vector3(0f, 0f, -10f), this);
-			BtmBlockBase btmBlockBase = _from as BtmBlockBase;
-			if (btmBlockBase != null)
+			BtmBlockBase fromBlock = _from as BtmBlockBase;
+			if (fromBlock != null)
 			{
-				btmBlockBase.StickSplashFrom(x, y, true);
+				fromBlock.StickSplashFrom(x, y, true);
 			}
 			GppDestroyEndFrame();
 			return true;
@@ -162,16 +162,16 @@ public class BtmBlockSlime : BtmBlockBase
 	protected void _updateMove(EyeInfo _eyeInfo)
 	{
 		_eyeInfo.remaining -= Time.deltaTime;
-		float num = _eyeInfo.remaining / _eyeInfo.time;
-		bool flag = false;
-		if (num < 0f)
+		float remainingRatio = _eyeInfo.remaining / _eyeInfo.time;
+		bool bMoveEnded = false;
+		if (remainingRatio < 0f)
 		{
-			num = 0f;
-			flag = true;
+			remainingRatio = 0f;
+			bMoveEnded = true;
 		}
-		num = MathfExt.Smooth(num);
-		_eyeInfo.tr.localPosition = Vector3.Lerp(_eyeInfo.target, _eyeInfo.start, num);
-		if (flag)
+		remainingRatio = MathfExt.Smooth(remainingRatio);
+		_eyeInfo.tr.localPosition = Vector3.Lerp(_eyeInfo.target, _eyeInfo.start, remainingRatio);
+		if (bMoveEnded)
 		{
 			_reinitMove(_eyeInfo);
 		}
@@ -181,8 +181,8 @@ public class BtmBlockSlime : BtmBlockBase
 	{
 		_eyeInfo.start = _eyeInfo.tr.localPosition;
 		_eyeInfo.target = _eyeInfo.pivot + new Vector3(Mathf.Lerp(MinEyeMove * m_moveFactor, MaxEyeMove * m_moveFactor, Random.value), Mathf.Lerp(MinEyeMove * m_moveFactor, MaxEyeMove * m_moveFactor, Random.value), 0f);
-		float num = Vector3.SqrMagnitude(_eyeInfo.start - _eyeInfo.target);
-		_eyeInfo.time = Mathf.Lerp(num * MinEyeMoveSpeed * m_moveSpeedFactor, num * MaxEyeMoveSpeed * m_moveSpeedFactor, Random.value);
+		float sqrDistance = Vector3.SqrMagnitude(_eyeInfo.start - _eyeInfo.target);
+		_eyeInfo.time = Mathf.Lerp(sqrDistance * MinEyeMoveSpeed * m_moveSpeedFactor, sqrDistance * MaxEyeMoveSpeed * m_moveSpeedFactor, Random.value);
 		_eyeInfo.remaining = _eyeInfo.time;
 	}
 
@@ -341,12 +341,12 @@ public class BtmBlockSlime : BtmBlockBase
 			int globalCoID = GlobalCoID;
 			for (int i = 0; i < 4; i++)
 			{
-				int num = ActorBase.Neighbour[i, 1];
-				int num2 = ActorBase.Neighbour[i, 0];
-				BtmBlockBase btmBlockBase = Level.GetActorAt(LayerID, globalLiID + num, globalCoID + num2) as BtmBlockBase;
-				if (btmBlockBase != null && btmBlockBase != this)
+				int diry = ActorBase.Neighbour[i, 1];
+				int dirx = ActorBase.Neighbour[i, 0];
+				BtmBlockBase neighbour = Level.GetActorAt(LayerID, globalLiID + diry, globalCoID + dirx) as BtmBlockBase;
+				if (neighbour != null && neighbour != this)
 				{
-					btmBlockBase.OnElementContact(this, _elem, num2, num);
+					neighbour.OnElementContact(this, _elem, dirx, diry);
 				}
 			}
 		}
