@@ -198,7 +198,7 @@ public class BtmBlockSlime : BtmBlockBase
 
 	protected void _checkAssociatedSlimeCreated()
 	{
-		if (!(m_associatedSlime == null) || m_level == null || m_level.IsInEditMode())
+		if (m_associatedSlime != null || m_level == null || m_level.IsInEditMode())
 		{
 			return;
 		}
@@ -310,7 +310,7 @@ public class BtmBlockSlime : BtmBlockBase
 			_setFactor(1f, 1f, 1f, 1f);
 			return;
 		}
-		if (_state != default(eBlockState))
+		if (_state != eBlockState.BS_Unkown)
 		{
 			_setFactor(1.2f, 0.05f, 1.1f, 2f);
 		}
