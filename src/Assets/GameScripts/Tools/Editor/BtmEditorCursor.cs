@@ -161,7 +161,7 @@ public class BtmEditorCursor : BtmInputListener
 			return;
 		}
 
-		bool dx = (m_lastCellID != m_cellID);
+		bool bCellChanged = (m_lastCellID != m_cellID);
 		bool leftClickKey = Input.GetMouseButton(0);
 
 		if(!leftClickKey)
@@ -192,14 +192,14 @@ public class BtmEditorCursor : BtmInputListener
 			}
 			else
 			{
-				int nInstanciateButtonId	= (Mode == eCursorMode.Delete ? 0 : 1);
-				int nDeleteButtonId			= (Mode == eCursorMode.Delete ? 1 : 0);
+				int nDeleteButtonId			= (Mode == eCursorMode.Delete ? 0 : 1);
+				int nInstanciateButtonId	= (Mode == eCursorMode.Delete ? 1 : 0);
 
-				var bCursorPressed			= Input.GetMouseButton( nDeleteButtonId );
-				var bCursorPressedDown		= Input.GetMouseButtonDown( nDeleteButtonId );
-				var bMoveOver				= (dx && bCursorPressed);
-				var bRightClick				= Input.GetMouseButtonDown(nInstanciateButtonId);
-				var bMoveStamp				= dx && Input.GetMouseButton(nInstanciateButtonId);
+				var bCursorPressed			= Input.GetMouseButton( nInstanciateButtonId );
+				var bCursorPressedDown		= Input.GetMouseButtonDown( nInstanciateButtonId );
+				var bMoveOver				= (bCellChanged && bCursorPressed);
+				var bDeleteClick			= Input.GetMouseButtonDown(nDeleteButtonId);
+				var bMoveDelete				= bCellChanged && Input.GetMouseButton(nDeleteButtonId);
 
 				if (!bCursorPressed )
 				{
@@ -210,44 +210,44 @@ public class BtmEditorCursor : BtmInputListener
 				{
 					_instanciateAt(m_cellID.y, m_cellID.x, true);
 				}
-				else if(bRightClick)
+				else if(bDeleteClick)
 				{
 					_deleteAt(m_cellID.y, m_cellID.x);
 				}
-				else if ( bMoveOver || bMoveStamp )
+				else if ( bMoveOver || bMoveDelete )
 				{
-					int liFrom = m_lastCellID.x;
-					int coFrom = m_lastCellID.y;
+					int coFrom = m_lastCellID.x;
+					int liFrom = m_lastCellID.y;
 					int dxCell;
 					int dyCell;
 
 					do
 					{
-						dxCell = m_cellID.x - liFrom;
-						dyCell = m_cellID.y - coFrom;
+						dxCell = m_cellID.x - coFrom;
+						dyCell = m_cellID.y - liFrom;
 
 						if (dxCell != 0 || dyCell != 0)
 						{
 							if (Mathf.Abs( dxCell ) >= Mathf.Abs( dyCell ) )
 							{
-								liFrom += dxCell > 0 ? 1 : -1;
+								coFrom += dxCell > 0 ? 1 : -1;
 							}
 							else
 							{
-								coFrom += dyCell > 0 ? 1 : -1;
+								liFrom += dyCell > 0 ? 1 : -1;
 							}
 						}
 
 						if (bMoveOver)
 						{
-							_instanciateAt(coFrom, liFrom, false);
+							_instanciateAt(liFrom, coFrom, false);
 						}
 						else
 						{
-							_deleteAt(coFrom, liFrom);
+							_deleteAt(liFrom, coFrom);
 						}
 					}
-					while (liFrom != m_cellID.x || coFrom != m_cellID.y);
+					while (coFrom != m_cellID.x || liFrom != m_cellID.y);
 				}
 			}
 		}
@@ -287,9 +287,9 @@ public class BtmEditorCursor : BtmInputListener
 		lastInstanciateLi = _globalLi;
 		lastInstanciateCo = _globalCo;
 
-		float worldPosUnused_x;
-		float worldPosUnused_y;
-		BtmGridUtil.SnapToGrid(_globalLi, _globalCo, out worldPosUnused_x, out worldPosUnused_y);
+		float worldX;
+		float worldY;
+		BtmGridUtil.SnapToGrid(_globalLi, _globalCo, out worldX, out worldY);
 
 		if(BtmGridUtil.IsBorderVoidAt( m_editor.EditingLevel, _globalLi, _globalCo) )
 		{
@@ -336,7 +336,7 @@ public class BtmEditorCursor : BtmInputListener
 			m_lastFirstActorInstanciated = null;
 		}
 				
-		ActorBase actor = m_editor.InstanciateAt(worldPosUnused_x, worldPosUnused_y);
+		ActorBase actor = m_editor.InstanciateAt(worldX, worldY);
 		if( _bFirstInstanciate )
 		{
 			m_lastFirstActorInstanciated = actor;
