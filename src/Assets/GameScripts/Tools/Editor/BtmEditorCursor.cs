@@ -486,10 +486,10 @@ public class BtmEditorCursor : BtmInputListener
 			return true;
 		}
 
-		int I = _getActorDatabaseIndex(_actor);
-		int iNitem = I / m_inventoryController.InventoryActorsCount;
+		int databaseIndex = _getActorDatabaseIndex(_actor);
+		int iPage = databaseIndex / m_inventoryController.InventoryActorsCount;
 
-		int iStart = iNitem * m_inventoryController.InventoryActorsCount;
+		int iStart = iPage * m_inventoryController.InventoryActorsCount;
 
 		m_inventoryController.Clear( true, true );
 		int iEnd = Mathf.Min( m_inventoryController.InventoryActorsCount, m_actorDatabase.Count - iStart );
@@ -613,18 +613,18 @@ public class BtmEditorCursor : BtmInputListener
 		if( selectedActor != null )
 		{
 			int pickedActorIndex = _getActorDatabaseIndex(selectedActor);
-			int I = pickedActorIndex + _step * (_bNext ? 1 : -1);
+			int newIndex = pickedActorIndex + _step * (_bNext ? 1 : -1);
 
-			if( I >= m_actorDatabase.Count )
+			if( newIndex >= m_actorDatabase.Count )
 			{
-				I = 0;
+				newIndex = 0;
 			}
-			else if( I < 0 )
+			else if( newIndex < 0 )
 			{
-				I = m_actorDatabase.Count - 1;
+				newIndex = m_actorDatabase.Count - 1;
 			}
 
-			ActorBase newActor = m_actorDatabase[I];
+			ActorBase newActor = m_actorDatabase[newIndex];
 
 			_selectInventoryPageIncludingActor( newActor );
 
@@ -683,9 +683,8 @@ public class BtmEditorCursor : BtmInputListener
 
 		if (m_editor.Active)
 		{
-			int I = 0;
 			int iEnd = Mathf.Min(m_actorDatabase.Count, m_inventoryController.InventoryActorsCount);
-			for (int i = I; i < iEnd; ++i)
+			for (int i = 0; i < iEnd; ++i)
 			{
 				m_inventoryController.AddItem(m_actorDatabase[i]);
 			}
