@@ -63,7 +63,7 @@ public class BtmLevelChapter
 
 	public bool isGame { get { return type == ChapterType.Game; } }
 
-	public bool isGameWithKey { get { return isGame && Levels.Length == 6; } }
+	public bool isGameWithKey { get { return isGame && Levels.Length == MetaGame.levelsPerChapter; } }
 
 	public bool isCinematic { get { return type == ChapterType.Cinematic; } }
 
