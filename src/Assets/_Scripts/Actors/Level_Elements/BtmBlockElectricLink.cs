@@ -27,8 +27,8 @@ public class BtmBlockElectricLink : BtmBlockElectric
     /// </summary>
     protected void _autoConnectHelper()
     {
-        List<BtmBlockElectric> ids = new List<BtmBlockElectric>(10);
-        _autoConnectBuildListRecurceHelper(this, ref ids, true);
+        List<BtmBlockElectric> analyzed = new List<BtmBlockElectric>(10);
+        _autoConnectBuildListRecurceHelper(this, ref analyzed, true);
     }
 
     /// <summary>
