@@ -411,8 +411,8 @@ public class BtmBlockElectricAntenna : OrientedBlockWithSwitchElectricBase {
 
         if (m_feedbackInstance == null && m_level != null && !m_level.IsInEditMode())
         {
-            Vector3 _beamOriginOffset = transformPos(m_beamOriginOffset);
-            m_feedbackInstance = Manager.feedback.play(FeedbackBank.block.elecOrigin, getScreen(), _beamOriginOffset, rotation, this);
+            Vector3 _beamOrigin = transformPos(m_beamOriginOffset);
+            m_feedbackInstance = Manager.feedback.play(FeedbackBank.block.elecOrigin, getScreen(), _beamOrigin, rotation, this);
         }
     }
 
