@@ -34,22 +34,22 @@ public abstract class ActorBase : MonoBehaviour, IAudioAttenuationSource, IActor
     public static MaterialBehaviorPoolFactory MaterialBehaviorPoolFactory { get { return m_MaterialBehaviorPoolFactory; } }
     private static MaterialBehaviorPoolFactory m_MaterialBehaviorPoolFactory = new MaterialBehaviorPoolFactory();
 
-    protected static Dictionary<int, string> AnimLinkDictionnary = new Dictionary<int, string>() {   {    2+4, "ld"}, {  4+8, "lr"},
-																									 {  1+4, "lu"}, { 2+8, "rd"},
-                                                                                                     {1+8, "ru"}, { 2+4+8, "td"},
-																									 {  1+2+4, "tl"}, { 1+2+8, "tr"},
-		                                                                                             { 1+4+8, "tu"}, { 1+2, "ud"}, 
-		{  1+2+4+8, "x" }, {  1, "u"}, {  2, "d"}, { 4, "l" }, { 8, "r" }
+    protected static Dictionary<int, string> AnimLinkDictionnary = new Dictionary<int, string>() {   {    SMask+WMask, "ld"}, {  WMask+EMask, "lr"},
+																									 {  NMask+WMask, "lu"}, { SMask+EMask, "rd"},
+                                                                                                     {NMask+EMask, "ru"}, { SMask+WMask+EMask, "td"},
+																									 {  NMask+SMask+WMask, "tl"}, { NMask+SMask+EMask, "tr"},
+		                                                                                             { NMask+WMask+EMask, "tu"}, { NMask+SMask, "ud"}, 
+		{  NMask+SMask+WMask+EMask, "x" }, {  NMask, "u"}, {  SMask, "d"}, { WMask, "l" }, { EMask, "r" }
     };
 
 	public static int[,] Neighbour = {  {  0,  1}, {  0, -1}, { -1,  0}, {  1,  0}, { 0, 0}, { 0, 0}};
-	public static int[,] DirArray  = { {  4,  0,  4}, {  2,  4,  3}, {  4,  1,  4}};
+	public static int[,] DirArray  = { {  U,  N,  U}, {  W,  U,  E}, {  U,  S,  U}};
 	public static float[] DirAngleZ = { 0, 180, 90, -90, 0, 0 };
 	public static Quaternion[] DirAngleQuat = { Quaternion.identity, Quaternion.AngleAxis(180, Vector3.back), Quaternion.AngleAxis(-90, Vector3.back), Quaternion.AngleAxis(90, Vector3.back), Quaternion.identity, Quaternion.identity};
 	public static Quaternion[] DirAngleQuatBis = { Quaternion.AngleAxis(-90, Vector3.right), Quaternion.AngleAxis(90, Vector3.right), Quaternion.AngleAxis(-90, Vector3.up) * Quaternion.AngleAxis(90, Vector3.forward), Quaternion.AngleAxis(90, Vector3.up) * Quaternion.AngleAxis(90, Vector3.forward), Quaternion.identity, Quaternion.identity};
 
 	//invdirs[_dirid] = opposite_dir
-	public static int[] m_OppositeNSWE = new int[] { 1, 0, 3, 2, U };
+	public static int[] m_OppositeNSWE = new int[] { S, N, E, W, U };
 	//perpdirs[_dirid] = perp directions
 	public static int[] m_PerpendicularNSWE1 = new int[] { E, E, N, N, U };
 	public static int[] m_PerpendicularNSWE2 = new int[] { W, W, S, S, U };
