@@ -436,14 +436,14 @@ public class BtmBlockBase : ActorBase, IArchivable
 
     protected void _startCell()
     {
-        float sx;
-        float sy;
-        BtmGridUtil.SnapToGrid(GlobalLiID, GlobalCoID, out sx, out sy);
-        x = sx;
-        y = sy;
+        float cellx;
+        float celly;
+        BtmGridUtil.SnapToGrid(GlobalLiID, GlobalCoID, out cellx, out celly);
+        x = cellx;
+        y = celly;
         ForceSyncTransform();
-        m_moveFrom.x = sx;
-        m_moveFrom.y = sy;
+        m_moveFrom.x = cellx;
+        m_moveFrom.y = celly;
         m_moveTime = 0.0f;
         m_slideDestroyed = null;
         PropagateContactEndMessage(0, 0);
@@ -452,11 +452,11 @@ public class BtmBlockBase : ActorBase, IArchivable
     // the move ends on the current cell: what stopped it is hit, the neighbours are touched
     protected void _stopMove(eBlockState _moveState, int _dirx, int _diry)
     {
-        float sx;
-        float sy;
-        BtmGridUtil.SnapToGrid(GlobalLiID, GlobalCoID, out sx, out sy);
-        x = sx;
-        y = sy;
+        float cellx;
+        float celly;
+        BtmGridUtil.SnapToGrid(GlobalLiID, GlobalCoID, out cellx, out celly);
+        x = cellx;
+        y = celly;
         ForceSyncTransform();
         m_slideDestroyed = null;
 
