@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // The slime glue drawn on the sides of an actor that sticks (one piece per side, N S W E).
-// No art here: each side is a blank placeholder object under the actor's visual.
+// Each side is an empty object under the actor's visual.
 public class SlimeStick
 {
 	private static string[] SideNames = { "StickN", "StickS", "StickW", "StickE" };
