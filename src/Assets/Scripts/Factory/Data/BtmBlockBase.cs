@@ -9,7 +9,7 @@ public static class BtmBlockBase
 	{
 		JsonObject result = new JsonObject();
 		if(_actor.Material != _prefab.Material)
-			result.Add("Material", (Enum)_actor.Material);
+			result.Add("Material", _actor.Material);
 		if(_actor.StickN != _prefab.StickN)
 			result.Add("StickN", _actor.StickN);
 		if(_actor.StickS != _prefab.StickS)

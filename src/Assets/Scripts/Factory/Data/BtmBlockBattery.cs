@@ -23,7 +23,7 @@ public static class BtmBlockBattery
 		if(_actor.ConnectorE != _prefab.ConnectorE)
 			result.Add("ConnectorE", _actor.ConnectorE);
 		if(_actor.Material != _prefab.Material)
-			result.Add("Material", (Enum)_actor.Material);
+			result.Add("Material", _actor.Material);
 		if(_actor.StickN != _prefab.StickN)
 			result.Add("StickN", _actor.StickN);
 		if(_actor.StickS != _prefab.StickS)

@@ -9,11 +9,11 @@ public static class BtmBlockCanon
 	{
 		JsonObject result = new JsonObject();
 		if(_actor.StartDirection != _prefab.StartDirection)
-			result.Add("StartDirection", (Enum)_actor.StartDirection);
+			result.Add("StartDirection", _actor.StartDirection);
 		if(_actor.CanonType != _prefab.CanonType)
-			result.Add("CanonType", (Enum)_actor.CanonType);
+			result.Add("CanonType", _actor.CanonType);
 		if(_actor.Material != _prefab.Material)
-			result.Add("Material", (Enum)_actor.Material);
+			result.Add("Material", _actor.Material);
 		if(_actor.StickN != _prefab.StickN)
 			result.Add("StickN", _actor.StickN);
 		if(_actor.StickS != _prefab.StickS)

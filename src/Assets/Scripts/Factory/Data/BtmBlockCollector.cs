@@ -24,13 +24,13 @@ public static class BtmBlockCollector
 	{
 		JsonObject result = new JsonObject();
 		if(_actor.WaitedMaterial != _prefab.WaitedMaterial)
-			result.Add("WaitedMaterial", (Enum)_actor.WaitedMaterial);
+			result.Add("WaitedMaterial", _actor.WaitedMaterial);
 		if(_actor.NumBlockWaited != _prefab.NumBlockWaited)
 			result.Add("NumBlockWaited", _actor.NumBlockWaited);
 		if(_actor.CompleteAction != _prefab.CompleteAction)
-			result.Add("CompleteAction", (Enum)_actor.CompleteAction);
+			result.Add("CompleteAction", _actor.CompleteAction);
 		if(_actor.Material != _prefab.Material)
-			result.Add("Material", (Enum)_actor.Material);
+			result.Add("Material", _actor.Material);
 		if(_actor.StickN != _prefab.StickN)
 			result.Add("StickN", _actor.StickN);
 		if(_actor.StickS != _prefab.StickS)

@@ -11,7 +11,7 @@ namespace Factory.Data
             
             if( _actor.Direction != _prefab.Direction )
             {
-                json_object[ "Direction" ] = (System.Enum)_actor.Direction;
+                json_object[ "Direction" ] = _actor.Direction;
             }
             
             if( _actor.Material != _prefab.Material )

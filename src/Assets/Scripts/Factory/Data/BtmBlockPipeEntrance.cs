@@ -16,7 +16,7 @@ namespace Factory.Data
             
             if( _actor.HACK_DiscardCameraMove != _prefab.HACK_DiscardCameraMove )
             {
-                json_object[ "HACK_DiscardCameraMove" ] = (System.Enum)_actor.HACK_DiscardCameraMove;
+                json_object[ "HACK_DiscardCameraMove" ] = _actor.HACK_DiscardCameraMove;
             }
             
             if( _actor.PipeN != _prefab.PipeN )

@@ -25,11 +25,11 @@ public static class OrientedBlockWithSwitchElectricBase
 		if(_actor.SwitchCount != _prefab.SwitchCount)
 			result.Add("SwitchCount", _actor.SwitchCount);
 		if(_actor.Direction != _prefab.Direction)
-			result.Add("Direction", (Enum)_actor.Direction);
+			result.Add("Direction", _actor.Direction);
 		if(_actor.StartClosed != _prefab.StartClosed)
 			result.Add("StartClosed", _actor.StartClosed);
 		if(_actor.Material != _prefab.Material)
-			result.Add("Material", (Enum)_actor.Material);
+			result.Add("Material", _actor.Material);
 		if(_actor.StickN != _prefab.StickN)
 			result.Add("StickN", _actor.StickN);
 		if(_actor.StickS != _prefab.StickS)

@@ -11,7 +11,7 @@ public static class ScreenBackgroundSpawner
 		if(_actor.IDBackground != _prefab.IDBackground)
 			result.Add("IDBackground", _actor.IDBackground);
 		if(_actor.Material != _prefab.Material)
-			result.Add("Material", (Enum)_actor.Material);
+			result.Add("Material", _actor.Material);
 		if(_actor.StickN != _prefab.StickN)
 			result.Add("StickN", _actor.StickN);
 		if(_actor.StickS != _prefab.StickS)

@@ -9,11 +9,11 @@ public static class Slime
 	{
 		JsonObject result = new JsonObject();
 		if(_actor.SlimeElement != _prefab.SlimeElement)
-			result.Add("SlimeElement", (Enum)_actor.SlimeElement);
+			result.Add("SlimeElement", _actor.SlimeElement);
 		if(_actor.StartLeft != _prefab.StartLeft)
 			result.Add("StartLeft", _actor.StartLeft);
 		if(_actor.Material != _prefab.Material)
-			result.Add("Material", (Enum)_actor.Material);
+			result.Add("Material", _actor.Material);
 		if(_actor.StickN != _prefab.StickN)
 			result.Add("StickN", _actor.StickN);
 		if(_actor.StickS != _prefab.StickS)
