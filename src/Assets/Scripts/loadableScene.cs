@@ -25,7 +25,7 @@ public class LoadableScene : SceneReference {
 		loaded = true;
 		loadedScenes.Add(this);
 		MonoBehaviourProxy.init();
-		return ((MonoBehaviour)MonoBehaviourProxy.instance).StartCoroutine(loadCoroutine());
+		return MonoBehaviourProxy.instance.StartCoroutine(loadCoroutine());
 	}
 
 	IEnumerator loadCoroutine() {
