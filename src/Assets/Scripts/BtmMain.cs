@@ -146,7 +146,7 @@ public class BtmMain : MonoBehaviour {
 		m_camera = m_MainCamera;   // (/!\ must init) 
 		m_camera.Init(this);
 		m_hud = new BtmHud(this, m_camera);
-		m_camera.AdjustSize( m_hud, 17, 11);
+		m_camera.AdjustSize( m_hud, BtmLevel.DefaultScreenBlockWidth, BtmLevel.DefaultScreenBlockHeight);
 
 		m_depthSorter = new DepthSorter(this);
         m_menuManager = new BtmMenuManager(this);
