@@ -429,7 +429,7 @@ public class BtmMain : MonoBehaviour {
     }
 	
     public void LoadLevel(string _name, BtmLevel.LevelMode _startMode, BtmLevel.LevelType _type, bool _bReloadFeedback = false) {
-		// make sure the camera is not zoomed back to the default zoom (i.e. 4 meters wide) - #124
+		// make sure the camera is not zoomed back to the default zoom (i.e. 4 meters wide)
 		{
 			MainCamera.CenteringAllowed = true;
 		}
@@ -447,7 +447,7 @@ public class BtmMain : MonoBehaviour {
             case BtmLevel.LevelMode.Play:
             case BtmLevel.LevelMode.Test: {
                     // we should have this to wait level to be fully loaded 
-                    // before playing (#188)
+                    // before playing
                     m_numFrameBeforeActivateLevel = 2;
 
                     m_levelDataRoot.SetActive(false);
