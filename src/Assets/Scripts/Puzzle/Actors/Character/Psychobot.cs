@@ -188,11 +188,11 @@ public class Psychobot
 
     protected override void _register()
     {
-        bool b = m_bAllowRegister && !m_bRegistered;
+        bool bWillRegister = m_bAllowRegister && !m_bRegistered;
 
         base._register();
 
-        if (b)
+        if (bWillRegister)
         {            
             PropagateContactBeginMessage(BtmLayer.eBtmLayerType.BLT_Physics);
 
