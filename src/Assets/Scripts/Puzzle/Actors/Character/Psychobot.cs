@@ -492,7 +492,7 @@ public class Psychobot
     private ActorBase resetBeamActorSourceLast;
     private ActorBase resetBeamActorSource;
 
-    private InventoryResetState m_inventoryState = 0;
+    private InventoryResetState m_inventoryState = InventoryResetState.None;
     private float resetTimeLeftUntilNextItem;
 
     private bool alimentatryStackCleaningUpdate()
