@@ -841,14 +841,13 @@ public class BtmCamera : MonoBehaviour , IInputBlocker, IArchivable
     {
         if (_time > 0)
         {
-            float _x, _y;
-            _nextScreen.GetCenterPos(out _x, out _y);
+            float centerx, centery;
+            _nextScreen.GetCenterPos(out centerx, out centery);
 
-            Transform transform = m_MainCamera.transform;
-            m_helperPosTo = transform.position;
+            m_helperPosTo = m_MainCamera.transform.position;
             m_helperPosFrom = m_helperPosTo;
-            m_helperPosFrom.x = _x;
-            m_helperPosFrom.y = _y;
+            m_helperPosFrom.x = centerx;
+            m_helperPosFrom.y = centery;
             m_helperTimeStart = _time;
             m_helperTimeLeft = _time;
             m_helperAmbiantFrom = AmbiantColor;
@@ -863,9 +862,9 @@ public class BtmCamera : MonoBehaviour , IInputBlocker, IArchivable
         }
         else
         {
-            float _x, _y;
-            _nextScreen.GetCenterPos(out _x, out _y);
-            _centerCamera(_x, _y);
+            float centerx, centery;
+            _nextScreen.GetCenterPos(out centerx, out centery);
+            _centerCamera(centerx, centery);
             AmbiantColor = _nextScreen.AmbiantColor;
             m_main.Level.ChangeScreen(_nextScreen, true);
         }
