@@ -1171,18 +1171,18 @@ public class BtmCamera : MonoBehaviour , IInputBlocker, IArchivable
     }
     public void Load(object _frame)
     {
-        FrameArchive framePlayer = (FrameArchive)_frame;
-        _setMainPosition(framePlayer.position);
-        m_state = framePlayer.m_state;
+        FrameArchive archive = (FrameArchive)_frame;
+        _setMainPosition(archive.position);
+        m_state = archive.m_state;
         _onEnterState(m_state);
 
-        m_helperTimeLeft = framePlayer.m_helperTimeLeft;
-        m_helperTimeStart = framePlayer.m_helperTimeStart;
-        m_helperPosFrom = framePlayer.m_helperPosFrom;
-        m_helperPosTo = framePlayer.m_helperPosTo;
-        m_helperAmbiantFrom = framePlayer.m_helperAmbiantFrom;
-        m_helperAmbiantTo = framePlayer.m_helperAmbiantTo;
-        screenToLoad = framePlayer.curScreen;
+        m_helperTimeLeft = archive.m_helperTimeLeft;
+        m_helperTimeStart = archive.m_helperTimeStart;
+        m_helperPosFrom = archive.m_helperPosFrom;
+        m_helperPosTo = archive.m_helperPosTo;
+        m_helperAmbiantFrom = archive.m_helperAmbiantFrom;
+        m_helperAmbiantTo = archive.m_helperAmbiantTo;
+        screenToLoad = archive.curScreen;
 
         if (m_state == CameraState.CS_Idle)
         {
