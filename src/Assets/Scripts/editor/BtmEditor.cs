@@ -122,8 +122,7 @@ public class BtmEditor
 		}
 
 		EditorDestroyAt(_layer.Type, _globalLi, _globalCo, null);
-		ActorBase actor = BtmFactory.CreateActor(_blockID, _x, _y,  _level, _layer, true);
-		return actor;
+		return BtmFactory.CreateActor(_blockID, _x, _y,  _level, _layer, true);
 	}
 	protected bool _colliderFeetInScreen(int _blockID, int _globalLi, int _globalCo, BtmLevelScreen _screen)
 	{
