@@ -704,12 +704,12 @@ public class Psychobot
 
     protected void _setColor(Mesh _mesh, Color _color)
     {
-        Color[] c = _mesh.colors;
-        for (int i = 0; i < c.Length; i++)
+        Color[] colors = _mesh.colors;
+        for (int i = 0; i < colors.Length; i++)
         {
-            c[i] = _color;
+            colors[i] = _color;
         }
-        _mesh.colors = c;
+        _mesh.colors = colors;
     }
 
     protected void Hide()
