@@ -130,7 +130,7 @@ public class BtmEditor
 		BtmBoxCollider collider = model.m_collider;
 		if ( collider == null )
 		{
-			Debug.LogError(("Missing collider on an actor ID "+_blockID));
+			Debug.LogError("Missing collider on an actor ID "+_blockID);
 			return true;
 		}
 		float worldX;
