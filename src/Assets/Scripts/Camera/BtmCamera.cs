@@ -841,14 +841,13 @@ public class BtmCamera : MonoBehaviour , IInputBlocker, IArchivable
     {
         if (_time > 0)
         {
-            float _x, _y;
-            _nextScreen.GetCenterPos(out _x, out _y);
+            float centerx, centery;
+            _nextScreen.GetCenterPos(out centerx, out centery);
 
-            Transform transform = m_MainCamera.transform;
-            m_helperPosTo = transform.position;
+            m_helperPosTo = m_MainCamera.transform.position;
             m_helperPosFrom = m_helperPosTo;
-            m_helperPosFrom.x = _x;
-            m_helperPosFrom.y = _y;
+            m_helperPosFrom.x = centerx;
+            m_helperPosFrom.y = centery;
             m_helperTimeStart = _time;
             m_helperTimeLeft = _time;
             m_helperAmbiantFrom = AmbiantColor;
@@ -863,9 +862,9 @@ public class BtmCamera : MonoBehaviour , IInputBlocker, IArchivable
         }
         else
         {
-            float _x, _y;
-            _nextScreen.GetCenterPos(out _x, out _y);
-            _centerCamera(_x, _y);
+            float centerx, centery;
+            _nextScreen.GetCenterPos(out centerx, out centery);
+            _centerCamera(centerx, centery);
             AmbiantColor = _nextScreen.AmbiantColor;
             m_main.Level.ChangeScreen(_nextScreen, true);
         }
@@ -1172,18 +1171,18 @@ public class BtmCamera : MonoBehaviour , IInputBlocker, IArchivable
     }
     public void Load(object _frame)
     {
-        FrameArchive framePlayer = (FrameArchive)_frame;
-        _setMainPosition(framePlayer.position);
-        m_state = framePlayer.m_state;
+        FrameArchive archive = (FrameArchive)_frame;
+        _setMainPosition(archive.position);
+        m_state = archive.m_state;
         _onEnterState(m_state);
 
-        m_helperTimeLeft = framePlayer.m_helperTimeLeft;
-        m_helperTimeStart = framePlayer.m_helperTimeStart;
-        m_helperPosFrom = framePlayer.m_helperPosFrom;
-        m_helperPosTo = framePlayer.m_helperPosTo;
-        m_helperAmbiantFrom = framePlayer.m_helperAmbiantFrom;
-        m_helperAmbiantTo = framePlayer.m_helperAmbiantTo;
-        screenToLoad = framePlayer.curScreen;
+        m_helperTimeLeft = archive.m_helperTimeLeft;
+        m_helperTimeStart = archive.m_helperTimeStart;
+        m_helperPosFrom = archive.m_helperPosFrom;
+        m_helperPosTo = archive.m_helperPosTo;
+        m_helperAmbiantFrom = archive.m_helperAmbiantFrom;
+        m_helperAmbiantTo = archive.m_helperAmbiantTo;
+        screenToLoad = archive.curScreen;
 
         if (m_state == CameraState.CS_Idle)
         {

@@ -122,8 +122,7 @@ public class BtmEditor
 		}
 
 		EditorDestroyAt(_layer.Type, _globalLi, _globalCo, null);
-		ActorBase actor = BtmFactory.CreateActor(_blockID, _x, _y,  _level, _layer, true);
-		return actor;
+		return BtmFactory.CreateActor(_blockID, _x, _y,  _level, _layer, true);
 	}
 	protected bool _colliderFeetInScreen(int _blockID, int _globalLi, int _globalCo, BtmLevelScreen _screen)
 	{
@@ -131,7 +130,7 @@ public class BtmEditor
 		BtmBoxCollider collider = model.m_collider;
 		if ( collider == null )
 		{
-			Debug.LogError(("Missing collider on an actor ID "+_blockID));
+			Debug.LogError("Missing collider on an actor ID "+_blockID);
 			return true;
 		}
 		float worldX;

@@ -188,11 +188,11 @@ public class Psychobot
 
     protected override void _register()
     {
-        bool b = m_bAllowRegister && !m_bRegistered;
+        bool bWillRegister = m_bAllowRegister && !m_bRegistered;
 
         base._register();
 
-        if (b)
+        if (bWillRegister)
         {            
             PropagateContactBeginMessage(BtmLayer.eBtmLayerType.BLT_Physics);
 
@@ -492,7 +492,7 @@ public class Psychobot
     private ActorBase resetBeamActorSourceLast;
     private ActorBase resetBeamActorSource;
 
-    private InventoryResetState m_inventoryState = 0;
+    private InventoryResetState m_inventoryState = InventoryResetState.None;
     private float resetTimeLeftUntilNextItem;
 
     private bool alimentatryStackCleaningUpdate()
@@ -704,12 +704,12 @@ public class Psychobot
 
     protected void _setColor(Mesh _mesh, Color _color)
     {
-        Color[] c = _mesh.colors;
-        for (int i = 0; i < c.Length; i++)
+        Color[] colors = _mesh.colors;
+        for (int i = 0; i < colors.Length; i++)
         {
-            c[i] = _color;
+            colors[i] = _color;
         }
-        _mesh.colors = c;
+        _mesh.colors = colors;
     }
 
     protected void Hide()
