@@ -101,8 +101,7 @@ public class MenuScreenPlay : MenuScreen
     {
         _cinematicScene.load();
         levelList.hide(false);
-        WaitForSeconds hide = animHideAll.playAndWait();
-        yield return hide;
+        yield return animHideAll.playAndWait();
         yield return _cinematicScene.loading;
         _cinematicScene.activate();
         yield return animOpenPanels.playAndWait();
