@@ -141,19 +141,19 @@ public class BtmBoxCollider : MonoBehaviour {
 
 		switch (dirId)
 		{
-			case 0:
+			case ActorBase.N:
 				_x = _fromx;
 				_y = this.minBounds.y;
 				break;
-			case 1:
+			case ActorBase.S:
 				_x = _fromx;
 				_y = this.maxBounds.y;
 				break;
-			case 2:
+			case ActorBase.W:
 				_x = this.maxBounds.x;
 				_y = _fromy;
 				break;
-			case 3:
+			case ActorBase.E:
 				_x = this.minBounds.x;
 				_y = _fromy;
 				break;
