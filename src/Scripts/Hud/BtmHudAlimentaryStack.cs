@@ -193,13 +193,13 @@ public class BtmHudAlimentaryStack : BtmHudItem
 		// Center the inventory in the middle, if the inventory is empty,
 		//	we still need to center the lifeless origin so it will be placed as it should
 		//	when the user will add the first actor
-		int num = m_slotNum;
+		int centeredSlotNum = m_slotNum;
 		if( m_bCenterHud )
 		{
-			num = _len;
+			centeredSlotNum = _len;
 		}
 
-		camerapos.x -= m_slotSize * num * 0.5f;
+		camerapos.x -= m_slotSize * centeredSlotNum * 0.5f;
 		camerapos.x += fOffset;
 
 		// Sort the dock items in the desired depth

@@ -81,8 +81,8 @@ public class BtmGamepadManager : MonoBehaviour
         switch (_axis.type()) {
         case InputType.AxisPositive:
         {
-            InputAxis axis1 = (InputAxis)_axis;
-            return getAxis(axis1) && getAxisValue(axis1) > 0.0f;
+            InputAxis axis = (InputAxis)_axis;
+            return getAxis(axis) && getAxisValue(axis) > 0.0f;
         }
         case InputType.AxisNegative:
         {
@@ -99,8 +99,8 @@ public class BtmGamepadManager : MonoBehaviour
         switch (_axis.type()) {
         case InputType.AxisPositive:
         {
-            InputAxis axis1 = (InputAxis)_axis;
-            return getAxisDown(axis1) && getAxisValue(axis1) > 0.0f;
+            InputAxis axis = (InputAxis)_axis;
+            return getAxisDown(axis) && getAxisValue(axis) > 0.0f;
         }
         case InputType.AxisNegative:
         {
@@ -117,8 +117,8 @@ public class BtmGamepadManager : MonoBehaviour
         switch (_axis.type()) {
         case InputType.AxisPositive:
         {
-            InputAxis axis1 = (InputAxis)_axis;
-            return getAxisUp(axis1) && getPrevAxisValue(axis1) > 0.0f;
+            InputAxis axis = (InputAxis)_axis;
+            return getAxisUp(axis) && getPrevAxisValue(axis) > 0.0f;
         }
         case InputType.AxisNegative:
         {
@@ -211,8 +211,8 @@ public class BtmGamepadManager : MonoBehaviour
             return getButton((XboxButton)_input);
         case InputType.AxisPositive:
         {
-            InputAxis axis1 = (InputAxis)_input;
-            return getAxis(axis1) && getAxisValue(axis1) > 0.0f;
+            InputAxis axis = (InputAxis)_input;
+            return getAxis(axis) && getAxisValue(axis) > 0.0f;
         }
         case InputType.AxisNegative:
         {
@@ -231,8 +231,8 @@ public class BtmGamepadManager : MonoBehaviour
             return getButtonDown((XboxButton)_input);
         case InputType.AxisPositive:
         {
-            InputAxis axis1 = (InputAxis)_input;
-            return getAxisDown(axis1) && getAxisValue(axis1) > 0.0f;
+            InputAxis axis = (InputAxis)_input;
+            return getAxisDown(axis) && getAxisValue(axis) > 0.0f;
         }
         case InputType.AxisNegative:
         {
@@ -251,8 +251,8 @@ public class BtmGamepadManager : MonoBehaviour
             return getButtonUp((XboxButton)_input);
         case InputType.AxisPositive:
         {
-            InputAxis axis1 = (InputAxis)_input;
-            return getAxisUp(axis1) && getPrevAxisValue(axis1) > 0.0f;
+            InputAxis axis = (InputAxis)_input;
+            return getAxisUp(axis) && getPrevAxisValue(axis) > 0.0f;
         }
         case InputType.AxisNegative:
         {

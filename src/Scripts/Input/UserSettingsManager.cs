@@ -36,12 +36,12 @@ public class UserSettingsManager : MonoBehaviour
     {
         data = new Data();
 
-        string text = GameSaveUtility.readFile(fileName);
-        if (text.isNullOrEmpty()) {
+        string content = GameSaveUtility.readFile(fileName);
+        if (content.isNullOrEmpty()) {
             return;
         }
 
-        JsonObject json = JsonObject.Parse(text);
+        JsonObject json = JsonObject.Parse(content);
         if (json == null) {
             return;
         }

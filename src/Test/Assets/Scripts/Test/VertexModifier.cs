@@ -35,10 +35,10 @@ public class VertexModifier : MonoBehaviour
 	void Start()
 	{
 		Sprite = gameObject.transform.parent.GetComponentInChildren<tk2dSprite>();
-		int num = Sprite.GetVertexNum();
-		m_vertexBase = new Vector3[num];
-		m_vertex = new Vector3[num];
-		for (int i = 0; i < num; ++i)
+		int vertexNum = Sprite.GetVertexNum();
+		m_vertexBase = new Vector3[vertexNum];
+		m_vertex = new Vector3[vertexNum];
+		for (int i = 0; i < vertexNum; ++i)
 		{
 			m_vertexBase[i] = Sprite.GetVertex(i);
 		}
