@@ -22,10 +22,10 @@ public class FaceblockPage : BaseMonoBehaviour
 
 	public void setup (bool _unlocked)
 	{
-		foreach (var obj in lockedObjects)
-			obj.SetActive(!_unlocked);
-		foreach (var obj in unlockedObjects)
-			obj.SetActive(_unlocked);
+		foreach (var lockedObject in lockedObjects)
+			lockedObject.SetActive(!_unlocked);
+		foreach (var unlockedObject in unlockedObjects)
+			unlockedObject.SetActive(_unlocked);
 		foreach (var iconPivot in iconPivots)
 			iconPivot.gameObject.SetActive(_unlocked);
 	}

@@ -26,7 +26,7 @@ public class FaceblockPopup : NotificationPopup
 		BtmMain.onLevelFinished -= onLevelFinished;
 	}
 
-	void onLevelFinished (LevelInfo _levelInfo, BtmAlimentaryStack _btmAlimentaryStack, BtmLevel _arg3)
+	void onLevelFinished (LevelInfo _levelInfo, BtmAlimentaryStack _btmAlimentaryStack, BtmLevel _level)
 	{
 		if (visible)
 			hidePopup();
@@ -39,8 +39,7 @@ public class FaceblockPopup : NotificationPopup
 	
 	void onPlayerTrigger (TriggerEventType _eventType, Psychobot _player)
 	{
-		TriggerEventType eventType = _eventType;
-		switch (eventType)
+		switch (_eventType)
 		{
 		case TriggerEventType.DiscoverFence:	showPopupIfNecessary(BtmBlockPalette.PaletteSlot.Fence);	break;
 		case TriggerEventType.DiscoverObsidian:	showPopupIfNecessary(BtmBlockPalette.PaletteSlot.Obsidian);	break;
