@@ -269,14 +269,14 @@ public class GrabHint : MonoBehaviour
 		}
 		
 		// outer circle
-		float RingEvolutionFactor = RingScale.sizew;
+		float previousRingScale = RingScale.sizew;
 		RingScale.sizew = Mathf.Lerp(MinScale, MaxScale, ringEvolutionFactor);
 		
 		// FEEDBACK
 		if(!ForbiddenVisible && FeedbackHint != null)
 		{
-			if((RingEvolutionFactor <= MinScale && RingScale.sizew >= MinScale) // ring is going larger than is inner circle
-			  || RingEvolutionFactor > RingScale.sizew) // ring is jumping from max to min
+			if((previousRingScale <= MinScale && RingScale.sizew >= MinScale) // ring is going larger than is inner circle
+			  || previousRingScale > RingScale.sizew) // ring is jumping from max to min
 			{
 				if(!FeedbackHintPlayOnce || !m_bFeedbackPlayedOnce)
 				{

@@ -140,8 +140,8 @@ public class BtmLevelFactory  {
 	public static void ListHelperLevelNames( ref Stack<string> _levelStack ) {
 		HelperList.Clear();
 
-		LevelsTableList passwordMapTable = Resources.Load( "levelsTable/levelsListHelper" ) as LevelsTableList;
-		string[] gamepackageLevelPaths = passwordMapTable.levelNames;
+		LevelsTableList levelsTable = Resources.Load( "levelsTable/levelsListHelper" ) as LevelsTableList;
+		string[] gamepackageLevelPaths = levelsTable.levelNames;
 		_fillList(gamepackageLevelPaths, ref HelperList);
 		_levelStack.Clear();
 		foreach (string levelName in HelperList) {
@@ -156,8 +156,8 @@ public class BtmLevelFactory  {
 		if ( _listType == eLevelListType.GamePackage ) {
 			// go in resource fodler
 			HelperList.Clear();
-			LevelsTableList passwordMapTable = Resources.Load( "levelsTable/levelsListHelper" ) as LevelsTableList;
-			string[] gamepackageLevelPaths = passwordMapTable.levelNames;
+			LevelsTableList levelsTable = Resources.Load( "levelsTable/levelsListHelper" ) as LevelsTableList;
+			string[] gamepackageLevelPaths = levelsTable.levelNames;
 			_fillList( gamepackageLevelPaths, ref HelperList );
 			_callback( HelperList );
 		}

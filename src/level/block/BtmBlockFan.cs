@@ -118,9 +118,9 @@ public class BtmBlockFan : OrientedBlockWithSwitchElectricBase, IBlockMoveHandle
 
         _setWindDir(m_direction);
 
-        int input = (int)m_direction;
-        LightSprite.transform.localPosition = Offsets[input];
-        LightSprite.transform.localEulerAngles = AngleOffsets[input];
+        int dirId = (int)m_direction;
+        LightSprite.transform.localPosition = Offsets[dirId];
+        LightSprite.transform.localEulerAngles = AngleOffsets[dirId];
     }
 
     protected override void _onActivatedChanged()
