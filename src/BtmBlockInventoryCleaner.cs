@@ -77,7 +77,7 @@ public class BtmBlockInventoryCleaner : OrientedBlockWithSwitchElectricBase, IBl
 	protected override void _onDirectionChanged()
 	{
 		base._onDirectionChanged();
-		m_linksCentralSprite.Play (ActorBase.AnimLinkDictionnary [(int) (1 << (int) (m_direction))] + "_center");
+		m_linksCentralSprite.Play (ActorBase.AnimLinkDictionnary [1 << (int) (m_direction)] + "_center");
 	}
 
 	#endregion

@@ -375,7 +375,7 @@ public class BtmBlockDoorBase : OrientedBlockWithSwitchElectricBase, IPsychobotS
             this.bShakeItem = true;
 
             // - impact - 
-            Psychobot psy = (Psychobot)m_level.GetPlayerAt(idLi, idCo);
+            Psychobot psy = m_level.GetPlayerAt(idLi, idCo);
             if (m_spawnedItems.Count > 0)
             {
                 psy.Shield.Impulse(m_spawnedItems.Peek());
