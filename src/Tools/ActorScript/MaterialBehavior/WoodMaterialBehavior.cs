@@ -134,7 +134,7 @@ public class WoodMaterialBehavior : MaterialBehavior
 		// generate the part we'll use to show that we have fire
         if (m_fireDecorator == null && m_owner.Level != null)
         {
-            GameObject fireData = m_owner.Level.Main.GameplayTable.m_decorationPalette.GetItem(0);
+            GameObject fireData = m_owner.Level.Main.GameplayTable.m_decorationPalette.GetItem(eDecoBranch.Fire);
             if (fireData != null)
             {
                 m_fireDecorator = ((GameObject)GameObject.Instantiate(fireData, Vector3.zero, Quaternion.identity)).GetComponent<FireDecorator>();
