@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J18: the background music follows the chapter tracklists (AudioBackgroundMusicPlayer, BtmLevelChapters,
+/// The background music follows the chapter tracklists (AudioBackgroundMusicPlayer, BtmLevelChapters,
 /// MusicTracklist); feedback sounds.
 /// </summary>
 public class AudioTests

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Lasers and mirrors (J6), fans, magnets and pipes (J7): small levels from tests/data, loaded and played.
+/// Lasers and mirrors, fans, magnets and pipes: small levels from tests/data, loaded and played.
 /// </summary>
 public class BeamTests
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// J10: memory blocks, triggers, manual break, inventory cleaner, screen backgrounds
+// Memory blocks, triggers, manual break, inventory cleaner, screen backgrounds
 public class BlockItemTests
 {
 	const KeyCode CollectKey = (KeyCode)'z';

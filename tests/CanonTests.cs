@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The canon (J8): it takes the robot or a block that stops in front of it and shoots it where the mouse or the keys aim.
+/// The canon: it takes the robot or a block that stops in front of it and shoots it where the mouse or the keys aim.
 /// </summary>
 public class CanonTests
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The cinematics (J19): the intro before the first level played, the credits from the play screen; Escape skips.</summary>
+/// <summary>The cinematics: the intro before the first level played, the credits from the play screen; Escape skips.</summary>
 public class CinematicTests
 {
 	static LoadableScene Scene(BtmLevelChapter _chapter)

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J20: community levels from the level server: the stand-in (stubs/LevelServer) over a folder of levels on this
+/// Community levels from the level server: the stand-in (stubs/LevelServer) over a folder of levels on this
 /// machine; the start's level server setting points the code's requests at it.
 /// </summary>
 public class CommunityTests : IDisposable

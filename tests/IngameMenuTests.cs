@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The ingame menu (J13): pause, resume, retry, main menu; the corner buttons of a level.</summary>
+/// <summary>The ingame menu: pause, resume, retry, main menu; the corner buttons of a level.</summary>
 public class IngameMenuTests
 {
 	// the gamepad profile's collect key

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J17: keyboard, mouse and gamepad input, the control scheme switch and the in-game cursor; the managers of the main scene.
+/// Keyboard, mouse and gamepad input, the control scheme switch and the in-game cursor; the managers of the main scene.
 /// </summary>
 public class InputTests
 {

@@ -102,7 +102,7 @@ public static class Menus
 
 public class MenuTests
 {
-	// J1: the splash, then the title of the main menu; Escape skips the splash; a new profile when there is no save
+	// the splash, then the title of the main menu; Escape skips the splash; a new profile when there is no save
 	[Theory]
 	[InlineData(KeyCode.None)]
 	[InlineData(KeyCode.Escape)]
@@ -128,7 +128,7 @@ public class MenuTests
 		Assert.True(BtmGameProfile.current.introViewed);
 	}
 
-	// J2: the main screen's buttons open their screen, whose back button returns; Return on the title opens the main screen
+	// the main screen's buttons open their screen, whose back button returns; Return on the title opens the main screen
 	[Theory]
 	[InlineData("Play")]
 	[InlineData("Gallery")]

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Playing a level (J3), collecting and rejecting blocks (J4), finishing a level (J11), through the game as the
+/// Playing a level, collecting and rejecting blocks, finishing a level, through the game as the
 /// start runs it: levels loaded by the game's own calls (the Play screen, the Community screen's call), keys fed to
 /// the robot, the game's state read back.
 /// </summary>
@@ -113,7 +113,7 @@ public class PlayTests
 		}
 	}
 
-	// ---- J3: play a level ----
+	// ---- play a level ----
 
 	[Fact]
 	public void ALevelOfTheChapterSpawnsTheRobotAtItsSpawnAndTheArrowKeysMoveIt()
@@ -182,7 +182,7 @@ public class PlayTests
 		Assert.Equal("1,3", Cell(second));
 	}
 
-	// ---- J4: collect and reject blocks ----
+	// ---- collect and reject blocks ----
 
 	[Fact]
 	public void TheRobotDrawsABlockIntoTheDockAndShootsItBackOut()
@@ -279,7 +279,7 @@ public class PlayTests
 		return 128f + _co * 102.5f;
 	}
 
-	// ---- the issue "the robot, its inventory and the players": a small level played from its spawn to its exit ----
+	// ---- a small level played from its spawn to its exit ----
 
 	[Fact]
 	public void ASmallLevelIsPlayedFromTheSpawnToTheExit()
@@ -308,7 +308,7 @@ public class PlayTests
 		Assert.Equal("1,1", Cell(Robot));
 	}
 
-	// ---- J11: finish a level ----
+	// ---- finish a level ----
 
 	/// <summary>Plays chapter1_1 to its end screen; gives the save file as it is when the end screen shows.</summary>
 	static string FinishFirstChapterLevel()

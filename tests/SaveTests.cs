@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J15: progress and settings saved and read back (profile file, chapters unlocked, memory blocks, gamepad mapping);
-/// J16: achievements.
+/// Progress and settings saved and read back (profile file, chapters unlocked, memory blocks, gamepad mapping);
+/// achievements.
 /// </summary>
 public class SaveTests
 {
@@ -154,7 +154,7 @@ public class SaveTests
 		Assert.Equal(KeyCode.Return, Manager.input.gamepadProfile.interact.input);
 	}
 
-	// J16: a level finished with the rewind used 25 times or more gets the achievement, kept by the save at quit
+	// a level finished with the rewind used 25 times or more gets the achievement, kept by the save at quit
 	[Theory]
 	[InlineData(24, false)]
 	[InlineData(25, true)]

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Switches, electricity, doors and timers (J5): small levels from tests/data, loaded as community levels and played.
+/// Switches, electricity, doors and timers: small levels from tests/data, loaded as community levels and played.
 /// </summary>
 public class SwitchTests
 {

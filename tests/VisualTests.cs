@@ -4,8 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// J21 (visual helpers computed each frame, where a job rests on them) and J22 (developer test scripts, each in its
-// test scene, driven by its keys)
+// The visual helpers computed each frame, and the developer test scripts, each in its test scene, driven by its keys
 public class VisualTests
 {
 	// the robot's shadow on the ground under it: at rest (its body bone at the origin) it has the size and the
