@@ -174,7 +174,6 @@ public class SwitchTests
 /// <summary>Loads the test levels (tests/data) as community levels and plays them.</summary>
 public static class Levels
 {
-	/// <summary>Starts the game, loads the level tests/data/NAME.txt from the community folder and waits until it plays.</summary>
 	/// <summary>
 	/// Starts the game, puts tests/data/NAME.txt alone in the community levels folder and plays it from the community
 	/// screen of the main menu. _edits: pairs of text to replace in the level file and their replacement (a variant).
