@@ -120,10 +120,10 @@ public class BeamTests
 	public void IronShotPastAMagnetWhoseBeamReachesNothing()
 	{
 		Levels.Play("magnet_iron", "\"Direction\": 2", "\"Direction\": 0");
-		GameRun.Key((KeyCode)'z');
+		GameRun.Key(KeyCode.Z);
 		Assert.True(GameRun.Until(() => Levels.Robot.Inventory.InventoryActorsNum == 1, 120), "iron collected");
 		GameRun.Frames(30);
-		GameRun.Key((KeyCode)'x');
+		GameRun.Key(KeyCode.X);
 		GameRun.Frames(120);
 		Assert.Equal(eMaterial.Iron, Levels.Block<BtmBlockBase>(1, 7).Material);
 	}

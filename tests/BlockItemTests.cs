@@ -4,7 +4,7 @@ using Xunit;
 // Memory blocks, triggers, manual break, inventory cleaner, screen backgrounds
 public class BlockItemTests
 {
-	const KeyCode CollectKey = (KeyCode)'z';
+	const KeyCode CollectKey = KeyCode.Z;
 
 	static ActorBase At(int _li, int _co)
 	{

@@ -6,7 +6,7 @@ using Xunit;
 public class IngameMenuTests
 {
 	// the gamepad profile's collect key
-	const KeyCode c_collect = (KeyCode)'z';
+	const KeyCode c_collect = KeyCode.Z;
 
 	static BtmMain Main { get { return BtmMain.Instance; } }
 	static IngameButtonManager Buttons { get { return Manager.ingameButtons; } }

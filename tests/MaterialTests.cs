@@ -48,8 +48,8 @@ public class MaterialTests
 		Assert.Equal(_later, MaterialAt(_li, _co));
 	}
 
-	const KeyCode CollectKey = (KeyCode)'z';
-	const KeyCode RejectKey = (KeyCode)'x';
+	const KeyCode CollectKey = KeyCode.Z;
+	const KeyCode RejectKey = KeyCode.X;
 
 	// the robot draws in a slime block and shoots it at the recycler: on the recycler's west side it shakes, then
 	// turns back into a walking slime that walks away west

@@ -11,9 +11,9 @@ using Xunit;
 /// </summary>
 public class PlayTests
 {
-	// the keys of the input profile (GamepadProfile): X collects ('z'), B rejects ('x')
-	const KeyCode Collect = (KeyCode)'z';
-	const KeyCode Reject = (KeyCode)'x';
+	// the keys of the input profile (GamepadProfile): X collects (Z), B rejects (X)
+	const KeyCode Collect = KeyCode.Z;
+	const KeyCode Reject = KeyCode.X;
 
 	static BtmMain Main { get { return BtmMain.Instance; } }
 	static Psychobot Robot { get { return BtmMain.Instance.MainPlayer; } }

@@ -104,7 +104,7 @@ public class SwitchTests
 		Levels.Play("electric_net");
 		GameRun.Frames(10);
 		Assert.True(Levels.Block<BtmBlockElectric>(2, 5).IsCharged());
-		GameRun.Key((KeyCode)'z');
+		GameRun.Key(KeyCode.Z);
 		Assert.True(GameRun.Until(() => Levels.Robot.Inventory.InventoryActorsNum == 1, 120), "battery collected");
 		GameRun.Frames(10);
 		Assert.False(Levels.Block<BtmBlockElectric>(2, 5).IsCharged());
