@@ -41,8 +41,7 @@ public static class MainScene
 		// the splash: its animation, then the main menu; Escape skips it
 		MenuSplashScreen splash = Add<MenuSplashScreen>(Obj("SplashScreen", root));
 		splash.gameScene.name = GameScene;
-		MasterColor layout = Add<MasterColor>(splash.gameObject);
-		splash.layout = layout;
+		splash.layout = Add<MasterColor>(splash.gameObject);
 		splash.animSplash = Anim<AnimationGroup>(splash.transform, "animSplash", 3f);
 		splash.fader = Sprite(splash.transform, "fader");
 		splash.BackgroundMusicTEMP = Resources.Load<AudioNodes>("audio/Music");
