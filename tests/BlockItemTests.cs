@@ -1,10 +1,10 @@
 using UnityEngine;
 using Xunit;
 
-// J10: memory blocks, triggers, manual break, inventory cleaner, screen backgrounds
+// Memory blocks, triggers, manual break, inventory cleaner, screen backgrounds
 public class BlockItemTests
 {
-	const KeyCode CollectKey = (KeyCode)'z';
+	const KeyCode CollectKey = KeyCode.Z;
 
 	static ActorBase At(int _li, int _co)
 	{

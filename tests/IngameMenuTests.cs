@@ -2,11 +2,11 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The ingame menu (J13): pause, resume, retry, main menu; the corner buttons of a level.</summary>
+/// <summary>The ingame menu: pause, resume, retry, main menu; the corner buttons of a level.</summary>
 public class IngameMenuTests
 {
 	// the gamepad profile's collect key
-	const KeyCode c_collect = (KeyCode)'z';
+	const KeyCode c_collect = KeyCode.Z;
 
 	static BtmMain Main { get { return BtmMain.Instance; } }
 	static IngameButtonManager Buttons { get { return Manager.ingameButtons; } }

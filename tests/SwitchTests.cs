@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Switches, electricity, doors and timers (J5): small levels from tests/data, loaded as community levels and played.
+/// Switches, electricity, doors and timers: small levels from tests/data, loaded as community levels and played.
 /// </summary>
 public class SwitchTests
 {
@@ -104,7 +104,7 @@ public class SwitchTests
 		Levels.Play("electric_net");
 		GameRun.Frames(10);
 		Assert.True(Levels.Block<BtmBlockElectric>(2, 5).IsCharged());
-		GameRun.Key((KeyCode)'z');
+		GameRun.Key(KeyCode.Z);
 		Assert.True(GameRun.Until(() => Levels.Robot.Inventory.InventoryActorsNum == 1, 120), "battery collected");
 		GameRun.Frames(10);
 		Assert.False(Levels.Block<BtmBlockElectric>(2, 5).IsCharged());
@@ -174,7 +174,6 @@ public class SwitchTests
 /// <summary>Loads the test levels (tests/data) as community levels and plays them.</summary>
 public static class Levels
 {
-	/// <summary>Starts the game, loads the level tests/data/NAME.txt from the community folder and waits until it plays.</summary>
 	/// <summary>
 	/// Starts the game, puts tests/data/NAME.txt alone in the community levels folder and plays it from the community
 	/// screen of the main menu. _edits: pairs of text to replace in the level file and their replacement (a variant).
