@@ -379,27 +379,27 @@ public class OrientedBlockWithSwitchElectricBase : BlockSwitchObserver, Observer
 			return BtmBlockSwitch.SwitchIconID.None;
 		return EnumSwitchID;
 	}
-	public override void Notify(BtmBlockSwitch _concreteObserver)
+	public override void Notify(BtmBlockSwitch _subject)
 	{
 		if ( ReactToSwitch == false )
 			return;
-		if ( _concreteObserver.SwitchID != SwitchID )
+		if ( _subject.SwitchID != SwitchID )
 			return;
 
-		if ( _concreteObserver.IsSwitchActive() )
+		if ( _subject.IsSwitchActive() )
 		{			
-			if ( !m_activatingSwitches.Contains(_concreteObserver) )
+			if ( !m_activatingSwitches.Contains(_subject) )
 			{
-				m_activatingSwitches.Add(_concreteObserver);
+				m_activatingSwitches.Add(_subject);
 				if (SwitchCount <= NumSwitch)
 				{
 					_setActivated(true);
 				}
 			}
 		}
-		else if ( m_activatingSwitches.Contains(_concreteObserver))
+		else if ( m_activatingSwitches.Contains(_subject))
 		{
-			m_activatingSwitches.Remove(_concreteObserver);
+			m_activatingSwitches.Remove(_subject);
 			if (NumSwitch < SwitchCount)
 			{
 				_setActivated(false);
@@ -428,11 +428,11 @@ public class OrientedBlockWithSwitchElectricBase : BlockSwitchObserver, Observer
 	}
 
 
-	public void Notify(BtmTickManager _concreteObserver)
+	public void Notify(BtmTickManager _subject)
 	{
 		if ( BtmRewind.instance.Paused )
 			return;
-		Activated = m_bTickFrontSignal[_concreteObserver.TickId(TickChannel-1)];
+		Activated = m_bTickFrontSignal[_subject.TickId(TickChannel-1)];
 	}
 
 	protected void _setActivated(bool _bActivated)
